@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using TinyArmies;
+using TinyArmies.SwarmLogic;
+using TinyArmies.UI;
+
+/// <summary>
+/// Main-menu team ranking, rebuilt each time the server sends team data.
+/// </summary>
+public class UILeagueMainMenuScoreOverview : MonoBehaviour
+{
+	[SerializeField]
+	private GameObject scoreEntryPrefab;
+
+	[SerializeField]
+	private Transform scoreEntryOverview;
+
+	private void OnEnable()
+	{
+		LeagueController.OnLeagueTeamsUpdated += InitTeamScores;
+		// Cleared on enable so old scores are not shown while the request is pending.
+		Helpers.ClearSlot(scoreEntryOverview.gameObject);
+		ServerCommunicationController.Instance.GetLeagueTeams();
+	}
+
+	private void OnDisable()
+	{
+		LeagueController.OnLeagueTeamsUpdated -= InitTeamScores;
+	}
+
+	private void InitTeamScores()
+	{
+		Helpers.ClearSlot(scoreEntryOverview.gameObject);
+		List<LeagueTeam> leagueTeams = Balancing.Instance.LeagueTeams;
+		// Rank follows descending score; teams with equal scores get different, consecutive ranks
+		// in list order.
+		List<LeagueTeam> list = leagueTeams.OrderByDescending((LeagueTeam o) => o.TeamScore).ToList();
+		// Max throws on an empty team list.
+		int num = leagueTeams.Max((LeagueTeam o) => o.TeamScore);
+		int num2 = 1;
+		foreach (LeagueTeam item in list)
+		{
+			CreateLeagueTeamScoreEntry(item, num2, num);
+			num2++;
+		}
+	}
+
+	private void CreateLeagueTeamScoreEntry(LeagueTeam team, int rank, int maxScore)
+	{
+		GameObject gameObject = (GameObject)Instantiate(scoreEntryPrefab);
+		gameObject.transform.SetParent(scoreEntryOverview);
+		gameObject.transform.localScale = Vector3.one;
+		gameObject.transform.localPosition = Vector3.zero;
+		UILeagueTeamScoreEntry component = gameObject.GetComponent<UILeagueTeamScoreEntry>();
+		component.InitTeamScoreEntry(team, rank, maxScore, true);
+	}
+}
