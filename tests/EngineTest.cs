@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Base of every test: a fresh engine, and helpers to build objects as the host does.</summary>
+public abstract class EngineTest
+{
+	protected EngineTest()
+	{
+		EngineHost.Reset();
+	}
+
+	/// <summary>Adds a component to a new object, with its private serialized fields set first (Awake sees them).</summary>
+	protected static T Make<T>(string name = null, bool active = true, params (string field, object value)[] fields) where T : Component
+	{
+		var go = new GameObject(name ?? typeof(T).Name);
+		go.SetActive(false);
+		var c = go.AddComponent<T>();
+		foreach (var (field, value) in fields) Set(c, field, value);
+		go.SetActive(active);
+		return c;
+	}
+
+	protected static void Set(object target, string field, object value)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new KeyNotFoundException(field);
+	}
+
+	protected static object Get(object target, string field)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			if (f != null) return f.GetValue(target);
+		}
+		throw new KeyNotFoundException(field);
+	}
+}
