@@ -1,0 +1,135 @@
+// Stands in for the Unity engine's GameObject: components, activation down the hierarchy, tags,
+// layers, SendMessage and the scene an object belongs to.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool active = true;
+		internal Scene sceneOfRoot;
+
+		public string tag = "Untagged";
+		public int layer;
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name, params Type[] components) : this(name, typeof(Transform), true)
+		{
+			foreach (var t in components) AddComponent(t);
+		}
+
+		internal GameObject(string name, Type transformType, bool raw)
+		{
+			objectName = name;
+			sceneOfRoot = SceneManager.creationScene;
+			components.Add(NewComponent(transformType));
+			EngineHost.objects.Add(this);
+		}
+
+		public Transform transform { get { return (Transform)components[0]; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return active; } }
+		public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+		public Scene scene { get { var t = transform; while (t.parent != null) t = t.parent; return t.gameObject.sceneOfRoot; } }
+
+		public void SetActive(bool value)
+		{
+			if (value == active) return;
+			bool was = activeInHierarchy;
+			active = value;
+			if (was != activeInHierarchy) EngineHost.Activation(this, !was);
+		}
+
+		public bool CompareTag(string t) { return tag == t; }
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		/// <summary>Adds the component (and those it requires); Awake and OnEnable run when the object is active.</summary>
+		public Component AddComponent(Type type)
+		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (t != null && GetComponent(t) == null) AddComponent(t);
+			if (typeof(Transform).IsAssignableFrom(type))
+			{
+				if (!type.IsInstanceOfType(transform)) transform.ReplaceWith((Transform)NewComponent(type));
+				return transform;
+			}
+			var c = AddRaw(type);
+			if (activeInHierarchy) EngineHost.Wake(c);
+			return c;
+		}
+
+		internal Component AddRaw(Type type)
+		{
+			var c = NewComponent(type);
+			components.Add(c);
+			if (c is MonoBehaviour mb) { EngineHost.behaviours.Add(mb); EngineHost.startQueue.Add(mb); }
+			return c;
+		}
+
+		private Component NewComponent(Type type)
+		{
+			var c = (Component)Activator.CreateInstance(type, true);
+			c.go = this;
+			return c;
+		}
+
+		public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
+		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
+		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
+
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+
+		/// <summary>Components on this object and its descendants, depth first; inactive objects only when asked.</summary>
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			var list = new List<T>();
+			Collect(this, includeInactive, list);
+			return list.ToArray();
+		}
+
+		private static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+		{
+			if (includeInactive || go.activeInHierarchy) list.AddRange(go.GetComponents<T>());
+			foreach (var child in go.transform.children) Collect(child.gameObject, includeInactive, list);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			for (var t = transform; t != null; t = t.parent)
+				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c && c != null) return c;
+			return default;
+		}
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+		/// <summary>Calls the method of that name on every MonoBehaviour of the object (not when inactive).</summary>
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			if (activeInHierarchy)
+				foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
+					if (!mb.destroyed && EngineHost.Send(mb, methodName, value, true)) received = true;
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		/// <summary>The first active object with the tag, or null.</summary>
+		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			return EngineHost.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+		}
+	}
+}
