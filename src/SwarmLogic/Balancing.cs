@@ -6,13 +6,11 @@ using System.Net.NetworkInformation;
 using System.Reflection;
 using FullSerializer;
 using TinyArmies.ConquerObject;
-using TinyArmies.FB;
 using TinyArmies.Inapp_Billing;
 using TinyArmies.UI;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Networking;
-using TinyArmies.Debug;
 
 namespace TinyArmies.SwarmLogic
 {

@@ -1,0 +1,12 @@
+using System;
+
+namespace TinyArmies.SwarmLogic
+{
+    /// <summary>
+    /// The treasure chamber's chest.
+    /// </summary>
+    [Serializable]
+    public class TreasureChest
+    {
+    }
+}
