@@ -91,8 +91,8 @@ namespace TinyArmies
             // stored levels stay between 1 and max minus 1.
             if (PlayerLevel >= SwarmLogic.Balancing.Instance.MaxPlayerLevel)
             {
-                PlayerLevel = 1;
                 PrestigeLevel ++;
+                PlayerLevel = 1;
             }
 
             // The checks are cumulative, so every level-up re-sends all achievements at or below
@@ -177,12 +177,12 @@ namespace TinyArmies
             json.AddField("XP", CurrentXp);
         }
         /// <summary>
-        /// Level is written before prestige is reset, so OnLevelUp sees the old prestige rank.
+        /// Prestige is reset before the level is written, so OnLevelUp reports the total level 1.
         /// </summary>
         public static void ResetLevel()
         {
-            PlayerLevel = 1;
             PrestigeLevel = 0;
+            PlayerLevel = 1;
             CurrentXp = 0;
         }
     }
