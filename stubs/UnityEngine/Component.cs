@@ -13,16 +13,10 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 
-		public bool CompareTag(string t) { return go.tag == t; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(System.Type type) { return go.GetComponent(type); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
+		public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -49,25 +43,15 @@ namespace UnityEngine
 		internal bool started;
 
 		/// <summary>Runs the routine to its first yield now; the rest runs as the frames go.</summary>
-		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartRoutine(this, routine, null); }
-
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			return EngineHost.StartRoutine(this, (IEnumerator)EngineHost.Call(this, methodName, value, value != null), methodName);
-		}
+		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartRoutine(this, routine); }
 
 		public void StopCoroutine(IEnumerator routine) { EngineHost.StopRoutines(this, c => c.routine == routine); }
 		public void StopCoroutine(Coroutine routine) { EngineHost.StopRoutines(this, c => c == routine); }
-		public void StopCoroutine(string methodName) { EngineHost.StopRoutines(this, c => c.method == methodName); }
 		public void StopAllCoroutines() { EngineHost.StopRoutines(this, c => true); }
 
 		/// <summary>Calls the method of that name after the delay (in the frame that reaches it).</summary>
 		public void Invoke(string methodName, float time) { EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, due = EngineHost.now + time, frame = Time.frameCount }); }
 		public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == (object)this); }
 		public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-		public bool IsInvoking() { return EngineHost.invokes.Exists(i => i.owner == (object)this); }
-		public bool IsInvoking(string methodName) { return EngineHost.invokes.Exists(i => i.owner == (object)this && i.method == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

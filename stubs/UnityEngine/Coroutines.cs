@@ -22,7 +22,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string method;
 		internal bool done;
 		internal object wait;
 		internal int frame;
@@ -52,7 +51,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 
-		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!owner.go.activeInHierarchy)
@@ -60,7 +59,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = owner, routine = routine, method = method };
+			var c = new Coroutine { owner = owner, routine = routine };
 			routines.Add(c);
 			Step(c);
 			return c;
@@ -78,10 +77,17 @@ namespace UnityEngine
 			bool more;
 			try { more = c.routine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e); more = false; }
-			if (!more || c.done) { c.done = true; routines.Remove(c); return; }
+			if (!more || c.done)
+			{
+				c.done = true;
+				routines.Remove(c);
+				foreach (var p in routines.ToArray())
+					if (p.wait == c && !p.done) Step(p);
+				return;
+			}
 			object y = c.routine.Current;
 			c.frame = frame;
-			c.wait = y is IEnumerator e2 ? StartRoutine(c.owner, e2, null) : y;
+			c.wait = y is IEnumerator e2 ? StartRoutine(c.owner, e2) : y;
 			if (y is WaitForSeconds w) c.until = now + w.seconds;
 		}
 

@@ -30,6 +30,15 @@ namespace UnityEngine
 		internal static int frame;
 		private static string tempDataPath;
 
+		// The engine starts reset (the settings classes touch it first); the temp data folder goes at exit.
+		static EngineHost()
+		{
+			Reset();
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(tempDataPath, true); } catch (IOException) { } };
+		}
+
+		internal static void Touch() { }
+
 		/// <summary>A fresh engine: objects gone without messages, no coroutines or invokes, time 0,
 		/// prefs cleared in a new temp persistentDataPath, settings back to their defaults.</summary>
 		public static void Reset()
@@ -39,7 +48,6 @@ namespace UnityEngine
 			routines.Clear(); invokes.Clear(); urlMap.Clear();
 			now = 0; frame = 0;
 			Input.Reset(); Debug.Reset(); Screen.Reset(); SystemInfo.Reset(); QualitySettings.Reset(); LayerMask.Reset();
-			Random.InitState(0);
 			SceneManager.Reset();
 			if (tempDataPath != null && Directory.Exists(tempDataPath)) Directory.Delete(tempDataPath, true);
 			tempDataPath = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
@@ -116,7 +124,7 @@ namespace UnityEngine
 					{
 						startQueue.Remove(mb);
 						mb.started = ran = true;
-						if (Call(mb, "Start", null, false) is System.Collections.IEnumerator e) StartRoutine(mb, e, null);
+						if (Call(mb, "Start", null, false) is System.Collections.IEnumerator e) StartRoutine(mb, e);
 					}
 			}
 		}
@@ -224,7 +232,6 @@ namespace UnityEngine
 	{
 		public static float time { get { return (float)EngineHost.now; } }
 		public static float deltaTime { get { return EngineHost.DeltaTime; } }
-		public static float unscaledDeltaTime { get { return EngineHost.DeltaTime; } }
 		public static float realtimeSinceStartup { get { return (float)EngineHost.now; } }
 		public static int frameCount { get { return EngineHost.frame; } }
 	}

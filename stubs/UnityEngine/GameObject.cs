@@ -47,8 +47,6 @@ namespace UnityEngine
 			if (was != activeInHierarchy) EngineHost.Activation(this, !was);
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		/// <summary>Adds the component (and those it requires); Awake and OnEnable run when the object is active.</summary>
@@ -102,16 +100,8 @@ namespace UnityEngine
 			foreach (var child in go.transform.children) Collect(child.gameObject, includeInactive, list);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (var t = transform; t != null; t = t.parent)
-				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c && c != null) return c;
-			return default;
-		}
-
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		/// <summary>Calls the method of that name on every MonoBehaviour of the object (not when inactive).</summary>
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -125,11 +115,6 @@ namespace UnityEngine
 		}
 
 		/// <summary>The first active object with the tag, or null.</summary>
-		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineHost.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-		}
+		public static GameObject FindGameObjectWithTag(string tag) { return EngineHost.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
 	}
 }

@@ -121,7 +121,7 @@ namespace UnityEngine
 		private static void CopyFields(Type t, object s, object d, Dictionary<object, object> map, int depth)
 		{
 			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+				if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
 					f.SetValue(d, Map(f.GetValue(s), map, depth));
 		}
 

@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
 		internal int handle;
 
 		public string name { get; internal set; }
-		public bool isLoaded { get { var h = handle; return SceneManager.loaded.Exists(s => s.handle == h); } }
 
 		public bool IsValid() { return handle != 0; }
 
@@ -37,6 +36,8 @@ namespace UnityEngine.SceneManagement
 		private static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
 		private static Scene active;
 		private static int handles;
+
+		static SceneManager() { EngineHost.Touch(); }
 
 		internal static void Reset()
 		{

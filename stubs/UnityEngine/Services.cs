@@ -17,12 +17,13 @@ namespace UnityEngine
 		/// <summary>Setting: a development build (false by default).</summary>
 		public static bool isDebugBuild;
 
+		static Debug() { EngineHost.Touch(); }
+
 		internal static void Reset() { isDebugBuild = false; }
 
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
 
 		private static void Write(LogType type, object message)
@@ -51,6 +52,8 @@ namespace UnityEngine
 
 		/// <summary>Setting: where PlayerPrefs and the game's files go (a fresh temp folder after Reset).</summary>
 		public static string persistentDataPath;
+
+		static Application() { EngineHost.Touch(); }
 
 		internal static void Reset(string dataPath)
 		{
@@ -111,22 +114,22 @@ namespace UnityEngine
 	/// <summary>Keys are pressed by the host side through EngineHost.PressKey, for one frame.</summary>
 	public static class Input
 	{
-		private static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 
-		internal static void Reset() { pressed.Clear(); down.Clear(); up.Clear(); }
+		internal static void Reset() { pressed.Clear(); down.Clear(); }
 		internal static void Press(KeyCode key) { pressed.Add(key); }
 		internal static void BeginFrame() { down = pressed; pressed = new HashSet<KeyCode>(); }
-		internal static void EndFrame() { up = down; down = new HashSet<KeyCode>(); }
+		internal static void EndFrame() { down = new HashSet<KeyCode>(); }
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 	}
 
 	public struct LayerMask
 	{
 		/// <summary>The named layers: Unity's built-in ones; the host side adds the project's own.</summary>
 		public static readonly Dictionary<string, int> Layers = new Dictionary<string, int>();
+
+		static LayerMask() { EngineHost.Touch(); }
 
 		internal static void Reset()
 		{
@@ -152,6 +155,8 @@ namespace UnityEngine
 		/// <summary>Setting: the display's resolution.</summary>
 		public static Resolution currentResolution;
 
+		static Screen() { EngineHost.Touch(); }
+
 		internal static void Reset()
 		{
 			width = 1280; height = 720; fullScreen = true;
@@ -168,6 +173,8 @@ namespace UnityEngine
 	{
 		public static int systemMemorySize, processorCount;
 
+		static SystemInfo() { EngineHost.Touch(); }
+
 		internal static void Reset() { systemMemorySize = 4096; processorCount = 4; }
 	}
 
@@ -176,6 +183,8 @@ namespace UnityEngine
 		/// <summary>Setting: the quality levels, lowest first.</summary>
 		public static string[] names;
 		private static int level;
+
+		static QualitySettings() { EngineHost.Touch(); }
 
 		internal static void Reset()
 		{

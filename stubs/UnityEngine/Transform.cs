@@ -1,12 +1,11 @@
 // Stands in for the Unity engine's Transform and RectTransform: parent, ordered children and
 // positions. Kept simple: the world position is the parent's world position plus the local one
 // (parent rotation and scale do not move children); world rotation composes the rotations.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentT;
 		internal List<Transform> children = new List<Transform>();
@@ -27,13 +26,11 @@ namespace UnityEngine
 			set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Transform parent { get { return parentT; } set { SetParent(value); } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -51,8 +48,6 @@ namespace UnityEngine
 			if (was != go.activeInHierarchy) EngineHost.Activation(go, !was);
 		}
 
-		public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parentT == null) return;
@@ -61,16 +56,6 @@ namespace UnityEngine
 		}
 
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		/// <summary>The child (or path of children "a/b") with that name, or null.</summary>
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (var part in n.Split('/'))
-				if ((t = t.children.Find(c => c.name == part)) == null) return null;
-			return t;
-		}
 
 		/// <summary>Puts another transform in this one's place (AddComponent&lt;RectTransform&gt;).</summary>
 		internal void ReplaceWith(Transform n)
@@ -97,7 +82,5 @@ namespace UnityEngine
 		}
 
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-
-		public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
 	}
 }

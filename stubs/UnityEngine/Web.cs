@@ -1,0 +1,46 @@
+// Stands in for the Unity engine's WWW (and the UnityEngine.Networking namespace): the request is a
+// real HTTP GET, done at once when the object is made, after EngineHost.MapUrl's prefix rewrites.
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : IDisposable
+	{
+		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+
+		public string url { get; }
+		public byte[] bytes { get; }
+
+		/// <summary>Null on success; else the status ("404 Not Found") or the failure's message.</summary>
+		public string error { get; }
+		public bool isDone { get { return true; } }
+		public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
+
+		public WWW(string url)
+		{
+			this.url = url;
+			try
+			{
+				using (var response = client.GetAsync(EngineHost.MappedUrl(url)).GetAwaiter().GetResult())
+				{
+					bytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+					if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException || e is InvalidOperationException || e is UriFormatException)
+			{
+				error = e.Message;
+			}
+		}
+
+		public void Dispose() { }
+	}
+}
+
+namespace UnityEngine.Networking
+{
+	/// <summary>Nothing of it is called; the type lets the game's `using UnityEngine.Networking` bind.</summary>
+	public class UnityWebRequest { }
+}
