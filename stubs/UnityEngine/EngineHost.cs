@@ -61,16 +61,16 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			frame++;
-			now = frame * 0.02;
+			now = frame * 0.02; // frame * DeltaTime, without float drift
 			Input.BeginFrame();
 			SceneManager.Tick();
 			RunStarts();
-			Broadcast("FixedUpdate", true);
-			Broadcast("Update", true);
+			SendAll("FixedUpdate", true);
+			SendAll("Update", true);
 			RunRoutines(false);
 			RunInvokes();
 			OnFrame?.Invoke();
-			Broadcast("LateUpdate", true);
+			SendAll("LateUpdate", true);
 			RunRoutines(true);
 			foreach (var d in destroyQueue.ToArray())
 				if (d.due <= now + 1e-6) { destroyQueue.Remove(d); DestroyNow(d.obj); }
@@ -96,7 +96,7 @@ namespace UnityEngine
 
 		/// <summary>Sends a message to every enabled MonoBehaviour on an active object, e.g.
 		/// ("OnApplicationPause", true) or ("OnApplicationQuit").</summary>
-		public static void Broadcast(string message, object value = null) { Broadcast(message, false, value); }
+		public static void Broadcast(string message, object value = null) { SendAll(message, false, value); }
 
 		internal static readonly Dictionary<string, string> urlMap = new Dictionary<string, string>();
 
@@ -107,7 +107,7 @@ namespace UnityEngine
 			return url;
 		}
 
-		private static void Broadcast(string message, bool startedOnly, object value = null)
+		private static void SendAll(string message, bool startedOnly, object value = null)
 		{
 			foreach (var mb in behaviours.ToArray())
 				if (mb.isActiveAndEnabled && (mb.started || !startedOnly)) Send(mb, message, value, value != null);
