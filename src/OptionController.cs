@@ -210,10 +210,10 @@ namespace TinyArmies
             jsonOptions.AddField("LanguageId", LanguageId);
 
             ObscuredPrefs.SetInt("IsSaveEnergyMode", (IsSaveEnergyMode ? 1 : 0));
-            jsonOptions.AddField("IsSaveEnergyMode", (IsSaveEnergyMode ? 1 : 0));
+            jsonOptions.AddField("IsSaveEnergyMode", IsSaveEnergyMode);
 
             ObscuredPrefs.SetInt("IsNotificationActivate", (IsNotificationActivate ? 1 : 0));
-            jsonOptions.AddField("IsNotificationActivate", (IsNotificationActivate ? 1 : 0));
+            jsonOptions.AddField("IsNotificationActivate", IsNotificationActivate);
 
             ObscuredPrefs.SetInt("PlayerColorId", PlayerColorId);
             jsonOptions.AddField("PlayerColorId", PlayerColorId);

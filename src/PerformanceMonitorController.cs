@@ -39,7 +39,7 @@ namespace TinyArmies
         {
             violations = 0;
             StopAllCoroutines();
-            StartCoroutine(TrackPerformance());
+            if (isRunning) StartCoroutine(TrackPerformance());
         }
 
         private IEnumerator TrackPerformance()

@@ -24,6 +24,9 @@ namespace TinyArmies
         {
             StartCoroutine(Call("register?device_id=" + Uri.EscapeDataString(SystemInfo.deviceUniqueIdentifier), reply =>
             {
+                int serverTime;
+                if (reply.GetField(out serverTime, "server_time", 0) && TimeController.Instance != null)
+                    TimeController.Instance.SetServerTime(Helpers.TimeFromUnixTimestamp(serverTime));
                 JSONObject userId = reply.GetField("user_id");
                 if (userId == null || !userId.IsString)
                     return;

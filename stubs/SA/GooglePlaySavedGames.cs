@@ -1,10 +1,11 @@
 // Stands in for the Google Play plug-in's sign-in (GooglePlayConnection) and saved games
-// (GooglePlaySavedGamesManager, GP_Snapshot and the results). Signing in succeeds at once unless there is
-// no internet. Snapshots are kept by name in one JSON file (CloudFile) that every run and every device on
+// (GooglePlaySavedGamesManager, GP_Snapshot and the results). Signing in answers in the next frame and
+// succeeds unless there is no internet. Snapshots are kept by name in one JSON file (CloudFile) that every run and every device on
 // this machine share; the device is SystemInfo.deviceUniqueIdentifier. A save over a snapshot that
 // another device has written since this device last loaded or saved it is a conflict, which the next
 // load reports; resolving it keeps the chosen snapshot and loads it.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -31,7 +32,13 @@ public class GooglePlayConnection : Singleton<GooglePlayConnection>
 
 	public void Connect()
 	{
-		if (IsConnected) return;
+		StartCoroutine(SignIn());
+	}
+
+	IEnumerator SignIn()
+	{
+		yield return null;
+		if (IsConnected) yield break;
 		var result = new GooglePlayConnectionResult();
 		if (Application.internetReachability == NetworkReachability.NotReachable) result.code = GP_ConnectionResultCode.NETWORK_ERROR;
 		IsConnected = result.IsSuccess;

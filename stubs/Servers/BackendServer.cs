@@ -1,6 +1,6 @@
 // Stands in for the game's backend server (the one ServerCommunicationController talks to): a small
 // HTTP server on this machine, its state in memory, seeded from start data ({"users": {"<id>": {...}}}).
-// Calls: GET register?device_id= (a user id per device), GET user/update?user_id=&field=value...
+// Calls: GET register?device_id= (a user id per device, and the server's time), GET user/update?user_id=&field=value...
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -41,7 +41,7 @@ public class BackendServer : IDisposable
 		string id = known.Key ?? (Users.Select(u => int.TryParse(u.Key, out int i) ? i : 0).DefaultIfEmpty(1000).Max() + 1).ToString();
 		if (known.Key == null) Users[id] = new JsonObject { ["device_id"] = device };
 		Console.WriteLine("backend: device " + device + " is user " + id);
-		return new JsonObject { ["user_id"] = id };
+		return new JsonObject { ["user_id"] = id, ["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
 	}
 
 	JsonNode UpdateUser(NameValueCollection query)

@@ -1,0 +1,91 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Enums;
+using I2.Loc;
+using TinyArmies;
+using TinyArmies.SwarmLogic;
+using TinyArmies.Tutorial;
+using TinyArmies.UI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Options (OptionController.cs): compiled in together with it, see Tests.csproj.</summary>
+public class OptionTests : EngineTest
+{
+	public OptionTests() { SaveTests.ClearGameEvents(); }
+
+	static OptionController Scene(string backendUrl = "http://localhost:1/")
+	{
+		Make<Balancing>(fields: new (string, object)[] { ("dontUpdateBalancing", true), ("BackendServerUrl", backendUrl) });
+		Make<GameState>();
+		Make<ServerCommunicationController>();
+		Make<TimeController>();
+		Make<NetworkController>();
+		Make<TutorialController>();
+		var option = Make<OptionController>();
+		Make<SaveController>();
+		return option;
+	}
+
+	static void GameResultKnown(int rank)
+	{
+		var raise = (Delegate)typeof(UIUpgradeScreen).GetField("OnGameResultKnown", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		raise.DynamicInvoke(rank);
+	}
+
+	[Fact]
+	public void OptionsLoadSaveLanguageRegionAppStartsAndDeviceCheck()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		using (var backend = BackendServer.Start(port, null))
+		{
+			SystemInfo.processorCount = 2;
+			var option = Scene("http://localhost:" + port + "/");
+			EngineHost.RunSeconds(1);
+			Assert.Equal(Quality.Low, option.CurrentQuality);
+			Assert.Equal(1, option.AppStartCounter);
+			Assert.True(TimeController.Instance.ServerTimeIsAvailable);
+
+			option.ChangeLanguage(5);
+			EngineHost.RunFrames(1);
+			Assert.Equal(("German", 1), (LocalizationManager.CurrentLanguage, option.LanguageId));
+			Assert.NotNull(backend.State["users"].AsObject()[GameState.Instance.UserIdFromServer]["level"]);
+
+			option.ChangePreferedRegion(CloudRegionCode.us);
+			Assert.Equal(CloudRegionCode.us, PhotonNetwork.CloudRegion);
+
+			option.IsSaveEnergyMode = true;
+			JSONObject json = option.SaveValues();
+			option.IsSaveEnergyMode = option.IsNotificationActivate = false;
+			option.ChangeLanguage(0);
+			option.LoadValues(json);
+			Assert.Equal((1, true, true), (option.LanguageId, option.IsSaveEnergyMode, option.IsNotificationActivate));
+
+			option.OnApplicationPause(true);
+			option.LastUtcAppPauseTime = TimeController.GetServerOrLocalUtcTime().AddMinutes(-31);
+			option.OnApplicationPause(false);
+			Assert.Equal(2, option.AppStartCounter);
+		}
+	}
+
+	[Fact]
+	public void TheFpsTestOfTheFirstMatchRaisesTheQualityWithEnoughSamples()
+	{
+		var option = Scene();
+		EngineHost.RunSeconds(2);
+		NetworkController.Instance.SendMessage("OnJoinedRoom");
+		EngineHost.RunSeconds(10);
+		GameResultKnown(1);
+		Assert.Equal(Quality.Medium, option.CurrentQuality);
+
+		NetworkController.Instance.SendMessage("OnJoinedRoom");
+		EngineHost.RunSeconds(25);
+		GameResultKnown(1);
+		Assert.Equal(Quality.High, option.CurrentQuality);
+	}
+}
