@@ -1,21 +1,21 @@
-// Stands in for the anti-cheat plug-in's detector of altered obscured values: while enabled in the
-// scene it raises detectionEvent (wired by the scene) whenever an ObscuredInt finds its memory changed.
+// Stands in for the anti-cheat plug-in's detector of altered obscured values: once the scene has
+// started it with a callback, every ObscuredInt that finds its memory changed reports to that callback.
+using System;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace CodeStage.AntiCheat.Detectors
 {
-	public class ObscuredCheatingDetector : MonoBehaviour
+	public static class ObscuredCheatingDetector
 	{
-		public UnityEvent detectionEvent = new UnityEvent();
-		static ObscuredCheatingDetector running;
+		static Action detected;
 
-		void OnEnable() { running = this; }
-		void OnDisable() { if (running == this) running = null; }
+		static ObscuredCheatingDetector() { EngineHost.OnReset += () => detected = null; }
+
+		public static void StartDetection(Action callback) { detected = callback; }
 
 		internal static void Report()
 		{
-			if (running != null) running.detectionEvent.Invoke();
+			if (detected != null) detected();
 		}
 	}
 }

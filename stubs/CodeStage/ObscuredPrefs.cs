@@ -15,6 +15,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static event Action onAlterationDetected;
 		public static event Action onPossibleForeignSavesDetected;
 
+		static ObscuredPrefs() { EngineHost.OnReset += () => { onAlterationDetected = null; onPossibleForeignSavesDetected = null; }; }
+
 		public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
 
 		public static void SetInt(string key, int value)

@@ -1,75 +1,63 @@
-// Stands in for the game's backend server (the one ServerCommunicationController talks to): a small
-// HTTP server on this machine, its state in memory, seeded from start data ({"users": {"<id>": {...}}}).
-// Calls: GET register?device_id= (a user id per device), GET user/update?user_id=&field=value...
+// Stands in for the game's backend server (the one ServerCommunicationController talks to): its state in
+// memory, seeded from start data ({"users": {"<id>": {...}}}). Calls: GET register?device_id= answers the
+// device's user id (a new one for a new device); GET user/update?user_id=&field=value... stores the fields.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
-using System.Threading;
 
-public class BackendServer : IDisposable
+namespace StandInServers
 {
-	readonly HttpListener listener = new HttpListener();
-	/// <summary>All the backend knows; other calls keep their data here too.</summary>
-	public readonly JsonObject State;
-	/// <summary>Path -> handler of the query; null answers 404.</summary>
-	readonly Dictionary<string, Func<NameValueCollection, JsonNode>> calls;
-
-	BackendServer(int port, string seedJson)
+	public static class BackendServer
 	{
-		State = (JsonObject)JsonNode.Parse(string.IsNullOrEmpty(seedJson) ? "{}" : seedJson);
-		if (State["users"] == null) State["users"] = new JsonObject();
-		calls = new Dictionary<string, Func<NameValueCollection, JsonNode>> { { "register", Register }, { "user/update", UpdateUser } };
-		listener.Prefixes.Add("http://localhost:" + port + "/");
-		listener.Start();
-		new Thread(Serve) { IsBackground = true }.Start();
-	}
-
-	/// <summary>Serves on localhost:port until disposed.</summary>
-	public static BackendServer Start(int port, string seedJson) { return new BackendServer(port, seedJson); }
-
-	JsonObject Users { get { return State["users"].AsObject(); } }
-
-	JsonNode Register(NameValueCollection query)
-	{
-		string device = query["device_id"];
-		if (string.IsNullOrEmpty(device)) return null;
-		var known = Users.FirstOrDefault(u => (string)u.Value["device_id"] == device);
-		string id = known.Key ?? (Users.Select(u => int.TryParse(u.Key, out int i) ? i : 0).DefaultIfEmpty(1000).Max() + 1).ToString();
-		if (known.Key == null) Users[id] = new JsonObject { ["device_id"] = device };
-		Console.WriteLine("backend: device " + device + " is user " + id);
-		return new JsonObject { ["user_id"] = id };
-	}
-
-	JsonNode UpdateUser(NameValueCollection query)
-	{
-		var user = Users[query["user_id"] ?? ""] as JsonObject;
-		if (user == null) return null;
-		foreach (string key in query.AllKeys.Where(k => k != "user_id"))
-			user[key] = int.TryParse(query[key], out int n) ? JsonValue.Create(n) : JsonValue.Create(query[key]);
-		Console.WriteLine("backend: user " + query["user_id"] + " is now " + user.ToJsonString());
-		return new JsonObject { ["ok"] = true };
-	}
-
-	void Serve()
-	{
-		while (listener.IsListening)
+		/// <summary>Serves on port until disposed; state is the backend's data, seeded from seedJson (may be null).</summary>
+		public static HttpStandIn Start(int port, string seedJson, out JsonObject state)
 		{
-			HttpListenerContext context;
-			try { context = listener.GetContext(); }
-			catch (Exception) { return; }
-			Func<NameValueCollection, JsonNode> call;
-			JsonNode reply = calls.TryGetValue(context.Request.Url.AbsolutePath.Trim('/'), out call) ? call(context.Request.QueryString) : null;
-			context.Response.StatusCode = reply == null ? 404 : 200;
-			byte[] body = Encoding.UTF8.GetBytes((reply ?? new JsonObject { ["error"] = "not found" }).ToJsonString());
-			context.Response.ContentType = "application/json";
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
+			var data = (JsonObject)JsonNode.Parse(string.IsNullOrEmpty(seedJson) ? "{}" : seedJson);
+			if (data["users"] == null) data["users"] = new JsonObject();
+			var users = data["users"].AsObject();
+			// Path -> handler of the query; null answers 404. Other calls add their entry here.
+			var calls = new Dictionary<string, Func<NameValueCollection, JsonNode>>
+			{
+				{ "register", q => Register(users, q["device_id"]) },
+				{ "user/update", q => UpdateUser(users, q) },
+			};
+			state = data;
+			return new HttpStandIn(port, context =>
+			{
+				Func<NameValueCollection, JsonNode> call;
+				JsonNode reply;
+				lock (data) reply = calls.TryGetValue(context.Request.Url.AbsolutePath.Trim('/'), out call) ? call(context.Request.QueryString) : null;
+				context.Response.StatusCode = reply == null ? 404 : 200;
+				byte[] body = Encoding.UTF8.GetBytes((reply ?? new JsonObject { ["error"] = "not found" }).ToJsonString());
+				context.Response.ContentType = "application/json";
+				context.Response.OutputStream.Write(body, 0, body.Length);
+			});
+		}
+
+		static JsonNode Register(JsonObject users, string device)
+		{
+			if (string.IsNullOrEmpty(device)) return null;
+			string id = users.Where(u => (string)u.Value["device_id"] == device).Select(u => u.Key).FirstOrDefault();
+			if (id == null)
+			{
+				id = (users.Select(u => int.TryParse(u.Key, out int i) ? i : 0).DefaultIfEmpty(1000).Max() + 1).ToString();
+				users[id] = new JsonObject { ["device_id"] = device };
+			}
+			Console.WriteLine("backend: device " + device + " is user " + id);
+			return new JsonObject { ["user_id"] = id };
+		}
+
+		static JsonNode UpdateUser(JsonObject users, NameValueCollection query)
+		{
+			var user = users[query["user_id"] ?? ""] as JsonObject;
+			if (user == null) return null;
+			foreach (string key in query.AllKeys.Where(k => k != "user_id"))
+				user[key] = int.TryParse(query[key], out int n) ? JsonValue.Create(n) : JsonValue.Create(query[key]);
+			Console.WriteLine("backend: user " + query["user_id"] + " " + user.ToJsonString());
+			return new JsonObject { ["ok"] = true };
 		}
 	}
-
-	public void Dispose() { listener.Close(); }
 }

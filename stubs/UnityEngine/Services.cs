@@ -172,10 +172,12 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static int systemMemorySize, processorCount;
+		/// <summary>Setting: this device's id.</summary>
+		public static string deviceUniqueIdentifier;
 
 		static SystemInfo() { EngineHost.Touch(); }
 
-		internal static void Reset() { systemMemorySize = 4096; processorCount = 4; }
+		internal static void Reset() { systemMemorySize = 4096; processorCount = 4; deviceUniqueIdentifier = "device-1"; }
 	}
 
 	public static class QualitySettings
