@@ -1,6 +1,6 @@
 // Stand-ins for the game's servers, one program: `dotnet run --project stubs/Servers -- <server> <args>`.
 //   storage <port> <folder>   the storage host the game fetches files from (its balancing file), see StorageServer.cs
-//   backend <port> [seed.json]  the game's backend (device registration, user data), see BackendServer.cs
+//   backend <port> [seed.json]  the game's backend (device registration, user data; seed e.g. backend.json), see BackendServer.cs
 using System;
 using System.Threading;
 
