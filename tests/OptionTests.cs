@@ -42,7 +42,7 @@ public class OptionTests : EngineTest
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		listener.Stop();
-		using (var backend = BackendServer.Start(port, null))
+		using (StandInServers.BackendServer.Start(port, null, out var backend))
 		{
 			SystemInfo.processorCount = 2;
 			var option = Scene("http://localhost:" + port + "/");
@@ -54,7 +54,7 @@ public class OptionTests : EngineTest
 			option.ChangeLanguage(5);
 			EngineHost.RunFrames(1);
 			Assert.Equal(("German", 1), (LocalizationManager.CurrentLanguage, option.LanguageId));
-			Assert.NotNull(backend.State["users"].AsObject()[GameState.Instance.UserIdFromServer]["level"]);
+			Assert.NotNull(backend["users"].AsObject()[GameState.Instance.UserIdFromServer]["level"]);
 
 			option.ChangePreferedRegion(CloudRegionCode.us);
 			Assert.Equal(CloudRegionCode.us, PhotonNetwork.CloudRegion);
