@@ -16,7 +16,7 @@ public class OptionTests : EngineTest
 {
 	public OptionTests() { SaveTests.ClearGameEvents(); }
 
-	static OptionController Scene(string backendUrl = "http://localhost:1/")
+	static OptionController Scene(string backendUrl = "http://127.0.0.1:1/")
 	{
 		Make<Balancing>(fields: new (string, object)[] { ("dontUpdateBalancing", true), ("BackendServerUrl", backendUrl) });
 		Make<GameState>();
@@ -45,7 +45,7 @@ public class OptionTests : EngineTest
 		using (StandInServers.BackendServer.Start(port, null, out var backend))
 		{
 			SystemInfo.processorCount = 2;
-			var option = Scene("http://localhost:" + port + "/");
+			var option = Scene("http://127.0.0.1:" + port + "/");
 			EngineHost.RunSeconds(1);
 			Assert.Equal(Quality.Low, option.CurrentQuality);
 			Assert.Equal(1, option.AppStartCounter);
