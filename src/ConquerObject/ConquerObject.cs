@@ -462,7 +462,6 @@ namespace TinyArmies.ConquerObject
         protected virtual void StartCoolDown()
         {
             this.ConquerState = ConquerState.CoolDown;
-            CurrentSwarms.Clear();
 
             SetLastTime();
             DisableFx(conqueringFx);

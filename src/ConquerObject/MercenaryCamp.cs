@@ -34,7 +34,7 @@ namespace TinyArmies.ConquerObject
         protected override void FinishConquer()
         {
             base.FinishConquer();
-            if (this.CurrentOwner == PhotonNetwork.player.ID)
+            if (this.CurrentOwner == PhotonNetwork.player.ID && ConquerState == ConquerState.CoolDown)
             {
                 if (TinyArmies.Mission.MissionController.Instance != null)
                 {

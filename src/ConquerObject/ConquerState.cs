@@ -1,0 +1,4 @@
+namespace TinyArmies.ConquerObject
+{
+    public enum ConquerState { Open, Conquering, CoolDown }
+}

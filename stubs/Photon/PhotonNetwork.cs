@@ -1,0 +1,90 @@
+// Stands in for Photon PUN (the game server's networking) as a single client in offline mode: the
+// local player is alone in its room and is the master client, and RPCs are delivered inside the
+// process at once. A view with the same viewID on another object stands for that view's copy on a
+// second client that the host side builds. The state is cleared on EngineHost.OnReset.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public enum PhotonTargets { All, Others, MasterClient }
+
+/// <summary>Marks the methods an RPC may call.</summary>
+[AttributeUsage(AttributeTargets.Method)]
+public class PunRPC : Attribute { }
+
+public class PhotonPlayer
+{
+	public readonly int ID;
+	public readonly string UserId;
+	public readonly ExitGames.Client.Photon.Hashtable CustomProperties = new ExitGames.Client.Photon.Hashtable();
+
+	public PhotonPlayer(int id, string userId)
+	{
+		ID = id;
+		UserId = userId;
+	}
+}
+
+public static class PhotonNetwork
+{
+	internal static readonly List<PhotonView> views = new List<PhotonView>();
+	private static readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+	private static PhotonPlayer masterClient;
+
+	static PhotonNetwork()
+	{
+		EngineHost.OnReset += Reset;
+		Reset();
+	}
+
+	/// <summary>A fresh offline room: player 1 (with a new user id) alone in it and its master.</summary>
+	private static void Reset()
+	{
+		views.Clear();
+		players.Clear();
+		player = new PhotonPlayer(1, Guid.NewGuid().ToString());
+		players.Add(player);
+		masterClient = player;
+		inRoom = true;
+	}
+
+	public static PhotonPlayer player { get; private set; }
+	public static PhotonPlayer[] playerList { get { return players.ToArray(); } }
+	public static bool isMasterClient { get { return masterClient == player; } }
+	public static bool inRoom { get; private set; }
+
+	/// <summary>The server clock in milliseconds: the engine's simulated time.</summary>
+	public static int ServerTimestamp { get { return (int)Math.Round(Time.realtimeSinceStartup * 1000.0); } }
+
+	/// <summary>Calls the [PunRPC] methods of that name on the components of the view's object: All
+	/// here at once and on the other clients' copies, Others on the copies only, MasterClient here
+	/// when this client is the master, else on the copies (the other client being the master).</summary>
+	public static void RPC(PhotonView view, string methodName, PhotonTargets target, bool encrypt, params object[] parameters)
+	{
+		if (target == PhotonTargets.All || (target == PhotonTargets.MasterClient && isMasterClient))
+			Deliver(view, methodName, parameters);
+		if (target != PhotonTargets.MasterClient || !isMasterClient)
+			foreach (var copy in views.ToArray())
+				if (copy != view && copy != null && copy.viewID == view.viewID)
+					Deliver(copy, methodName, parameters);
+	}
+
+	private static void Deliver(PhotonView view, string methodName, object[] parameters)
+	{
+		bool received = false;
+		foreach (var mb in view.gameObject.GetComponents<UnityEngine.MonoBehaviour>())
+			for (var t = mb.GetType(); t != null; t = t.BaseType)
+			{
+				var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.FirstOrDefault(x => x.Name == methodName && x.IsDefined(typeof(PunRPC)) && x.GetParameters().Length == parameters.Length);
+				if (m == null) continue;
+				m.Invoke(mb, parameters);
+				received = true;
+				break;
+			}
+		if (!received)
+			UnityEngine.Debug.LogError("PhotonView with ID " + view.viewID + " has no method \"" + methodName + "\" marked with the [PunRPC] attribute.");
+	}
+}
