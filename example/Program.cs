@@ -1,5 +1,7 @@
 using System.Reflection;
+using CodeStage.AntiCheat.Detectors;
 using TinyArmies;
+using TinyArmies.SwarmLogic;
 using TinyArmies.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,11 +12,23 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-	public static void Main()
+	/// <summary>Arguments: the ports of the storage and backend stand-ins (README); without them the game runs offline.</summary>
+	public static void Main(string[] args)
 	{
 		Debug.isDebugBuild = true;
+		var storage = args.Length > 0 ? "http://127.0.0.1:" + args[0] + "/" : "http://127.0.0.1:1/";
+		var backend = args.Length > 1 ? "http://127.0.0.1:" + args[1] + "/" : "http://127.0.0.1:1/";
+		EngineHost.MapUrl("https://storage.example/", storage);
 		var kept = new GameObject("Controllers");
 		kept.AddComponent<DontDestroyOnLoad>();
+
+		Balancing.OnBalancingUpdated += () => DebugController.Log("Balancing: max level " + Balancing.Instance.MaxPlayerLevel + ", " + Balancing.Instance.LeagueTeams.Count + " league teams");
+		Build<Balancing>("Balancing", ("PlayerLevelXpCurve", new AnimationCurve(new Keyframe(1, 100, 100, 100), new Keyframe(50, 5000, 100, 100))), ("BackendServerUrl", backend));
+		var cheat = Build<CheatDetection>("CheatDetection");
+		ObscuredCheatingDetector.StartDetection(cheat.OnObscuredTypeCheatingDetected);
+		Build<GameState>("GameState");
+		Build<AnalyticsController>("AnalyticsController");
+		Build<ServerCommunicationController>("ServerCommunicationController");
 
 		var pages = new GameObject[2];
 		var indicators = new UIPageIndicator[2];
@@ -27,6 +41,8 @@ public static class Program
 		var welcome = Build<UIWelcomeModule>("WelcomeModule", ("pages", pages), ("pageIndicators", indicators));
 
 		EngineHost.RunSeconds(1f);
+		Level.AddXp(250);
+		DebugController.Log("Level " + (int)Level.PlayerLevel + ", XP " + (int)Level.CurrentXp + " (" + Level.GetXpAmountForLevelUp() + " to the next level), gold " + (int)CurrencyGold.Gold + ", user id " + GameState.Instance.UserIdFromServer);
 		welcome.ActionNextPage();
 		DebugController.Log("Welcome page 2 shown: " + pages[1].activeSelf);
 		welcome.ActionNextPage();
