@@ -374,6 +374,7 @@ namespace TinyArmies
 			ScoreReward.SetActive(false);
 			ExchangeGlobes.SetActive(false);
 			ChooseCardMode.SetActive(false);
+			VideoChestResult.SetActive(false);
 			ExitLiveGame.SetActive(false);
 			SpecialOfferAnouncer.SetActive(false);
 			QuickEquipSkillCard.SetActive(false);
@@ -439,6 +440,7 @@ namespace TinyArmies
 			if(chestOffer == null)
 			{
 				Debug.LogError("Unable to open VideoChestResult, because given chestOffer is null!");
+				CurrentFeedbackScreen = FeedbackScreen.None;
 				return;
 			}
 
