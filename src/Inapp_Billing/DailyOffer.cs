@@ -6,7 +6,7 @@ namespace TinyArmies.Inapp_Billing
     /// A shop offer of the day, shown like an in-app package.
     /// </summary>
     [Serializable]
-    public class DailyOffer
+    public class DailyOffer : IABItem
     {
     }
 }
