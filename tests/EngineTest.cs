@@ -11,6 +11,10 @@ public abstract class EngineTest
 	protected EngineTest()
 	{
 		EngineHost.Reset();
+		// The game's static events would still hold the last test's handlers: its objects went without OnDisable.
+		foreach (var t in typeof(TinyArmies.DebugController).Assembly.GetTypes())
+			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (typeof(System.Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters) f.SetValue(null, null);
 	}
 
 	/// <summary>Adds a component to a new object, with its private serialized fields set first (Awake sees them).</summary>

@@ -14,7 +14,6 @@ using Xunit;
 /// <summary>Options (OptionController.cs): compiled in together with it, see Tests.csproj.</summary>
 public class OptionTests : EngineTest
 {
-	public OptionTests() { SaveTests.ClearGameEvents(); }
 
 	static OptionController Scene(string backendUrl = "http://127.0.0.1:1/")
 	{

@@ -24,19 +24,10 @@ public class SaveTests : EngineTest
 	static void NewRun(string device)
 	{
 		EngineHost.Reset();
-		ClearGameEvents();
 		SystemInfo.deviceUniqueIdentifier = device;
 		Application.persistentDataPath = Path.Combine(Root, device);
 		Application.platform = RuntimePlatform.Android;
 		ObscuredPrefs.SetInt("CloudSave", 1);
-	}
-
-	/// <summary>The game's static events still hold the last run's handlers: the objects went without OnDisable.</summary>
-	internal static void ClearGameEvents()
-	{
-		foreach (var t in typeof(SaveController).Assembly.GetTypes())
-			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters) f.SetValue(null, null);
 	}
 
 	static SaveController Scene()
