@@ -22,10 +22,6 @@ namespace TinyArmies
         /// </summary>
         public void ReceivedFinishedOffers(JSONObject jsonFinishedOffers)
         {
-            // Declared once outside the loop, so a currency other than gold, globes or gems reuses
-            // the previous transaction's reward type, or None for the first one.
-            RewardType rewardType = RewardType.None;
-
             JSONObject jsonTransactions = jsonFinishedOffers.GetField("transactions");
 
             bool inInviteEvent = false;
@@ -36,6 +32,7 @@ namespace TinyArmies
 
                 foreach (JSONObject jsonTransaction in jsonTransactions.list)
                 {
+                    RewardType rewardType = RewardType.None; // a currency other than gold, globes or gems pays nothing
                     FinishedOfferData finishedOffer = FinishedOfferData.ParseFinishedOfferData(jsonTransaction);
 
                     if (finishedOffer == null) // Something went wrong. 
@@ -48,8 +45,7 @@ namespace TinyArmies
                         continue;
 
                     // Duplicate check runs through List.Contains, so it relies on
-                    // FinishedOfferData's equality. Without an override, a newly parsed object
-                    // never matches.
+                    // FinishedOfferData's equality (on the transaction's id).
                     if (finishedOffers.Contains(finishedOffer)) // Already added. 
                         continue;
 

@@ -138,6 +138,7 @@ namespace TinyArmies
 
         void OpenScreen(string doOpenScreen)
         {
+            doOpen = null; // opened once; a later save game load does not reopen it
             foreach (GameScreen gs in System.Enum.GetValues(typeof(GameScreen)))
             {
                 if (gs.ToString() == doOpenScreen)

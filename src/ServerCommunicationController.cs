@@ -48,6 +48,14 @@ namespace TinyArmies
         }
 
         /// <summary>
+        /// Asks the backend for the user's finished offers; OfferController credits them.
+        /// </summary>
+        public void GetFinishedOffers()
+        {
+            StartCoroutine(Call("offers/finished?user_id=" + Uri.EscapeDataString(GameState.Instance.UserIdFromServer), OfferController.Instance.ReceivedFinishedOffers));
+        }
+
+        /// <summary>
         /// Asks the backend and hands a JSON reply to onReply; errors are logged.
         /// </summary>
         private IEnumerator Call(string query, Action<JSONObject> onReply)

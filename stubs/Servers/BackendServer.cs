@@ -1,7 +1,8 @@
 // Stands in for the game's backend server (the one ServerCommunicationController talks to): its state in
 // memory, seeded from start data ({"users": {"<id>": {...}}}). Calls: GET register?device_id= answers the
 // device's user id (a new one for a new device) and the server's time; GET user/update?user_id=&field=value...
-// stores the fields.
+// stores the fields; GET offers/finished?user_id= hands over the user's finished offer transactions (seeded
+// as users.<id>.transactions).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -24,6 +25,7 @@ namespace StandInServers
 			{
 				{ "register", q => Register(users, q["device_id"]) },
 				{ "user/update", q => UpdateUser(users, q) },
+				{ "offers/finished", q => FinishedOffers(users, q["user_id"]) },
 			};
 			state = data;
 			return new HttpStandIn(port, context =>
@@ -49,6 +51,17 @@ namespace StandInServers
 			}
 			Console.WriteLine("backend: device " + device + " is user " + id);
 			return new JsonObject { ["user_id"] = id, ["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+		}
+
+		/// <summary>The user's finished offer transactions ({"id", "type", "currency", "amount"}), handed over once.</summary>
+		static JsonNode FinishedOffers(JsonObject users, string userId)
+		{
+			var user = users[userId ?? ""] as JsonObject;
+			if (user == null) return null;
+			var transactions = user["transactions"] ?? new JsonArray();
+			user.Remove("transactions");
+			Console.WriteLine("backend: user " + userId + " gets finished offers " + transactions.ToJsonString());
+			return new JsonObject { ["transactions"] = transactions };
 		}
 
 		static JsonNode UpdateUser(JsonObject users, NameValueCollection query)

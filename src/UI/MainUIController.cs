@@ -1,0 +1,58 @@
+using UnityEngine;
+
+namespace TinyArmies.UI
+{
+	/// <summary>
+	/// Switches the main menu's screens: it holds one object per GameScreen (in the enum's order, empty
+	/// where a screen has none) and shows only the open one; the screen fills itself on OnRefreshScreen.
+	/// </summary>
+	public class MainUIController : MonoBehaviour
+	{
+		public static MainUIController Instance;
+
+		public delegate void OnGameScreenChangedHandler(GameScreen gameScreen);
+		public static event OnGameScreenChangedHandler OnGameScreenChanged;
+
+		public delegate void OnRefreshScreenHandler(GameScreen gameScreen, object parameter, object parameter2);
+		public static event OnRefreshScreenHandler OnRefreshScreen;
+
+		[SerializeField]
+		private GameObject[] screens = new GameObject[0];
+
+		public GameScreen CurrentGameScreen { get; private set; }
+
+		public void OpenScreen(GameScreen gameScreen, object parameter = null, object parameter2 = null)
+		{
+			CurrentGameScreen = gameScreen;
+			for (int i = 0; i < screens.Length; i++)
+			{
+				if (screens[i] != null && i != (int)gameScreen)
+					screens[i].SetActive(false);
+			}
+			if ((int)gameScreen < screens.Length && screens[(int)gameScreen] != null)
+				screens[(int)gameScreen].SetActive(true);
+
+			if (OnGameScreenChanged != null)
+				OnGameScreenChanged(gameScreen);
+			if (OnRefreshScreen != null)
+				OnRefreshScreen(gameScreen, parameter, parameter2);
+		}
+
+		/// <summary>The league's join screen (the league's phases choose among its screens later).</summary>
+		public void OpenLeague()
+		{
+			OpenScreen(GameScreen.LeagueJoin);
+		}
+
+		/// <summary>The waiting screen while a battle is looked for (NetworkController has no join yet).</summary>
+		public void CheckAndStartBattle()
+		{
+			OpenScreen(GameScreen.Waiting);
+		}
+
+		private void Awake()
+		{
+			Instance = this;
+		}
+	}
+}
