@@ -1,6 +1,7 @@
 // Stands in for the game's backend server (the one ServerCommunicationController talks to): its state in
 // memory, seeded from start data ({"users": {"<id>": {...}}}). Calls: GET register?device_id= answers the
-// device's user id (a new one for a new device); GET user/update?user_id=&field=value... stores the fields.
+// device's user id (a new one for a new device) and the server's time; GET user/update?user_id=&field=value...
+// stores the fields.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -47,7 +48,7 @@ namespace StandInServers
 				users[id] = new JsonObject { ["device_id"] = device };
 			}
 			Console.WriteLine("backend: device " + device + " is user " + id);
-			return new JsonObject { ["user_id"] = id };
+			return new JsonObject { ["user_id"] = id, ["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
 		}
 
 		static JsonNode UpdateUser(JsonObject users, NameValueCollection query)
