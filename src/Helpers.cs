@@ -16,5 +16,11 @@ namespace TinyArmies
 		{
 			return (int)(time.ToUniversalTime() - UnixEpoch).TotalSeconds;
 		}
+
+		/// <summary>Destroys every child of the slot (at the end of the frame, as Destroy does).</summary>
+		public static void ClearSlot(UnityEngine.GameObject slot)
+		{
+			for (int i = 0; i < slot.transform.childCount; i++) UnityEngine.Object.Destroy(slot.transform.GetChild(i).gameObject);
+		}
 	}
 }

@@ -26,7 +26,7 @@ public class BattleTests : EngineTest, System.IDisposable
 	}
 
 	private readonly SwarmsController swarms;
-	private readonly Mission mission = new Mission { Type = MissionType.MapProp, Target = MissionTarget.Camp, Goal = 5 };
+	private static int Progress { get { return MissionController.Instance.GetCurrentMission().CurrentValue; } }
 	private readonly List<(int owner, int view)> conquered = new List<(int, int)>();
 	private readonly List<string> errors = new List<string>();
 
@@ -44,7 +44,7 @@ public class BattleTests : EngineTest, System.IDisposable
 		var canvas = new GameObject("Canvas").AddComponent<RectTransform>();
 		canvas.localScale = Vector3.one * 0.25f;
 		Make<GUIController>().transform.SetParent(canvas);
-		Make<MissionController>(null, true, ("currentMission", mission));
+		Make<MissionController>();
 		ConquerObject.OnObjectSuccessfulConquered += Conquered;
 		Application.logMessageReceived += (text, stack, type) => { if (type != LogType.Log) errors.Add(text); };
 	}
@@ -139,14 +139,14 @@ public class BattleTests : EngineTest, System.IDisposable
 		Assert.Contains("StartConquering", animator.Triggers);
 		EngineHost.RunSeconds(5f);
 		Assert.Equal(new[] { (1, 7) }, conquered);
-		Assert.Equal((25, 1, ConquerState.CoolDown), (swarm.BoidCount, mission.Progress, camp.ConquerState));
+		Assert.Equal((25, 1, ConquerState.CoolDown), (swarm.BoidCount, Progress, camp.ConquerState));
 		Assert.Contains("StartConquered", animator.Triggers);
 		EngineHost.RunSeconds(20f);
 		Assert.Equal(("40", true), (time.text, time.gameObject.activeSelf));
 		EngineHost.RunSeconds(40f);
 		Assert.Equal(ConquerState.Conquering, camp.ConquerState);
 		EngineHost.RunSeconds(10f);
-		Assert.Equal((2, 30, 2), (conquered.Count, swarm.BoidCount, mission.Progress));
+		Assert.Equal((2, 30, 2), (conquered.Count, swarm.BoidCount, Progress));
 		Assert.Equal(new[] { "Conquering 0 1", "CoolDown 10 1", "Open 70 1", "Conquering 70 1", "CoolDown 80 1" }, otherClient.Calls.Select(c => string.Join(" ", c)));
 	}
 
@@ -179,7 +179,7 @@ public class BattleTests : EngineTest, System.IDisposable
 		Enter(camp, swarm);
 		Raise(typeof(LiveMissionGoldenGoat), "OnPlayerBecomeGoldenGoat", 1);
 		EngineHost.RunSeconds(11f);
-		Assert.Equal((0, 20, 0), (conquered.Count, swarm.BoidCount, mission.Progress));
+		Assert.Equal((0, 20, 0), (conquered.Count, swarm.BoidCount, Progress));
 		Exit(camp, swarm);
 		Enter(camp, swarm);
 		Assert.Equal((ConquerState.Open, 0), (camp.ConquerState, camp.GetNumberOfSwarmsInZone()));

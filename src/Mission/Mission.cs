@@ -7,19 +7,22 @@ namespace TinyArmies.Mission
     public enum MissionTarget { Camp }
 
     /// <summary>
-    /// A mission: do Goal times what its type and target name (e.g. take 3 camps).
+    /// A mission: do TargetValue times what its type and target name (e.g. take 3 camps). Its texts
+    /// are the localization terms DescriptionKey and DescriptionKey + ".Title".
     /// </summary>
     [Serializable]
     public class Mission
     {
+        public string MissionID;
+        public string DescriptionKey;
         public MissionType Type;
         public MissionTarget Target;
-        public int Goal;
-        public int Progress;
+        public int TargetValue;
+        public int CurrentValue;
 
         public bool IsDone()
         {
-            return Progress >= Goal;
+            return CurrentValue >= TargetValue;
         }
     }
 }

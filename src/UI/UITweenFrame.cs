@@ -150,7 +150,7 @@ namespace TinyArmies.UI
 		public void SetIsInVisible()
 		{
 			IsVisible = false;
-			inOutImage.sprite = spriteButtonOut;
+			if (inOutImage != null) inOutImage.sprite = spriteButtonOut;
 
 			if (OnUITweenFrameVisibilityChanged != null)
 			{
@@ -254,7 +254,8 @@ namespace TinyArmies.UI
 		/// </summary>
 		private void MoveInvisible()
 		{
-			if (HasShake)
+			CancelInvoke("Shake");
+			if (HasShake && !TinyArmies.Tutorial.TutorialController.Instance.IsInTutorial)
 			{
 				Invoke("Shake", ShakeRepeatTime);
 			}

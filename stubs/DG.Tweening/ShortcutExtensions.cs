@@ -80,6 +80,12 @@ namespace DG.Tweening
 			}).SetEase(Ease.Linear);
 		}
 
+		/// <summary>The same shake with one strength on every axis.</summary>
+		public static Tweener DOShakeRotation(this Transform target, float duration, float strength, int vibrato = 10, float randomness = 90f)
+		{
+			return target.DOShakeRotation(duration, new Vector3(strength, strength, strength), vibrato, randomness);
+		}
+
 		/// <summary>Kills the tweens of this transform where they are; gives how many.</summary>
 		public static int DOKill(this Transform target)
 		{
