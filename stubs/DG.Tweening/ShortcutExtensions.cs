@@ -80,7 +80,7 @@ namespace DG.Tweening
 			}).SetEase(Ease.Linear);
 		}
 
-		/// <summary>The same shake with one strength on every axis.</summary>
+		/// <summary>A single strength shakes every axis by it.</summary>
 		public static Tweener DOShakeRotation(this Transform target, float duration, float strength, int vibrato = 10, float randomness = 90f)
 		{
 			return target.DOShakeRotation(duration, new Vector3(strength, strength, strength), vibrato, randomness);
