@@ -2,7 +2,9 @@ using System.Reflection;
 using CodeStage.AntiCheat.Detectors;
 using TinyArmies;
 using TinyArmies.SwarmLogic;
+using TinyArmies.Tutorial;
 using TinyArmies.UI;
+using TinyArmies.UI.Feedback;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,6 +31,29 @@ public static class Program
 		Build<GameState>("GameState");
 		Build<AnalyticsController>("AnalyticsController");
 		Build<ServerCommunicationController>("ServerCommunicationController");
+		Build<TimeController>("TimeController");
+		Build<NetworkController>("NetworkController");
+		Build<TutorialController>("TutorialController");
+		Build<PerformanceMonitorController>("PerformanceMonitor");
+		var saveObject = new GameObject("SaveController");
+		saveObject.AddComponent<CloudSaveAndroid>();
+		saveObject.AddComponent<SaveController>();
+		SaveController.OnSaveGameLoaded += () => DebugController.Log("Save game loaded");
+
+		// The feedback dialogs: each an inactive child of the controller, the not-enough-currency one with its texts.
+		var feedback = Build<UIFeedbackController>("FeedbackController");
+		var amountText = new GameObject("Amount").AddComponent<Text>();
+		var currencyText = new GameObject("Currency").AddComponent<Text>();
+		foreach (var f in typeof(UIFeedbackController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		{
+			if (f.FieldType != typeof(GameObject)) continue;
+			var dialog = new GameObject(f.Name);
+			dialog.transform.SetParent(feedback.transform);
+			dialog.SetActive(false);
+			if (f.Name == "NotEnoughCurrency") Fill(dialog.AddComponent<UINotEnoughCurrency>(), ("textAmount", amountText), ("textCurrency", currencyText));
+			else dialog.AddComponent<UIFeedbackPanelBase>();
+			f.SetValue(feedback, dialog);
+		}
 
 		var pages = new GameObject[2];
 		var indicators = new UIPageIndicator[2];
@@ -43,6 +68,10 @@ public static class Program
 		EngineHost.RunSeconds(1f);
 		Level.AddXp(250);
 		DebugController.Log("Level " + (int)Level.PlayerLevel + ", XP " + (int)Level.CurrentXp + " (" + Level.GetXpAmountForLevelUp() + " to the next level), gold " + (int)CurrencyGold.Gold + ", user id " + GameState.Instance.UserIdFromServer);
+		SaveController.Instance.Save();
+		feedback.OpenFeedbackScreen(FeedbackScreen.NotEnoughCurrency, new Reward(RewardType.Rubies, 30));
+		DebugController.Log("Dialog " + feedback.CurrentFeedbackScreen + ": " + amountText.text + " " + currencyText.text);
+		feedback.GetComponentInChildren<UINotEnoughCurrency>().ActionClose();
 		welcome.ActionNextPage();
 		DebugController.Log("Welcome page 2 shown: " + pages[1].activeSelf);
 		welcome.ActionNextPage();
@@ -56,16 +85,21 @@ public static class Program
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
-		var component = go.AddComponent<T>();
+		var component = Fill(go.AddComponent<T>(), fields);
+		go.SetActive(true);
+		return component;
+	}
+
+	private static T Fill<T>(T component, params (string field, object value)[] fields) where T : Component
+	{
 		foreach (var (field, value) in fields)
 		{
-			for (var t = typeof(T); t != null; t = t.BaseType)
+			for (var t = component.GetType(); t != null; t = t.BaseType)
 			{
 				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f != null) { f.SetValue(component, value); break; }
 			}
 		}
-		go.SetActive(true);
 		return component;
 	}
 }

@@ -10,6 +10,12 @@ public abstract class EngineTest
 {
 	protected EngineTest()
 	{
+		ResetEngine();
+	}
+
+	/// <summary>A new run of the game: a fresh engine.</summary>
+	protected static void ResetEngine()
+	{
 		EngineHost.Reset();
 		// The game's static events would still hold the last test's handlers: its objects went without OnDisable.
 		foreach (var t in typeof(TinyArmies.DebugController).Assembly.GetTypes())

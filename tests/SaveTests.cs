@@ -23,7 +23,7 @@ public class SaveTests : EngineTest
 	/// <summary>A new run of the game on a device: a fresh engine on the device's own prefs, Android, cloud save on.</summary>
 	static void NewRun(string device)
 	{
-		EngineHost.Reset();
+		ResetEngine();
 		SystemInfo.deviceUniqueIdentifier = device;
 		Application.persistentDataPath = Path.Combine(Root, device);
 		Application.platform = RuntimePlatform.Android;
