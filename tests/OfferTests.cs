@@ -15,10 +15,6 @@ public partial class OfferTests : EngineTest
 {
 	public OfferTests()
 	{
-		// The game's static events still hold the last test's handlers: the objects went without OnDisable.
-		foreach (var t in typeof(OfferController).Assembly.GetTypes())
-			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters) f.SetValue(null, null);
 		Make<Balancing>(fields: ("dontUpdateBalancing", true));
 		Make<GameState>();
 	}

@@ -17,10 +17,6 @@ public class TweenFrameTests : EngineTest
 
 	public TweenFrameTests()
 	{
-		// Static events keep the handlers of objects that an earlier engine reset dropped without OnDisable.
-		foreach (var t in new[] { typeof(UITweenFrame), typeof(UIScoreDarkBackground), typeof(UIPathTween) })
-			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
 		Application.logMessageReceived += (m, s, t) => log.Add(m);
 		UITweenFrame.OnMissionVisibilityChanged += v => log.Add("mission " + v);
 		UITweenFrame.OnUITweenFrameVisibilityChanged += v => log.Add("frame " + v);
