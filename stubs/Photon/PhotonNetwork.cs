@@ -27,7 +27,7 @@ public class PhotonPlayer
 	}
 }
 
-public static class PhotonNetwork
+public static partial class PhotonNetwork
 {
 	internal static readonly List<PhotonView> views = new List<PhotonView>();
 	private static readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
