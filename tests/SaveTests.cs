@@ -23,20 +23,11 @@ public class SaveTests : EngineTest
 	/// <summary>A new run of the game on a device: a fresh engine on the device's own prefs, Android, cloud save on.</summary>
 	static void NewRun(string device)
 	{
-		EngineHost.Reset();
-		ClearGameEvents();
+		ResetEngine();
 		SystemInfo.deviceUniqueIdentifier = device;
 		Application.persistentDataPath = Path.Combine(Root, device);
 		Application.platform = RuntimePlatform.Android;
 		ObscuredPrefs.SetInt("CloudSave", 1);
-	}
-
-	/// <summary>The game's static events still hold the last run's handlers: the objects went without OnDisable.</summary>
-	internal static void ClearGameEvents()
-	{
-		foreach (var t in typeof(SaveController).Assembly.GetTypes())
-			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters) f.SetValue(null, null);
 	}
 
 	static SaveController Scene()
