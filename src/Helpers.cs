@@ -1,4 +1,5 @@
 using System;
+using I2.Loc;
 
 namespace TinyArmies
 {
@@ -21,6 +22,33 @@ namespace TinyArmies
 		public static void ClearSlot(UnityEngine.GameObject slot)
 		{
 			for (int i = 0; i < slot.transform.childCount; i++) UnityEngine.Object.Destroy(slot.transform.GetChild(i).gameObject);
+		}
+
+		/// <summary>Hours (all of them), minutes and seconds: 05:59:59.</summary>
+		public static string GetFullClockTimerFormSpawn(TimeSpan time)
+		{
+			return string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
+		}
+
+		/// <summary>The two largest units: 2d 5h, 5h 59m, 3m 7s, 7s (0s once the time is up).</summary>
+		public static string GetTimeStringFromTimeSpan(TimeSpan time)
+		{
+			if (time.TotalDays >= 1) return string.Format("{0}d {1}h", (int)time.TotalDays, time.Hours);
+			if (time.TotalHours >= 1) return string.Format("{0}h {1}m", time.Hours, time.Minutes);
+			if (time.TotalMinutes >= 1) return string.Format("{0}m {1}s", time.Minutes, time.Seconds);
+			return string.Format("{0}s", Math.Max(0, time.Seconds));
+		}
+
+		/// <summary>The term's text in the current language; the term itself when there is none.</summary>
+		public static string GetLocalizedString(string term)
+		{
+			return ScriptLocalization.Get(term) ?? term;
+		}
+
+		/// <summary>The hero's name from the term Hero.Name.&lt;id&gt;.</summary>
+		public static string GetLocalizedHeroNameFormHeroId(int heroId)
+		{
+			return GetLocalizedString("Hero.Name." + heroId);
 		}
 	}
 }

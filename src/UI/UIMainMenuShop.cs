@@ -1,8 +1,6 @@
 using System;
 using I2.Loc;
 using TinyArmies.Inapp_Billing;
-using TinyArmies.Skins;
-using TinyArmies.UI.Procedural.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -126,7 +124,7 @@ namespace TinyArmies.UI
             }
 
             this.specialOfferTimerText.gameObject.SetActive(offerType == SpecialOfferType.Hero);
-            goldOfferStoreEntry.gameObject.SetActive(offerType == SpecialOfferType.None);
+            if (offerType != SpecialOfferType.None) goldOfferStoreEntry.gameObject.SetActive(false);
 
             this.specialOfferHeroContainerGo.SetActive(this.currentOfferType == SpecialOfferType.Hero);
 

@@ -72,6 +72,7 @@ namespace TinyArmies.UI
 				}
 
 				heroStoreEntry.gameObject.SetActive(true);
+				textRemainingTime.gameObject.SetActive(true);
 				heroStoreEntry.InitProduct(SpecialOfferController.ActiveSpecialOffer);
 				// Runs one tick right away so the remaining time is filled in without waiting.
 				HandleOnTickAction();
