@@ -11,13 +11,12 @@ using Xunit;
 
 /// <summary>The main menu's controllers (balancing, clock on a server time, screens, store catalogue, special offers) with the
 /// store's hero product listed; the shop parts are built with their texts and entries, each entry with its buy Button below it.</summary>
-public class ShopTests : EngineTest, IDisposable
+public class ShopTests : EngineTest
 {
 	private static readonly DateTime Noon = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
 	private readonly MainUIController ui;
 	private readonly SpecialOfferController offers;
 	private readonly List<string> log = new List<string>();
-	private UIMainMenuShop teaser;
 
 	public ShopTests()
 	{
@@ -30,13 +29,6 @@ public class ShopTests : EngineTest, IDisposable
 		offers = Make<SpecialOfferController>();
 		BillingService.AddProduct("tinyarmy.hero.1", "Hero pack", "Unlocks a hero", "4.99");
 		MainUIController.OnRefreshScreen += Refreshed;
-	}
-
-	public void Dispose()
-	{
-		MainUIController.OnRefreshScreen -= Refreshed;
-		if (teaser != null) UnityEngine.Object.Destroy(teaser.gameObject);
-		EngineHost.Frame();
 	}
 
 	private void Refreshed(GameScreen screen, object parameter, object parameter2) { log.Add(screen + " " + parameter); }
@@ -64,7 +56,7 @@ public class ShopTests : EngineTest, IDisposable
 
 	private UIMainMenuShop Teaser()
 	{
-		return teaser = Make<UIMainMenuShop>(null, true, ("goldOfferStoreEntry", Entry()), ("storeEntryHeroSale", Entry()),
+		return Make<UIMainMenuShop>(null, true, ("goldOfferStoreEntry", Entry()), ("storeEntryHeroSale", Entry()),
 			("specialOfferHeroContainerGo", new GameObject("HeroContainer")), ("specialOfferTimerText", Label()));
 	}
 
