@@ -5,6 +5,8 @@ namespace TinyArmies
     /// </summary>
     public enum PlayerStatsType
     {
-        None
+        None,
+        PlayedMinutes,
+        KcalBurned
     }
 }

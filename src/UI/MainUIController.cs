@@ -18,6 +18,8 @@ namespace TinyArmies.UI
 
 		[SerializeField]
 		private GameObject[] screens = new GameObject[0];
+		[SerializeField]
+		private UIStatisticsScreen statisticsScreen;
 
 		public GameScreen CurrentGameScreen { get; private set; }
 
@@ -32,6 +34,8 @@ namespace TinyArmies.UI
 			if ((int)gameScreen < screens.Length && screens[(int)gameScreen] != null)
 				screens[(int)gameScreen].SetActive(true);
 
+			if (gameScreen == GameScreen.Stats && statisticsScreen != null)
+				statisticsScreen.InitScreen(parameter);
 			if (OnGameScreenChanged != null)
 				OnGameScreenChanged(gameScreen);
 			if (OnRefreshScreen != null)
@@ -44,10 +48,11 @@ namespace TinyArmies.UI
 			OpenScreen(GameScreen.LeagueJoin);
 		}
 
-		/// <summary>The waiting screen while a battle is looked for (NetworkController has no join yet).</summary>
+		/// <summary>Shows the waiting screen while NetworkController joins a battle.</summary>
 		public void CheckAndStartBattle()
 		{
 			OpenScreen(GameScreen.Waiting);
+			NetworkController.Instance.JoinBattle();
 		}
 
 		private void Awake()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TinyArmies.PlayerTowerEffects;
 using DG.Tweening;
 
 namespace TinyArmies.UI

@@ -36,9 +36,8 @@ namespace TinyArmies.UI
 			yield return new WaitForEndOfFrame ();
 			Destroy (rt);
 			byte[] imageBytes = screenShot.EncodeToPNG();
-			// There is no path separator, so the file name is joined directly onto
-			// persistentDataPath; Ticks keeps the names unique.
-			File.WriteAllBytes (Application.persistentDataPath + "ScreenShot_" + DateTime.Now.Ticks + ".png", imageBytes);
+			// Ticks keeps the names unique.
+			File.WriteAllBytes (Path.Combine(Application.persistentDataPath, "ScreenShot_" + DateTime.Now.Ticks + ".png"), imageBytes);
 
 			// Other platforms only get the PNG on disk, with no share dialog.
 			if (Application.platform == RuntimePlatform.Android)

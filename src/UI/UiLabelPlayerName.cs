@@ -1,5 +1,3 @@
-using TinyArmies.Mobile_Heroes;
-using TinyArmies.Plugins.PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using TinyArmies.SwarmLogic;
+using UnityEngine;
+
+namespace TinyArmies
+{
+	/// <summary>
+	/// The player's statistics: the battle time played with each hero, kept in prefs ("HeroTimeUsage",
+	/// a JSON array of {"HeroId", "Seconds"}), and the stats worked out from the save game's played time.
+	/// </summary>
+	public class PlayerStats
+	{
+		public static readonly PlayerStats Instance = new PlayerStats();
+
+		/// <summary>Each hero played with and its share of the time played with heroes, in percent.</summary>
+		public List<HeroUsage> GetHeroTimeUsageList()
+		{
+			List<JSONObject> entries = new JSONObject(PlayerPrefs.GetString("HeroTimeUsage", "[]")).list;
+			float total = 0f;
+			foreach (JSONObject entry in entries) total += entry.GetField("Seconds").n;
+			List<HeroUsage> usages = new List<HeroUsage>();
+			foreach (JSONObject entry in entries)
+			{
+				usages.Add(new HeroUsage((int)entry.GetField("HeroId").n, total > 0f ? entry.GetField("Seconds").n * 100f / total : 0f));
+			}
+			return usages;
+		}
+
+		public int GetStatValue(PlayerStatsType type)
+		{
+			switch (type)
+			{
+				case PlayerStatsType.PlayedMinutes: return SaveController.Instance.PlayedTime / 60;
+				case PlayerStatsType.KcalBurned: return SaveController.Instance.PlayedTime * Balancing.Instance.KcalBurnedPerHour / 3600;
+				default: return 0;
+			}
+		}
+	}
+
+	public class HeroUsage
+	{
+		public readonly int HeroId;
+		public readonly float Percentage;
+
+		public HeroUsage(int heroId, float percentage)
+		{
+			HeroId = heroId;
+			Percentage = percentage;
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using TinyArmies.Player;
+using UnityEngine;
+
+namespace TinyArmies.UI
+{
+	/// <summary>
+	/// The local player: its name, kept in prefs, and its nation (set in the inspector).
+	/// </summary>
+	public class Player : MonoBehaviour
+	{
+		public static Player Instance;
+
+		public delegate void OnPlayerNameChangedHandler(string playerName);
+		public static event OnPlayerNameChangedHandler OnPlayerNameChanged;
+
+		[SerializeField]
+		private Nation nation = new Nation();
+
+		public string PlayerName
+		{
+			get { return PlayerPrefs.GetString("PlayerName", string.Empty); }
+			set
+			{
+				PlayerPrefs.SetString("PlayerName", value);
+				if (OnPlayerNameChanged != null) OnPlayerNameChanged(value);
+			}
+		}
+
+		/// <summary>The nation's hero with that id; null if the nation has none.</summary>
+		public Hero.Hero GetNationHeroByID(int heroId)
+		{
+			return nation.Heroes.Find(hero => hero.Id == heroId);
+		}
+
+		void Awake()
+		{
+			Instance = this;
+		}
+	}
+}

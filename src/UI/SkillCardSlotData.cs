@@ -1,0 +1,10 @@
+namespace TinyArmies.UI
+{
+    /// <summary>
+    /// The slot a skill card sits in.
+    /// </summary>
+    public class SkillCardSlotData
+    {
+        public int SlotId;
+    }
+}

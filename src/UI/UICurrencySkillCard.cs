@@ -1,0 +1,9 @@
+namespace TinyArmies.UI
+{
+    /// <summary>
+    /// A card that shows a currency.
+    /// </summary>
+    public class UICurrencySkillCard : UiSkillCardBase
+    {
+    }
+}
