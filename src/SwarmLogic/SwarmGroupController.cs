@@ -35,12 +35,14 @@ namespace TinyArmies.SwarmLogic
         {
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat += HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
+            SwarmsController.SwarmGroupActivationChanged(groupID, true);
         }
 
         private void OnDisable()
         {
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat -= HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
+            SwarmsController.SwarmGroupActivationChanged(groupID, false);
         }
 
         private void HandleOnPlayerBecomeGoldenGoat(int playerId)
@@ -52,6 +54,21 @@ namespace TinyArmies.SwarmLogic
         {
             IsGoldenGoat = false;
         }
+
+        #region Live missions
+
+        public delegate void OnPlayerKilledHandler(int victimId, int killerId, bool victimWasPlayer, SwarmController.HitByType hitByType);
+        public static event OnPlayerKilledHandler OnPlayerKilled;
+
+        /// <summary>
+        /// A human player's group: its id is that of a player in the room (a bot's is not).
+        /// </summary>
+        public bool IsPlayerGroup()
+        {
+            return System.Array.Exists(PhotonNetwork.playerList, p => p.ID == groupID);
+        }
+
+        #endregion
 
         public int GetGroupID()
         {

@@ -10,6 +10,20 @@ namespace TinyArmies.SwarmLogic
     {
         public static SwarmsController Instance;
 
+        public delegate void OnSwarmGroupActivationChangedHandler(int swarmGroupId, bool isActive);
+        public static event OnSwarmGroupActivationChangedHandler OnSwarmGroupActivationChanged;
+
+        /// <summary>
+        /// Raised by a swarm group as it joins (is switched on) or leaves the battle.
+        /// </summary>
+        internal static void SwarmGroupActivationChanged(int swarmGroupId, bool isActive)
+        {
+            if (OnSwarmGroupActivationChanged != null)
+            {
+                OnSwarmGroupActivationChanged(swarmGroupId, isActive);
+            }
+        }
+
         private void Awake()
         {
             Instance = this;

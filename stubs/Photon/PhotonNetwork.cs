@@ -18,6 +18,7 @@ public class PhotonPlayer
 {
 	public readonly int ID;
 	public readonly string UserId;
+	public string NickName = string.Empty;
 	public readonly ExitGames.Client.Photon.Hashtable CustomProperties = new ExitGames.Client.Photon.Hashtable();
 
 	public PhotonPlayer(int id, string userId)
