@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace TinyArmies
 {
@@ -15,6 +16,17 @@ namespace TinyArmies
 		public static int UnixTimestampFromDateTime(DateTime time)
 		{
 			return (int)(time.ToUniversalTime() - UnixEpoch).TotalSeconds;
+		}
+
+		/// <summary>A point on the ground (x, z) as the two floats the network sends, and back (y = 0).</summary>
+		public static Vector2 Vector3ToVector2(Vector3 v)
+		{
+			return new Vector2(v.x, v.z);
+		}
+
+		public static Vector3 Vector2ToVector3(Vector2 v)
+		{
+			return new Vector3(v.x, 0, v.y);
 		}
 	}
 }

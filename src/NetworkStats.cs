@@ -39,7 +39,7 @@ namespace TinyArmies
 
         bool isConnected = false;
 
-        DateTime startTime;
+        DateTime startTime = DateTime.Now;
 
         void OnEnable()
         {

@@ -68,9 +68,8 @@ namespace TinyArmies
 
         private void OnDestroy()
         {
-            // Unlike OnApplicationQuit, this only closes the writer on the owning client, so a
-            // non-owned view's log stays open when it is destroyed.
-            if (photonView.isMine && LoggingEnabled)
+            // Every client that logs has its own writer for the view, so each closes it.
+            if (LoggingEnabled)
                 trafficWriter.Close();
         }
 

@@ -17,7 +17,7 @@ using Xunit;
 /// with the death marker, the GUI under a scaled canvas, the camp mission); triggers are delivered by SendMessage.</summary>
 public class BattleTests : EngineTest, System.IDisposable
 {
-	/// <summary>Stands for the receivers: the NetworkSwarmGroup beside a group, a camp's copy on another client.</summary>
+	/// <summary>Records what reaches a group (beside its NetworkSwarmGroup) and a camp's copy on another client.</summary>
 	public class RpcProbe : MonoBehaviour
 	{
 		public readonly List<object[]> Calls = new List<object[]>();
@@ -80,6 +80,7 @@ public class BattleTests : EngineTest, System.IDisposable
 		Set(group, "groupID", id);
 		Set(group, "activeSkillData", skills.ToList());
 		group.GroupColor = new Color(1, 0, 0, 1);
+		go.AddComponent<NetworkSwarmGroup>();
 		go.SetActive(true);
 		return group;
 	}
@@ -214,7 +215,8 @@ public class BattleTests : EngineTest, System.IDisposable
 		Raise(typeof(ActiveSkillSword), "OnUseActiveSkillSword", own, true, 2);
 		Trigger<SwarmCollider>(sword, "OnTriggerEnter", enemy);
 		var fights = group.GetComponent<RpcProbe>().Calls;
-		Assert.Equal(new[] { "11 21 True 20 Sword", "11 21 True 20 Sword" }, fights.Select(c => string.Join(" ", c)));
+		Assert.Equal(new[] { "11 21 True 20 Sword", "11 21 True 0 Sword" }, fights.Select(c => string.Join(" ", c)));
+		Assert.Equal((20, 0), (own.BoidCount, enemy.BoidCount));
 		Raise(typeof(LiveMissionGoldenGoat), "OnPlayerBecomeGoldenGoat", 1);
 		Assert.DoesNotContain(levels, l => l.activeSelf);
 		Raise(typeof(LiveMissionController), "OnLiveMissionFinished", "Winner", 2);

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TinyArmies.ActiveSkills;
+using TinyArmies.ConquerObject;
 using TinyArmies.LiveMission;
 
 namespace TinyArmies.SwarmLogic
@@ -22,6 +24,19 @@ namespace TinyArmies.SwarmLogic
         private readonly List<ActiveSkill> activeSkills = new List<ActiveSkill>();
 
         public bool IsGoldenGoat { get; private set; }
+
+        public Vector3 MoveTarget { get; private set; }
+        public bool IsMoving { get; private set; }
+        public byte HeroId { get; private set; }
+        public bool IsBot { get; private set; }
+        public PowerUp.PowerUpType? LastPowerUpUsed { get; private set; }
+        public (int photonActorId, Vector3 position, int emojiId, int swarmGroupId, bool isInViewportEmoji) LastEmojiReaction { get; private set; }
+
+        /// <summary>
+        /// The group's last end by a merge: the winner, where its last swarm stood, the hit, and
+        /// whether it was a respawn kill in last man standing.
+        /// </summary>
+        public (int winnerId, Vector3 position, SwarmController.HitByType hitByType, bool lastManStandingRespawnKill) LastDeath { get; private set; }
 
         private void Awake()
         {
@@ -63,13 +78,131 @@ namespace TinyArmies.SwarmLogic
             return activeSkills.Find(s => s.GetActiveSkillData().SkillType == skillType);
         }
 
-        /// <summary>
-        /// Sent to all clients as NetworkSwarmGroup.SendFightSwarms sends it; its RequestFightSwarms
-        /// on this object receives it.
-        /// </summary>
         public void SendFightSwarms(int swarmID1, int swarmID2, bool isSwarmStunned, int damageOverride = -1, SwarmController.FightType fightType = SwarmController.FightType.Direct)
         {
-            PhotonNetwork.RPC(photonView, "RequestFightSwarms", PhotonTargets.All, false, swarmID1, swarmID2, isSwarmStunned, damageOverride, (byte)fightType);
+            GetComponent<NetworkSwarmGroup>().SendFightSwarms(swarmID1, swarmID2, isSwarmStunned, damageOverride, fightType);
+        }
+
+        #region Requests (NetworkSwarmGroup's RPCs)
+
+        public void RequestOnMoveToPoint(Vector3 targetPosition)
+        {
+            (MoveTarget, IsMoving) = (targetPosition, true);
+        }
+
+        public void RequestOnStoppGroupMovement(Vector3 targetPosition)
+        {
+            (MoveTarget, IsMoving) = (targetPosition, false);
+        }
+
+        /// <summary>
+        /// The group's last swarm was merged into the winner's: the group's swarms go (without a
+        /// death marker) and it stops.
+        /// </summary>
+        public void RequestDestroyOnMerge(int winnerID, Vector3 lastSwarmPosition, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
+        {
+            LastDeath = (winnerID, lastSwarmPosition, hitByType, isLastManStandingRespawnKill);
+            IsMoving = false;
+            foreach (SwarmController swarm in GetComponentsInChildren<SwarmController>())
+            {
+                swarm.gameObject.SetActive(false);
+            }
+        }
+
+        /// <summary>
+        /// A swarm of the group goes: merged into another (no death marker) or killed.
+        /// </summary>
+        public void RequestDeactivateSwarm(int swarmID, bool isSwarmMerge, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
+        {
+            SwarmController swarm = GetSwarm(swarmID);
+            if (isSwarmMerge)
+                swarm.gameObject.SetActive(false);
+            else
+                swarm.Deactivate();
+        }
+
+        /// <summary>
+        /// The group's first swarm comes back at pos with the boids of its legion (1..3; none:
+        /// PlayerBoidsAtStart); its other swarms stay off.
+        /// </summary>
+        public void RequestRespawn(Vector2 pos, byte legions, byte heroID, bool isBot)
+        {
+            SwarmController swarm = GetComponentsInChildren<SwarmController>(true)[0];
+            swarm.transform.position = Helpers.Vector2ToVector3(pos);
+            swarm.BoidCount = legions == 0 ? Balancing.Instance.PlayerBoidsAtStart : Balancing.Instance.PlayerLegionToBoidSize[legions - 1];
+            swarm.gameObject.SetActive(true);
+            (HeroId, IsBot, IsMoving) = (heroID, isBot, false);
+        }
+
+        /// <summary>
+        /// The second swarm joins the first with its boids.
+        /// </summary>
+        public void RequestMergeSwarms(int swarmID1, int swarmID2)
+        {
+            SwarmController merged = GetSwarm(swarmID2);
+            GetSwarm(swarmID1).BoidCount += merged.BoidCount;
+            merged.BoidCount = 0;
+            merged.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// This group's swarm 1 fights swarm 2 of the battle: swarm 2 loses damageOverride boids when
+        /// one is given, else as many as the smaller swarm has, at most all it has; in a direct
+        /// fight swarm 1 loses as many.
+        /// </summary>
+        public void RequestFightSwarms(int swarmID1, int swarmID2, bool isSwarmStunned, int damageOverride, SwarmController.FightType fightType)
+        {
+            SwarmsController swarms = transform.parent.GetComponent<SwarmsController>();
+            SwarmController attacker = swarms.GetSwarmControllerOfSwarmId(swarmID1), defender = swarms.GetSwarmControllerOfSwarmId(swarmID2);
+            int damage = Mathf.Min(damageOverride >= 0 ? damageOverride : attacker.BoidCount, defender.BoidCount);
+            defender.BoidCount -= damage;
+            if (fightType == SwarmController.FightType.Direct)
+                attacker.BoidCount -= damage;
+        }
+
+        public void RequestPowerUpUsed(PowerUp.PowerUpType powerUpType)
+        {
+            LastPowerUpUsed = powerUpType;
+        }
+
+        public void RequestEmojiReaction(int photonActorId, Vector3 pos, int emojiId, int swarmGroupId, bool isInViewportEmoji)
+        {
+            LastEmojiReaction = (photonActorId, pos, emojiId, swarmGroupId, isInViewportEmoji);
+        }
+
+        /// <summary>
+        /// A newer state of the group from its owner: each swarm takes its boids, position and life.
+        /// </summary>
+        public void OnGroupUpdate(GroupPackage groupPackage)
+        {
+            foreach (var entry in groupPackage.Swarms)
+            {
+                SwarmController swarm = GetSwarm(entry.id);
+                swarm.BoidCount = entry.boids;
+                swarm.transform.position = Helpers.Vector2ToVector3(entry.position);
+                swarm.gameObject.SetActive(entry.active);
+            }
+        }
+
+        /// <summary>
+        /// The master's answer to a newly joined player, applied by that player only.
+        /// </summary>
+        public void OnInitGroupUpdate(GroupPackage groupPackage, int targetId)
+        {
+            if (targetId == PhotonNetwork.player.ID)
+                OnGroupUpdate(groupPackage);
+        }
+
+        public void RequestOnGroupUpdateForNewPlayer(int targetId)
+        {
+            GetComponent<NetworkSwarmGroup>().SendInitGroupUpdate(new GroupPackage(this, NetworkSwarmGroup.RequestType.Update).GetBytes(), targetId);
+        }
+
+        #endregion
+
+        private SwarmController GetSwarm(int swarmId)
+        {
+            return Array.Find(GetComponentsInChildren<SwarmController>(true), s => s.GetSwarmId() == swarmId);
         }
     }
 }

@@ -60,15 +60,20 @@ public static partial class PhotonNetwork
 
 	/// <summary>Calls the [PunRPC] methods of that name on the components of the view's object: All
 	/// here at once and on the other clients' copies, Others on the copies only, MasterClient here
-	/// when this client is the master, else on the copies (the other client being the master).</summary>
+	/// when this client is the master, else on the copies (the other client being the master). What
+	/// leaves this client and what reaches a copy is counted by networkingPeer.</summary>
 	public static void RPC(PhotonView view, string methodName, PhotonTargets target, bool encrypt, params object[] parameters)
 	{
 		if (target == PhotonTargets.All || (target == PhotonTargets.MasterClient && isMasterClient))
 			Deliver(view, methodName, parameters);
-		if (target != PhotonTargets.MasterClient || !isMasterClient)
-			foreach (var copy in views.ToArray())
-				if (copy != view && copy != null && copy.viewID == view.viewID)
-					Deliver(copy, methodName, parameters);
+		if (target == PhotonTargets.MasterClient && isMasterClient) return;
+		networkingPeer.Count(false, methodName, parameters);
+		foreach (var copy in views.ToArray())
+			if (copy != view && copy != null && copy.viewID == view.viewID)
+			{
+				networkingPeer.Count(true, methodName, parameters);
+				Deliver(copy, methodName, parameters);
+			}
 	}
 
 	private static void Deliver(PhotonView view, string methodName, object[] parameters)
