@@ -35,6 +35,12 @@ namespace TinyArmies
 				default: return 0;
 			}
 		}
+
+		/// <summary>Counts a potion used, per buff type, in prefs ("PotionEffectUsage.&lt;type&gt;").</summary>
+		public void AddPotionEffectUsage(BuffEffect.BuffEffectType type)
+		{
+			PlayerPrefs.SetInt("PotionEffectUsage." + type, PlayerPrefs.GetInt("PotionEffectUsage." + type, 0) + 1);
+		}
 	}
 
 	public class HeroUsage

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TinyArmies.SwarmLogic;
 using UnityEngine;
 
 namespace TinyArmies.ActiveSkills
@@ -13,8 +14,25 @@ namespace TinyArmies.ActiveSkills
         public delegate void OnSkillCardSelectionStateChangedHandler(ActiveSkillData skillData, bool isAddedToSelectedSkillCards);
         public static event OnSkillCardSelectionStateChangedHandler OnSkillCardSelectionStateChanged;
 
+        public delegate void OnSkillCardHealthChangedHandler(ActiveSkillData activeSkillData);
+        public static event OnSkillCardHealthChangedHandler OnSkillCardHealthChanged;
+
         [SerializeField]
         private List<ActiveSkillData> selectedSkillCards = new List<ActiveSkillData>();
+
+        /// <summary>The heroes' skill cards, found by their id.</summary>
+        [SerializeField]
+        private List<ActiveSkillData> heroSkillCards = new List<ActiveSkillData>();
+
+        public ActiveSkillData GetHeroSkillDataById(int id)
+        {
+            return heroSkillCards.Find(card => card.Id == id);
+        }
+
+        public List<ActiveSkillType> GetCurrentSelectedSkillTypes()
+        {
+            return selectedSkillCards.ConvertAll(card => card.SkillType);
+        }
 
         public List<ActiveSkillData> GetCurrentSelectedSkillCards()
         {
@@ -32,6 +50,28 @@ namespace TinyArmies.ActiveSkills
         void Awake()
         {
             Instance = this;
+        }
+
+        void OnEnable()
+        {
+            SwarmGroupController.OnPlayerKilled += HandleOnPlayerKilled;
+        }
+
+        void OnDisable()
+        {
+            SwarmGroupController.OnPlayerKilled -= HandleOnPlayerKilled;
+        }
+
+        /// <summary>A kill by the local player: each selected card gains SkillHealthGainPerKill, up to MaxSkillHealth.</summary>
+        private void HandleOnPlayerKilled(int victimId, int killerId, bool victimWasPlayer, SwarmController.HitByType hitByType)
+        {
+            if (killerId != PhotonNetwork.player.ID)
+                return;
+            foreach (ActiveSkillData card in selectedSkillCards)
+            {
+                card.Health = Mathf.Min(card.Health + Balancing.Instance.SkillHealthGainPerKill, Balancing.Instance.MaxSkillHealth);
+                if (OnSkillCardHealthChanged != null) OnSkillCardHealthChanged(card);
+            }
         }
     }
 }

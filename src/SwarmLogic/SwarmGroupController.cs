@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TinyArmies.ActiveSkills;
@@ -13,6 +14,11 @@ namespace TinyArmies.SwarmLogic
     /// </summary>
     public class SwarmGroupController : Photon.MonoBehaviour
     {
+        /// <summary>
+        /// The local player's group (its id is the player's), set as it wakes.
+        /// </summary>
+        public static SwarmGroupController Instance;
+
         [SerializeField]
         private int groupID;
 
@@ -43,6 +49,12 @@ namespace TinyArmies.SwarmLogic
             foreach (ActiveSkillData data in activeSkillData)
             {
                 activeSkills.Add(new ActiveSkill(data));
+            }
+            if (activeHeroSkillData.SkillType != ActiveSkillType.None)
+                activeHeroSkill = new ActiveSkill(activeHeroSkillData);
+            if (groupID == PhotonNetwork.player.ID)
+            {
+                Instance = this;
             }
         }
 
@@ -94,6 +106,80 @@ namespace TinyArmies.SwarmLogic
         {
             return activeSkills.Find(s => s.GetActiveSkillData().SkillType == skillType);
         }
+
+        #region Active skills and power-ups
+
+        /// <summary>The cool-down factor of the group's upgrades (1: none).</summary>
+        public SwarmUpgrades SwarmUpgrades = new SwarmUpgrades();
+
+        /// <summary>The skill of the group's hero (SkillType None: the hero has none).</summary>
+        [SerializeField]
+        private ActiveSkillData activeHeroSkillData = new ActiveSkillData();
+        private ActiveSkill activeHeroSkill;
+
+        public ActiveSkill GetActiveHeroSkill()
+        {
+            return activeHeroSkill;
+        }
+
+        /// <summary>
+        /// Uses the group's skill of that type (its card's, else its hero's) if it can be used: it cools
+        /// down for its CoolDown times SwarmUpgrades.CoolDown seconds. The range attack is aimed first
+        /// (used again while aimed: given up) and cools down once fired.
+        /// </summary>
+        public void UseActiveSkill(ActiveSkillType skillType)
+        {
+            ActiveSkill skill = GetActiveSkill(skillType);
+            if (skill == null && activeHeroSkillData.SkillType == skillType)
+                skill = activeHeroSkill;
+            if (skill == null || skill.GetActiveSkillState() != ActiveSkillState.CanUse)
+                return;
+            if (skillType != ActiveSkillType.RangeAttack)
+                StartCoroutine(CoolDown(skill, skill.GetActiveSkillData().CoolDown));
+            else if (aimedRangeAttack == null)
+                ActiveSkillRangeAttack.Aim((aimedRangeAttack = skill) == activeHeroSkill, skill.GetActiveSkillData().Stars);
+            else
+            {
+                aimedRangeAttack = null;
+                ActiveSkillRangeAttack.Abort(this);
+            }
+        }
+
+        private ActiveSkill aimedRangeAttack;
+
+        /// <summary>
+        /// The player taps the target of the aimed range attack: it is fired from there and cools down
+        /// (in the arrow festival for LiveMissionRangeAttackCoolDown).
+        /// </summary>
+        public void FireRangeAttack(Vector3 origin)
+        {
+            if (aimedRangeAttack == null)
+                return;
+            ActiveSkillRangeAttack.Fire(this, origin);
+            StartCoroutine(CoolDown(aimedRangeAttack, LiveMissionController.Instance.GetCurrentLiveMissionType() == LiveMissionType.ArrowFestival
+                ? Balancing.Instance.LiveMissionRangeAttackCoolDown : aimedRangeAttack.GetActiveSkillData().CoolDown));
+            aimedRangeAttack = null;
+        }
+
+        private IEnumerator CoolDown(ActiveSkill skill, float coolDown)
+        {
+            skill.SetActiveSkillState(ActiveSkillState.CoolDown);
+            yield return new WaitForSeconds(coolDown * SwarmUpgrades.CoolDown);
+            skill.SetActiveSkillState(ActiveSkillState.CanUse);
+        }
+
+        public void SendUsePowerUp(PowerUp.PowerUpType powerUpType)
+        {
+            GetComponent<NetworkSwarmGroup>().SendPowerUpUsed(powerUpType);
+        }
+
+        /// <summary>The group has a swarm on the field.</summary>
+        public bool IsAlive()
+        {
+            return GetComponentsInChildren<SwarmController>().Length > 0;
+        }
+
+        #endregion
 
         public void SendFightSwarms(int swarmID1, int swarmID2, bool isSwarmStunned, int damageOverride = -1, SwarmController.FightType fightType = SwarmController.FightType.Direct)
         {

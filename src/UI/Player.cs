@@ -36,5 +36,10 @@ namespace TinyArmies.UI
 		{
 			Instance = this;
 		}
+
+		public Nation CurrentNation
+		{
+			get { return nation; }
+		}
 	}
 }

@@ -98,7 +98,7 @@ namespace TinyArmies.UI
 	    {
 		    // Tier art comes from the hero's skill card here. OnEnable overwrites it whenever a
 		    // matching live skill exists.
-		    var hero = Player.Player.Instance.CurrentNation.GetCurrentHero();
+		    var hero = Player.Instance.CurrentNation.GetCurrentHero();
 			if (hero == null)
 				return;
 
@@ -279,7 +279,7 @@ namespace TinyArmies.UI
             {
                 coolDownTimerText.enabled = true;
 
-                DOTween.To(AnimateCoolDownTimer, coolDown, 0f, coolDown)
+                DOTween.To(AnimateCoolDownTimer, coolDown, 0f, coolDown).SetEase(Ease.Linear)
                     .OnComplete(HideCoolDownTimer);
             }
 
