@@ -7,99 +7,199 @@ using TinyArmies.FX;
 using TinyArmies.LiveMission;
 using TinyArmies.SwarmLogic;
 using TinyArmies.UI;
+using TinyArmies.UI.Feedback;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Skill = TinyArmies.ActiveSkills.ActiveSkillData;
 
-/// <summary>The battle's controls in a battle scene as the host builds it: the player's group (id 1) with a sword card and
-/// a broken shield card, its hero's dragon card, the pools and controllers the buttons read.</summary>
+/// <summary>The battle's controls in a battle scene as the host builds it: the player's group (id 1) with a sword, a broken
+/// shield and a range attack card, the hero's dragon card, the pools and controllers the buttons read.</summary>
 public class ControlsTests : EngineTest
 {
-	private const KeyCode Key1 = (KeyCode)49;
 	private static readonly Sprite[] Tiers = { new Sprite(), new Sprite(), new Sprite() };
-	private readonly ActiveSkillData sword = new ActiveSkillData { SkillType = ActiveSkillType.Sword, Stars = 2, CoolDown = 10, Health = 200 };
 	private readonly SwarmGroupController group;
 
 	public ControlsTests()
 	{
 		Make<Balancing>(null, true, ("dontUpdateBalancing", true));
-		Make<SpritePool>(null, true, ("skillCardSlotInGameBackgroundSprites", Tiers), ("skillCardSlotInGameFrameSprites", Tiers),
-			("skillCardHealthbarIngameBackgroundSprites", Tiers), ("skillCardHealthbarIngameSprites", Tiers));
-		var healthFx = new GameObject("SkillHealthFx");
-		healthFx.SetActive(false);
-		Make<FXPool>(null, true, ("prefabs", new[] { null, healthFx }));
+		var pool = Make<SpritePool>();
+		foreach (var f in typeof(SpritePool).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(pool, Tiers);
+		Make<FXPool>(null, true, ("prefabs", new[] { null, Make<Transform>("SkillHealthFx", false).gameObject }));
 		var hero = new TinyArmies.Hero.Hero { Id = 4, ActiveHeroSkillDataId = 9 };
 		Make<TinyArmies.UI.Player>(null, true, ("nation", new TinyArmies.Player.Nation { Heroes = { hero }, CurrentHeroId = 4 }));
+		var sword = new Skill { SkillType = ActiveSkillType.Sword, Stars = 2, CoolDown = 10, Health = 200 };
 		Make<SkillCardController>(null, true, ("selectedSkillCards", new[] { sword }.ToList()),
-			("heroSkillCards", new[] { new ActiveSkillData { Id = 9, SkillType = ActiveSkillType.Dragon, Stars = 3, Health = 1 } }.ToList()));
+			("heroSkillCards", new[] { new Skill { Id = 9, SkillType = ActiveSkillType.Dragon, Stars = 3, Health = 1 } }.ToList()));
 		Make<MainUIController>().OpenScreen(GameScreen.Battle);
-		Make<GuiGame>();
-		Make<InputController>();
-		Make<LiveMissionController>();
-		Make<AnalyticsController>();
+		Make<PhotonView>().gameObject.AddComponent<LiveMissionController>();
+		foreach (var t in new[] { typeof(GuiGame), typeof(InputController), typeof(AnalyticsController), typeof(SwarmsController) }) new GameObject().AddComponent(t);
 		Make<TinyArmies.Tutorial.TutorialController>().StepCount = 0;
-		group = Group(1, true, sword, new ActiveSkillData { SkillType = ActiveSkillType.Schild, Stars = 1, CoolDown = 5 });
+		group = Group(1, true, sword, new Skill { SkillType = ActiveSkillType.Schild, Stars = 1 }, new Skill { SkillType = ActiveSkillType.RangeAttack, Stars = 1, CoolDown = 20, Health = 1 });
 		group.SwarmUpgrades.CoolDown = 0.5f;
 	}
 
-	private static SwarmGroupController Group(int id, bool alive, params ActiveSkillData[] skills)
+	private static SwarmGroupController Group(int id, bool alive, params Skill[] skills)
 	{
-		var go = new GameObject("Group" + id);
-		go.SetActive(false);
-		go.AddComponent<PhotonView>().viewID = id * 1000 + 1;
+		var go = Make<PhotonView>(null, false, ("viewID", id * 1000 + 1)).gameObject;
+		go.transform.SetParent(SwarmsController.Instance.transform);
 		var group = go.AddComponent<SwarmGroupController>();
 		Set(group, "groupID", id);
 		Set(group, "activeSkillData", skills.ToList());
 		go.AddComponent<NetworkSwarmGroup>();
-		var swarm = new GameObject("Swarm" + id);
+		var swarm = Make<SwarmController>(null, false, ("swarmId", id * 10));
 		swarm.transform.SetParent(go.transform);
-		Set(swarm.AddComponent<SwarmController>(), "swarmId", id * 10);
-		new GameObject("Center").AddComponent<SwarmCenter>().transform.SetParent(swarm.transform);
-		swarm.SetActive(alive);
+		Make<SwarmCenter>().transform.SetParent(swarm.transform);
+		swarm.gameObject.SetActive(alive);
 		go.SetActive(true);
 		return group;
 	}
 
-	private static T Part<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
-
-	private static T Button<T>(KeyCode key = KeyCode.None) where T : UISkillButton
+	/// <summary>A component with its parts: a type gives a new object with that component.</summary>
+	private static T Slot<T>(string name, params (string, object)[] parts) where T : Component
 	{
-		var b = Make<T>(null, true, ("button", Part<Button>("Button")), ("bgImage", Part<Image>("Bg")), ("frameImage", Part<Image>("Frame")),
-			("normalImage", Part<Image>("Normal")), ("fillImage", Part<Image>("Fill")), ("skillHealthBarImage", Part<Image>("Health")),
-			("coolDownTimerText", Part<TextMeshProUGUI>("Timer")));
-		b.SetKeyCode(key);
-		return b;
+		return Make<T>(name, true, parts.Select(p => (p.Item1, p.Item2 is System.Type t ? new GameObject(p.Item1).AddComponent(t) : p.Item2)).ToArray());
 	}
+
+	/// <summary>The parts a skill button and the bomb button share.</summary>
+	private static readonly (string, object)[] Parts = { ("button", typeof(Button)), ("bgImage", typeof(Image)), ("frameImage", typeof(Image)),
+		("normalImage", typeof(Image)), ("fillImage", typeof(Image)), ("coolDownTimerText", typeof(TextMeshProUGUI)) };
+
+	private static T Button<T>(params (string, object)[] more) where T : UISkillButton
+	{
+		return Slot<T>(null, Parts.Concat(more).Append(("skillHealthBarImage", typeof(Image))).Append(("skillHealthBarBackgroundImage", typeof(Image))).ToArray());
+	}
+
+	private static string Timer(object button) { return F<TextMeshProUGUI>(button, "coolDownTimerText").text; }
 
 	private static void Raise(System.Type type, string evt, params object[] args)
 	{
 		((System.Delegate)type.GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke(args);
 	}
 
+	private ActiveSkillState State(ActiveSkillType type) { return group.GetActiveSkill(type).GetActiveSkillState(); }
+
 	private static float R(float f) { return System.MathF.Round(f, 2); }
 
-	private static T Field<T>(object o, string name) { return (T)Get(o, name); }
+	private static T F<T>(object o, string name) { return (T)Get(o, name); }
+
+	private static void StartMission(LiveMissionType type, int seconds)
+	{
+		Balancing.Instance.LiveMissionDelayBetweenMissions = 1;
+		Set(LiveMissionController.Instance, "liveMissions", new[] { new LiveMissionData { LiveMissionType = type, DurationInSeconds = seconds } }.ToList());
+	}
 
 	[Fact]
 	public void TheHotkeyUsesTheSkillAndTheButtonCoolsDownWithIt()
 	{
-		var button = Button<UISkillSwordButton>(Key1);
-		var (enabled, fill, timer, health) = (Field<Button>(button, "button"), Field<Image>(button, "fillImage"), Field<TextMeshProUGUI>(button, "coolDownTimerText"), Field<Image>(button, "skillHealthBarImage"));
-		Assert.Equal((Tiers[1], 0.5f), (Field<Image>(button, "bgImage").sprite, health.fillAmount));
-		EngineHost.PressKey(Key1);
+		var button = Button<UISkillSwordButton>();
+		button.SetKeyCode((KeyCode)49);
+		var (enabled, fill, health) = (F<Button>(button, "button"), F<Image>(button, "fillImage"), F<Image>(button, "skillHealthBarImage"));
+		Assert.Equal((Tiers[1], 0.5f), (F<Image>(button, "bgImage").sprite, health.fillAmount));
+		EngineHost.PressKey((KeyCode)49);
 		EngineHost.RunSeconds(2f);
-		Assert.Equal((ActiveSkillState.CoolDown, false, 0.6f, "3"), (group.GetActiveSkill(ActiveSkillType.Sword).GetActiveSkillState(), enabled.enabled, R(fill.fillAmount), timer.text));
+		// The countdown says the seconds left (it ran eased before).
+		Assert.Equal((ActiveSkillState.CoolDown, false, 0.6f, "3"), (State(ActiveSkillType.Sword), enabled.enabled, R(fill.fillAmount), Timer(button)));
 		EngineHost.RunSeconds(3.1f);
-		Assert.Equal((ActiveSkillState.CanUse, true, false), (group.GetActiveSkill(ActiveSkillType.Sword).GetActiveSkillState(), enabled.enabled, fill.gameObject.activeSelf));
+		Assert.Equal((ActiveSkillState.CanUse, true, false), (State(ActiveSkillType.Sword), enabled.enabled, fill.gameObject.activeSelf));
+		var broken = Button<UISkillShieldButton>();
 		Raise(typeof(SwarmGroupController), "OnPlayerKilled", 2, 1, true, SwarmController.HitByType.Direct);
-		EngineHost.RunSeconds(0.3f);
-		Assert.Equal((0.6f, 1), (R(health.fillAmount), health.transform.childCount));
 		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
 		EngineHost.RunSeconds(0.3f);
-		Assert.Equal(0.5f, Field<Image>(button, "normalImage").color.a);
-		var broken = Button<UISkillShieldButton>();
-		var dragon = Button<UISkillDragonButton>();
-		Assert.Equal((false, 1f, Tiers[2]), (Field<Button>(broken, "button").enabled, Field<Image>(broken, "fillImage").fillAmount, Field<Image>(dragon, "bgImage").sprite));
+		Assert.Equal((0.6f, 1, 0.5f), (R(health.fillAmount), health.transform.childCount, F<Image>(button, "normalImage").color.a));
+		// The sword card's health leaves the shield button's tier alone (it took the sword's before).
+		Assert.Equal((false, 1f, Tiers[0]), (F<Button>(broken, "button").enabled, F<Image>(broken, "fillImage").fillAmount, F<Image>(broken, "skillHealthBarBackgroundImage").sprite));
+		Assert.Equal(Tiers[2], F<Image>(Button<UISkillDragonButton>(), "bgImage").sprite);
+	}
+
+	[Fact]
+	public void TheRangeAttackIsAimedThenCoolsDownAsTheArrowFestivalSays()
+	{
+		StartMission(LiveMissionType.ArrowFestival, 60);
+		EngineHost.RunSeconds(1.1f);
+		var button = Button<UISkillRangeAttackButton>(("rangeAttackCancelImage", typeof(Image)));
+		var cancel = F<Image>(button, "rangeAttackCancelImage").gameObject;
+		button.UseButton();
+		Assert.Equal((true, false), (cancel.activeSelf, F<Image>(button, "normalImage").gameObject.activeSelf));
+		group.FireRangeAttack(Vector3.zero);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal((false, "2"), (cancel.activeSelf, Timer(button)));
+		EngineHost.RunSeconds(1.6f);
+		Assert.Equal(ActiveSkillState.CanUse, State(ActiveSkillType.RangeAttack));
+	}
+
+	[Fact]
+	public void ATapUsesTheSkillAndAHoldOpensQuickEquip()
+	{
+		var quickEquip = Make<UIQuickEquipActiveSkill>("QuickEquip", false, ("textSkill", new GameObject().AddComponent<Text>()));
+		Make<UIFeedbackController>(null, true, ("QuickEquipSkillCard", quickEquip.gameObject));
+		var press = Slot<UILongPressButton>(null, ("skillButton", Button<UISkillSwordButton>()), ("imageLongPressIndicator", typeof(Image)));
+		var indicator = F<Image>(press, "imageLongPressIndicator");
+		var logs = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (text, stack, type) => logs.Add(text);
+		press.OnPointerDown(null);
+		EngineHost.RunSeconds(0.1f);
+		press.OnPointerUp(null);
+		Assert.Equal(ActiveSkillState.CoolDown, State(ActiveSkillType.Sword));
+		press.OnPointerDown(null);
+		EngineHost.RunSeconds(0.3f);
+		Assert.Equal(0.5f, R(indicator.fillAmount));
+		EngineHost.RunSeconds(0.4f);
+		press.OnPointerUp(null);
+		Assert.Equal((true, "Sword", 0f), (quickEquip.gameObject.activeSelf, F<Text>(quickEquip, "textSkill").text, indicator.fillAmount));
+		Assert.Contains("Analytics: QuickEquipUsed", logs);
+	}
+
+	[Fact]
+	public void ATappedPotionIsUsedAndTheWheelHides()
+	{
+		Make<BuffController>();
+		PlayerPrefs.SetInt("Potions.Attack", 2);
+		var items = new[] { BuffEffect.BuffEffectType.Attack, BuffEffect.BuffEffectType.Speed }.Select(t => Slot<UIPotionWheelItem>(null, ("potionImage", typeof(Image)),
+			("potionCounterText", typeof(TextMeshProUGUI)), ("frameImage", typeof(Image)), ("backgroundImage", typeof(Image)), ("amountImage", typeof(Image)),
+			("button", typeof(Button)), ("potionType", t))).ToArray();
+		var (wheel, dark) = (new GameObject("Wheel"), Make<Image>("Dark").gameObject);
+		var potionWheel = Make<UIPotionWheel>(null, false, ("potionWheelItems", items), ("potionWheel", wheel), ("darkBackground", dark));
+		potionWheel.transform.SetParent(new GameObject("Canvas").transform);
+		potionWheel.gameObject.SetActive(true);
+		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
+		EngineHost.RunSeconds(0.5f);
+		var counts = items.Select(i => (F<TextMeshProUGUI>(i, "potionCounterText").text, F<Button>(i, "button").enabled, F<Image>(i, "potionImage").color.r));
+		Assert.Equal(new[] { ("2", true, 1f), ("0", false, 0f) }, counts.ToArray());
+		items[0].ActionOnPotionTapped();
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal((1, 1, false, false), (PlayerPrefs.GetInt("Potions.Attack"), PlayerPrefs.GetInt("PotionEffectUsage.Attack"), wheel.activeSelf, dark.activeSelf));
+		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
+		Raise(typeof(LeaderboardController), "OnRoundFinished", new object[] { null });
+		EngineHost.RunSeconds(0.5f);
+		Assert.False(wheel.activeSelf);
+	}
+
+	[Fact]
+	public void TheMissionTimerTheBombAndTheSpectatorButton()
+	{
+		StartMission(LiveMissionType.LastManStanding, 12);
+		var timer = Slot<UILiveMissionTimerWidget>(null, ("timerTextMeshPro", typeof(TextMeshProUGUI)));
+		EngineHost.RunSeconds(3.5f);
+		Assert.Equal("", F<TextMeshProUGUI>(timer, "timerTextMeshPro").text);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal("09", F<TextMeshProUGUI>(timer, "timerTextMeshPro").text);
+
+		var bomb = Slot<UILiveMissionBombButton>(null, Parts.Append(("bwImage", typeof(Image))).ToArray());
+		EngineHost.PressKey(KeyCode.Q);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal((PowerUp.PowerUpType.Bomb, false, "4"), (group.LastPowerUpUsed, F<Button>(bomb, "button").enabled, Timer(bomb)));
+		EngineHost.RunSeconds(4.1f);
+		Assert.True(F<Button>(bomb, "button").enabled);
+
+		var (second, dead) = (Group(2, true), Group(3, false));
+		var camera = Make<CameraController>();
+		var spectator = Make<UILiveMissionLastManStandingButton>();
+		camera.FollowSwarm(group, false);
+		spectator.ActionOnLiveMissionLastManStandingClicked();
+		Assert.Same(second, camera.FollowSwarmTarget);
+		spectator.ActionOnLiveMissionLastManStandingClicked();
+		Assert.Same(group, camera.FollowSwarmTarget);
 	}
 }

@@ -123,21 +123,19 @@ namespace TinyArmies.SwarmLogic
         }
 
         /// <summary>
-        /// Uses the group's skill of that type (its card's, else its hero's) if it can be used: it cools
-        /// down for its CoolDown times SwarmUpgrades.CoolDown seconds. The range attack is aimed first
-        /// (used again while aimed: given up) and cools down once fired.
+        /// Uses the group's skill of that type if it can be used: it cools down for its CoolDown times
+        /// SwarmUpgrades.CoolDown seconds. The range attack is aimed first (used again while aimed: given
+        /// up) and cools down once fired.
         /// </summary>
         public void UseActiveSkill(ActiveSkillType skillType)
         {
             ActiveSkill skill = GetActiveSkill(skillType);
-            if (skill == null && activeHeroSkillData.SkillType == skillType)
-                skill = activeHeroSkill;
             if (skill == null || skill.GetActiveSkillState() != ActiveSkillState.CanUse)
                 return;
             if (skillType != ActiveSkillType.RangeAttack)
                 StartCoroutine(CoolDown(skill, skill.GetActiveSkillData().CoolDown));
             else if (aimedRangeAttack == null)
-                ActiveSkillRangeAttack.Aim((aimedRangeAttack = skill) == activeHeroSkill, skill.GetActiveSkillData().Stars);
+                ActiveSkillRangeAttack.Aim(false, (aimedRangeAttack = skill).GetActiveSkillData().Stars);
             else
             {
                 aimedRangeAttack = null;

@@ -217,7 +217,7 @@ namespace TinyArmies.UI
                 skillHealth = targetValue;
             }
 
-            if (skillHealthBarBackgroundImage != null)
+            if (skillHealthBarBackgroundImage != null && SkillButtonType == activeSkillData.SkillType)
                 skillHealthBarBackgroundImage.sprite = SpritePool.Instance.GetSkillCardHealthbarIngameBackgroundSprite(activeSkillData.Stars);
 
         }
