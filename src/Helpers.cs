@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace TinyArmies
 {
@@ -21,6 +22,17 @@ namespace TinyArmies
 		public static void ClearSlot(UnityEngine.GameObject slot)
 		{
 			for (int i = 0; i < slot.transform.childCount; i++) UnityEngine.Object.Destroy(slot.transform.GetChild(i).gameObject);
+		}
+
+		/// <summary>A point on the ground (x, z) as the two floats the network sends, and back (y = 0).</summary>
+		public static Vector2 Vector3ToVector2(Vector3 v)
+		{
+			return new Vector2(v.x, v.z);
+		}
+
+		public static Vector3 Vector2ToVector3(Vector2 v)
+		{
+			return new Vector3(v.x, 0, v.y);
 		}
 	}
 }
