@@ -43,7 +43,7 @@ public class BattleTests : EngineTest, System.IDisposable
 		Make<FXPool>(null, true, ("prefabs", new[] { marker, null }));
 		var canvas = new GameObject("Canvas").AddComponent<RectTransform>();
 		canvas.localScale = Vector3.one * 0.25f;
-		Make<GUIController>().transform.SetParent(canvas);
+		OverlayTests.Overlay(canvas);
 		Make<MissionController>();
 		ConquerObject.OnObjectSuccessfulConquered += Conquered;
 		Application.logMessageReceived += (text, stack, type) => { if (type != LogType.Log) errors.Add(text); };

@@ -13,6 +13,27 @@ namespace TinyArmies.SwarmLogic
     /// </summary>
     public class SwarmGroupController : Photon.MonoBehaviour
     {
+        /// <summary>
+        /// The local player's group (its id is the player's), set as it wakes.
+        /// </summary>
+        public static SwarmGroupController Instance;
+
+        public delegate void OnFocusOnDeathPositionHandler(bool focusOn);
+
+        /// <summary>
+        /// Raised (true) as the local player's last swarm dies: the view goes to where it died.
+        /// </summary>
+        public static event OnFocusOnDeathPositionHandler OnFocusOnDeathPosition;
+
+        private void HandleOnSwarmDestroyed(int swarmId, Vector3 origin)
+        {
+            SwarmController[] alive = GetComponentsInChildren<SwarmController>();
+            if (this == Instance && alive.Length == 1 && alive[0].GetSwarmId() == swarmId && OnFocusOnDeathPosition != null)
+            {
+                OnFocusOnDeathPosition(true);
+            }
+        }
+
         [SerializeField]
         private int groupID;
 
@@ -44,10 +65,15 @@ namespace TinyArmies.SwarmLogic
             {
                 activeSkills.Add(new ActiveSkill(data));
             }
+            if (groupID == PhotonNetwork.player.ID)
+            {
+                Instance = this;
+            }
         }
 
         private void OnEnable()
         {
+            SwarmController.OnSwarmDestroyed += HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat += HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
             SwarmsController.SwarmGroupActivationChanged(groupID, true);
@@ -55,6 +81,7 @@ namespace TinyArmies.SwarmLogic
 
         private void OnDisable()
         {
+            SwarmController.OnSwarmDestroyed -= HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat -= HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
             SwarmsController.SwarmGroupActivationChanged(groupID, false);

@@ -29,6 +29,25 @@ namespace TinyArmies.SwarmLogic
             Instance = this;
         }
 
+        public delegate void OnPlayerSwarmHitCriticalHandler(float delay);
+
+        /// <summary>
+        /// A critical hit by the local player's swarm (raised by the fight code); its text shows after
+        /// delay seconds.
+        /// </summary>
+        public static event OnPlayerSwarmHitCriticalHandler OnPlayerSwarmHitCritical;
+
+        /// <summary>
+        /// Stops (or restarts) the scripts of every swarm of the battle, as while a hint is read.
+        /// </summary>
+        public void FrezzeSwarms(bool freeze)
+        {
+            foreach (SwarmController swarm in GetComponentsInChildren<SwarmController>(true))
+            {
+                swarm.enabled = !freeze;
+            }
+        }
+
         /// <summary>
         /// The active groups, in their order under this object.
         /// </summary>

@@ -5,12 +5,8 @@ using TinyArmies.Cutscene;
 using TinyArmies.Game;
 using TinyArmies.LiveMission;
 using TinyArmies.Mission;
-using TinyArmies.Network;
-using TinyArmies.QuestSystem;
-using TinyArmies.Singletons;
 using TinyArmies.SwarmLogic;
 using TinyArmies.Tutorial;
-using TinyArmies.UI.UIUpgrade;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -124,13 +120,12 @@ namespace TinyArmies.UI
 			}
 			else
 			{
-				// Training schedules LeaveBattle, and because the else below also runs, it
-				// schedules ShowTreasureChamber as well; both fire after 2 seconds.
+				// Training goes back to the main screen only, not to the treasure chamber as well.
 				if (GameState.Instance.CurrentPlayMode == GameState.PlayMode.Training)
 				{
 					Invoke("LeaveBattle", 2f);
 				}
-				if (TutorialController.Instance.IsInTutorial && TutorialController.Instance.CurrentTutorialStep == 7)
+				else if (TutorialController.Instance.IsInTutorial && TutorialController.Instance.CurrentTutorialStep == 7)
 				{
 					Invoke("PostHexMapTutorialBattle", 2f);
 				}
@@ -276,7 +271,8 @@ namespace TinyArmies.UI
 			panelHint.SetActive(true);
 			if (GUIController.OnGamePanelOpenClose != null)
 			{
-				GUIController.OnGamePanelOpenClose(true);
+				// Without a hint the panel has closed itself already as it was enabled.
+				GUIController.OnGamePanelOpenClose(panelHint.activeSelf);
 			}
 		}
 

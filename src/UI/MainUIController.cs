@@ -59,5 +59,17 @@ namespace TinyArmies.UI
 		{
 			Instance = this;
 		}
+
+		public delegate void OnPotionWheelVisibilityChangedHandler(bool visible);
+		public static event OnPotionWheelVisibilityChangedHandler OnPotionWheelVisibilityChanged;
+
+		/// <summary>Set as the player leaves a match with the button: the skill card menu checks for a repair when it opens.</summary>
+		public bool CheckRepairAtSkillCardMenu { get; set; }
+
+		public void HidePotionWheel()
+		{
+			if (OnPotionWheelVisibilityChanged != null)
+				OnPotionWheelVisibilityChanged(false);
+		}
 	}
 }
