@@ -21,11 +21,12 @@ public static class Program
 		var storage = args.Length > 0 ? "http://127.0.0.1:" + args[0] + "/" : "http://127.0.0.1:1/";
 		var backend = args.Length > 1 ? "http://127.0.0.1:" + args[1] + "/" : "http://127.0.0.1:1/";
 		EngineHost.MapUrl("https://storage.example/", storage);
+		EngineHost.MapUrl("https://backend.example/", backend);
 		var kept = new GameObject("Controllers");
 		kept.AddComponent<DontDestroyOnLoad>();
 
 		Balancing.OnBalancingUpdated += () => DebugController.Log("Balancing: max level " + Balancing.Instance.MaxPlayerLevel + ", " + Balancing.Instance.LeagueTeams.Count + " league teams");
-		Build<Balancing>("Balancing", ("PlayerLevelXpCurve", new AnimationCurve(new Keyframe(1, 100, 100, 100), new Keyframe(50, 5000, 100, 100))), ("BackendServerUrl", backend));
+		Build<Balancing>("Balancing", ("PlayerLevelXpCurve", new AnimationCurve(new Keyframe(1, 100, 100, 100), new Keyframe(50, 5000, 100, 100))));
 		var cheat = Build<CheatDetection>("CheatDetection");
 		ObscuredCheatingDetector.StartDetection(cheat.OnObscuredTypeCheatingDetected);
 		Build<GameState>("GameState");
