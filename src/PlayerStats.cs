@@ -26,6 +26,13 @@ namespace TinyArmies
 			return usages;
 		}
 
+		/// <summary>All the gold credited at the ends of matches, kept in prefs.</summary>
+		public uint TotalCollectedGold
+		{
+			get { return (uint)PlayerPrefs.GetInt("TotalCollectedGold", 0); }
+			set { PlayerPrefs.SetInt("TotalCollectedGold", (int)value); }
+		}
+
 		public int GetStatValue(PlayerStatsType type)
 		{
 			switch (type)

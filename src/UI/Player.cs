@@ -32,6 +32,12 @@ namespace TinyArmies.UI
 			return nation.Heroes.Find(hero => hero.Id == heroId);
 		}
 
+		/// <summary>Credits the reward to its currency.</summary>
+		public void AddReward(Reward reward)
+		{
+			DailyRewardController.GiveUserReward(reward.RewardType, reward.RewardValue);
+		}
+
 		void Awake()
 		{
 			Instance = this;

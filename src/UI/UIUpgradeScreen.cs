@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using Analytics;
 using TinyArmies.ActiveSkills;
 using TinyArmies.Mobile_Heroes;
 using UnityEngine;
 using UnityEngine.UI;
-using TinyArmies.EventHelper;
 using TinyArmies.SwarmLogic;
 using SA.Common.Pattern;
 
@@ -155,9 +153,8 @@ namespace TinyArmies.UI
                 return;
             }
 
-            // Only the type of parameter2 matters here: a bool of either value starts the
-            // animation.
-            if (parameter2 is bool)
+            // True starts the animation, false plays nothing (see above).
+            if (parameter2 is bool && (bool)parameter2)
             {
                 StartCoroutine(PlayBattleRewardAnimation());
             }
