@@ -11,7 +11,7 @@ using Xunit;
 /// <summary>Save game, cloud save (Google Play stand-in) and the performance monitor.</summary>
 public class SaveTests : EngineTest
 {
-	static readonly string Root = Path.Combine(Path.GetTempPath(), "save-tests");
+	static readonly string Root = Path.Combine(Path.GetTempPath(), "save-tests-" + Environment.ProcessId);
 
 	public SaveTests()
 	{
