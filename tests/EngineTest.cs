@@ -17,10 +17,12 @@ public abstract class EngineTest
 	protected static void ResetEngine()
 	{
 		EngineHost.Reset();
-		// The game's static events would still hold the last test's handlers: its objects went without OnDisable.
+		// The game's static events and instances would still hold the last test's handlers and objects:
+		// those went without OnDisable.
 		foreach (var t in typeof(TinyArmies.DebugController).Assembly.GetTypes())
 			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-				if (typeof(System.Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters) f.SetValue(null, null);
+				if ((typeof(System.Delegate).IsAssignableFrom(f.FieldType) || typeof(Object).IsAssignableFrom(f.FieldType)) && !t.ContainsGenericParameters && !f.IsInitOnly && !f.IsLiteral)
+					f.SetValue(null, null);
 	}
 
 	/// <summary>Adds a component to a new object, with its private serialized fields set first (Awake sees them).</summary>

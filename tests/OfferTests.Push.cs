@@ -17,6 +17,7 @@ public partial class OfferTests
 	{
 		Make<TutorialController>(fields: ("StepCount", tutorialSteps));
 		Make<OptionController>();
+		Make<NetworkController>();
 		Make<RemoteNotificationController>();
 		var screens = new GameObject[System.Enum.GetValues(typeof(GameScreen)).Length];
 		for (int i = 0; i < screens.Length; i++) screens[i] = new GameObject(((GameScreen)i).ToString());
