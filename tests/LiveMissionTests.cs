@@ -90,7 +90,8 @@ public class LiveMissionTests : EngineTest
 	{
 		var other = Controller(false);
 		var master = Controller(true, LiveMissionType.LastManStanding, 30, 1);
-		var (one, two) = (Group(1), Group(2));
+		Group(1);
+		var two = Group(2);
 		var ticks = new List<string>();
 		LiveMissionController.OnLiveMissionTimerTicked += (left, cooldown) => ticks.Add(left.TotalSeconds + (cooldown ? " cd" : ""));
 		EngineHost.RunSeconds(39.5f);
