@@ -1,5 +1,6 @@
 using System;
 using I2.Loc;
+using UnityEngine;
 
 namespace TinyArmies
 {
@@ -49,6 +50,17 @@ namespace TinyArmies
 		public static string GetLocalizedHeroNameFormHeroId(int heroId)
 		{
 			return GetLocalizedString("Hero.Name." + heroId);
+		}
+
+		/// <summary>A point on the ground (x, z) as the two floats the network sends, and back (y = 0).</summary>
+		public static Vector2 Vector3ToVector2(Vector3 v)
+		{
+			return new Vector2(v.x, v.z);
+		}
+
+		public static Vector3 Vector2ToVector3(Vector2 v)
+		{
+			return new Vector3(v.x, 0, v.y);
 		}
 	}
 }

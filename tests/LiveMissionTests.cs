@@ -57,6 +57,7 @@ public class LiveMissionTests : EngineTest
 		var view = go.AddComponent<PhotonView>();
 		(view.viewID, view.ownerId) = (id * 1000 + 1, owner);
 		Set(go.AddComponent<SwarmGroupController>(), "groupID", id);
+		go.AddComponent<NetworkSwarmGroup>();
 		go.SetActive(true);
 		return go.GetComponent<SwarmGroupController>();
 	}
@@ -110,11 +111,10 @@ public class LiveMissionTests : EngineTest
 		Assert.Equal((LiveMissionType.None, "40 cd"), (other.GetCurrentLiveMissionType(), ticks.Last()));
 	}
 
-	/// <summary>The kill as the victim's group hears of it (raised by the network helper's RequestDestroyOnMerge, issue 10).</summary>
-	private static void Kill(int victim, int killer, HitBy hitBy)
+	/// <summary>The victim's last swarm merges into the killer's, sent as its NetworkSwarmGroup sends it.</summary>
+	private void Kill(int victim, int killer, HitBy hitBy)
 	{
-		var f = typeof(SwarmGroupController).GetField("OnPlayerKilled", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-		((System.Delegate)f.GetValue(null))?.DynamicInvoke(victim, killer, true, hitBy);
+		swarms.GetSwarmGroupByID(victim).GetComponent<NetworkSwarmGroup>().SendDestroyOnMerge(killer, Vector3.zero, hitBy, false);
 	}
 
 	[Fact]
@@ -158,5 +158,25 @@ public class LiveMissionTests : EngineTest
 		eight.SendMessage("OnTriggerEnter", mine);
 		EngineHost.RunSeconds(11f);
 		Assert.Equal(new[] { "start CampRace", "end Ann 1" }, log);
+	}
+
+	[Fact]
+	public void AClientThatIsNotTheMasterLeavesStartAndEndToTheMaster()
+	{
+		var c = Controller(true, LiveMissionType.ArrowFestival, 100, 1);
+		Group(1);
+		Group(2);
+		PhotonNetwork.SetMasterClient(PhotonNetwork.AddOtherPlayer(2));
+		EngineHost.RunSeconds(41f);
+		Assert.Empty(log);
+		var master = Controller(false).photonView; // the master's copy of the view
+		var state = new byte[12]; // end time 0, then the 4 bytes of an empty score
+		state[4] = 4;
+		PhotonNetwork.RPC(master, "ReceiveLiveMissionStarted", PhotonTargets.Others, false, (byte)LiveMissionType.ArrowFestival, 100, 1, state);
+		Kill(2, 1, HitBy.RangeAttack);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal((LiveMissionType.ArrowFestival, "1:1"), (c.GetCurrentLiveMissionType(), Score(c)));
+		PhotonNetwork.RPC(master, "ReceiveLiveMissionFinished", PhotonTargets.Others, false, 1);
+		Assert.Equal(new[] { "start ArrowFestival", "end Ann 1" }, log);
 	}
 }
