@@ -50,12 +50,14 @@ namespace TinyArmies.SwarmLogic
         {
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat += HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
+            SwarmsController.SwarmGroupActivationChanged(groupID, true);
         }
 
         private void OnDisable()
         {
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat -= HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
+            SwarmsController.SwarmGroupActivationChanged(groupID, false);
         }
 
         private void HandleOnPlayerBecomeGoldenGoat(int playerId)
@@ -67,6 +69,21 @@ namespace TinyArmies.SwarmLogic
         {
             IsGoldenGoat = false;
         }
+
+        #region Live missions
+
+        public delegate void OnPlayerKilledHandler(int victimId, int killerId, bool victimWasPlayer, SwarmController.HitByType hitByType);
+        public static event OnPlayerKilledHandler OnPlayerKilled;
+
+        /// <summary>
+        /// A human player's group: its id is that of a player in the room (a bot's is not).
+        /// </summary>
+        public bool IsPlayerGroup()
+        {
+            return System.Array.Exists(PhotonNetwork.playerList, p => p.ID == groupID);
+        }
+
+        #endregion
 
         public int GetGroupID()
         {
@@ -97,7 +114,7 @@ namespace TinyArmies.SwarmLogic
 
         /// <summary>
         /// The group's last swarm was merged into the winner's: the group's swarms go (without a
-        /// death marker) and it stops.
+        /// death marker), it stops, and the kill is announced.
         /// </summary>
         public void RequestDestroyOnMerge(int winnerID, Vector3 lastSwarmPosition, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
         {
@@ -106,6 +123,10 @@ namespace TinyArmies.SwarmLogic
             foreach (SwarmController swarm in GetComponentsInChildren<SwarmController>())
             {
                 swarm.gameObject.SetActive(false);
+            }
+            if (OnPlayerKilled != null)
+            {
+                OnPlayerKilled(groupID, winnerID, IsPlayerGroup(), hitByType);
             }
         }
 
