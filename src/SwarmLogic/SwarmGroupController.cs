@@ -141,7 +141,7 @@ namespace TinyArmies.SwarmLogic
 
         /// <summary>
         /// The group's last swarm was merged into the winner's: the group's swarms go (without a
-        /// death marker) and it stops.
+        /// death marker), it stops, and the kill is announced.
         /// </summary>
         public void RequestDestroyOnMerge(int winnerID, Vector3 lastSwarmPosition, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
         {
@@ -150,6 +150,10 @@ namespace TinyArmies.SwarmLogic
             foreach (SwarmController swarm in GetComponentsInChildren<SwarmController>())
             {
                 swarm.gameObject.SetActive(false);
+            }
+            if (OnPlayerKilled != null)
+            {
+                OnPlayerKilled(groupID, winnerID, IsPlayerGroup(), hitByType);
             }
         }
 
