@@ -139,7 +139,8 @@ public class OverlayTests : EngineTest
 		Assert.Equal("Critical hit!", Feedback);
 
 		gui.ShowKilledPlayer("Rex");
-		Raise(typeof(SwarmGroupController), "OnPlayerKilled", 1, 2, true, SwarmController.HitByType.Direct);
+		SwarmGroupController.Instance.RequestDestroyOnMerge(2, Vector3.zero, SwarmController.HitByType.Direct, false);
+		Assert.True(Panel("panelDeathVignette").activeSelf && !gui.PanelLeaderboard.activeSelf);
 		gui.ShowKilledByAndRespawnDelayed(rex, enemy);
 		var (killed, killedBy) = (Panel("panelKilled").GetComponent<SetKilledByName>(), Panel("panelKilledBy").GetComponent<UIKilledBy>());
 		Assert.Equal(("Rex", "Rex", Red, false), (TextOf(killed, "killedByText").text, TextOf(killedBy, "enemyNameText").text, TextOf(killedBy, "enemyNameText").color, screen.activeSelf));

@@ -21,7 +21,8 @@ namespace TinyArmies.SwarmLogic
         public delegate void OnFocusOnDeathPositionHandler(bool focusOn);
 
         /// <summary>
-        /// Raised (true) as the local player's last swarm dies: the view goes to where it died.
+        /// Raised (true) as the local player's last swarm dies or is merged into an enemy's: the view
+        /// goes to where it died.
         /// </summary>
         public static event OnFocusOnDeathPositionHandler OnFocusOnDeathPosition;
 
@@ -150,6 +151,10 @@ namespace TinyArmies.SwarmLogic
             foreach (SwarmController swarm in GetComponentsInChildren<SwarmController>())
             {
                 swarm.gameObject.SetActive(false);
+            }
+            if (this == Instance && OnFocusOnDeathPosition != null)
+            {
+                OnFocusOnDeathPosition(true);
             }
             if (OnPlayerKilled != null)
             {
