@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TinyArmies.SwarmLogic;
+using TinyArmies.UI;
 using UnityEngine;
 
 namespace TinyArmies
@@ -28,6 +29,7 @@ namespace TinyArmies
 			int total;
 			points.TryGetValue(playerId, out total);
 			points[playerId] = total += score;
+			if (LeaderboardUI.Instance != null) LeaderboardUI.Instance.SetPlayerPoints(userId, total);
 			if (playerId == PhotonNetwork.player.ID && GameController.Instance != null)
 			{
 				GameController.Instance.GamePoints += score;
