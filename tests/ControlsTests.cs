@@ -104,7 +104,7 @@ public class ControlsTests : EngineTest
 		EngineHost.RunSeconds(3.1f);
 		Assert.Equal((ActiveSkillState.CanUse, true, false), (State(ActiveSkillType.Sword), enabled.enabled, fill.gameObject.activeSelf));
 		var broken = Button<UISkillShieldButton>();
-		Raise(typeof(SwarmGroupController), "OnPlayerKilled", 2, 1, true, SwarmController.HitByType.Direct);
+		Group(2, true).RequestDestroyOnMerge(1, Vector3.zero, SwarmController.HitByType.Direct, false);
 		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
 		EngineHost.RunSeconds(0.3f);
 		Assert.Equal((0.6f, 1, 0.5f), (R(health.fillAmount), health.transform.childCount, F<Image>(button, "normalImage").color.a));
@@ -171,7 +171,7 @@ public class ControlsTests : EngineTest
 		EngineHost.RunSeconds(0.5f);
 		Assert.Equal((1, 1, false, false), (PlayerPrefs.GetInt("Potions.Attack"), PlayerPrefs.GetInt("PotionEffectUsage.Attack"), wheel.activeSelf, dark.activeSelf));
 		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
-		Raise(typeof(LeaderboardController), "OnRoundFinished", new object[] { null });
+		Make<LeaderboardController>().AddScoreToPlayer(2, "", 1, 0, 0, Balancing.Instance.PointsNeededToWinRound, LeaderboardController.PointIncreaseSource.Mercenary);
 		EngineHost.RunSeconds(0.5f);
 		Assert.False(wheel.activeSelf);
 	}

@@ -19,6 +19,23 @@ namespace TinyArmies.SwarmLogic
         /// </summary>
         public static SwarmGroupController Instance;
 
+        public delegate void OnFocusOnDeathPositionHandler(bool focusOn);
+
+        /// <summary>
+        /// Raised (true) as the local player's last swarm dies or is merged into an enemy's: the view
+        /// goes to where it died.
+        /// </summary>
+        public static event OnFocusOnDeathPositionHandler OnFocusOnDeathPosition;
+
+        private void HandleOnSwarmDestroyed(int swarmId, Vector3 origin)
+        {
+            SwarmController[] alive = GetComponentsInChildren<SwarmController>();
+            if (this == Instance && alive.Length == 1 && alive[0].GetSwarmId() == swarmId && OnFocusOnDeathPosition != null)
+            {
+                OnFocusOnDeathPosition(true);
+            }
+        }
+
         [SerializeField]
         private int groupID;
 
@@ -60,6 +77,7 @@ namespace TinyArmies.SwarmLogic
 
         private void OnEnable()
         {
+            SwarmController.OnSwarmDestroyed += HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat += HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
             SwarmsController.SwarmGroupActivationChanged(groupID, true);
@@ -67,6 +85,7 @@ namespace TinyArmies.SwarmLogic
 
         private void OnDisable()
         {
+            SwarmController.OnSwarmDestroyed -= HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat -= HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
             SwarmsController.SwarmGroupActivationChanged(groupID, false);
@@ -198,7 +217,7 @@ namespace TinyArmies.SwarmLogic
 
         /// <summary>
         /// The group's last swarm was merged into the winner's: the group's swarms go (without a
-        /// death marker) and it stops.
+        /// death marker), it stops, and the kill is announced.
         /// </summary>
         public void RequestDestroyOnMerge(int winnerID, Vector3 lastSwarmPosition, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
         {
@@ -207,6 +226,14 @@ namespace TinyArmies.SwarmLogic
             foreach (SwarmController swarm in GetComponentsInChildren<SwarmController>())
             {
                 swarm.gameObject.SetActive(false);
+            }
+            if (this == Instance && OnFocusOnDeathPosition != null)
+            {
+                OnFocusOnDeathPosition(true);
+            }
+            if (OnPlayerKilled != null)
+            {
+                OnPlayerKilled(groupID, winnerID, IsPlayerGroup(), hitByType);
             }
         }
 
