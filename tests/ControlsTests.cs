@@ -18,6 +18,7 @@ using Skill = TinyArmies.ActiveSkills.ActiveSkillData;
 /// shield and a range attack card, the hero's dragon card, the pools and controllers the buttons read.</summary>
 public class ControlsTests : EngineTest
 {
+	private static readonly System.Type Img = typeof(Image), Tmp = typeof(TextMeshProUGUI);
 	private static readonly Sprite[] Tiers = { new Sprite(), new Sprite(), new Sprite() };
 	private readonly SwarmGroupController group;
 
@@ -63,12 +64,12 @@ public class ControlsTests : EngineTest
 	}
 
 	/// <summary>The parts a skill button and the bomb button share.</summary>
-	private static readonly (string, object)[] Parts = { ("button", typeof(Button)), ("bgImage", typeof(Image)), ("frameImage", typeof(Image)),
-		("normalImage", typeof(Image)), ("fillImage", typeof(Image)), ("coolDownTimerText", typeof(TextMeshProUGUI)) };
+	private static readonly (string, object)[] Parts = { ("button", typeof(Button)), ("bgImage", Img), ("frameImage", Img),
+		("normalImage", Img), ("fillImage", Img), ("coolDownTimerText", Tmp) };
 
 	private static T Button<T>(params (string, object)[] more) where T : UISkillButton
 	{
-		return Slot<T>(null, Parts.Concat(more).Append(("skillHealthBarImage", typeof(Image))).Append(("skillHealthBarBackgroundImage", typeof(Image))).ToArray());
+		return Slot<T>(null, Parts.Concat(more).Append(("skillHealthBarImage", Img)).Append(("skillHealthBarBackgroundImage", Img)).ToArray());
 	}
 
 	private static string Timer(object button) { return F<TextMeshProUGUI>(button, "coolDownTimerText").text; }
@@ -84,6 +85,8 @@ public class ControlsTests : EngineTest
 
 	private static T F<T>(object o, string name) { return (T)Get(o, name); }
 
+	private static Image I(object o, string name) { return F<Image>(o, name); }
+
 	private static void StartMission(LiveMissionType type, int seconds)
 	{
 		Balancing.Instance.LiveMissionDelayBetweenMissions = 1;
@@ -94,9 +97,9 @@ public class ControlsTests : EngineTest
 	public void TheHotkeyUsesTheSkillAndTheButtonCoolsDownWithIt()
 	{
 		var button = Button<UISkillSwordButton>();
-		button.SetKeyCode((KeyCode)49);
-		var (enabled, fill, health) = (F<Button>(button, "button"), F<Image>(button, "fillImage"), F<Image>(button, "skillHealthBarImage"));
-		Assert.Equal((Tiers[1], 0.5f), (F<Image>(button, "bgImage").sprite, health.fillAmount));
+		button.SetKeyCode((KeyCode)49); // 1
+		var (enabled, fill, health) = (F<Button>(button, "button"), I(button, "fillImage"), I(button, "skillHealthBarImage"));
+		Assert.Equal((Tiers[1], 0.5f), (I(button, "bgImage").sprite, health.fillAmount));
 		EngineHost.PressKey((KeyCode)49);
 		EngineHost.RunSeconds(2f);
 		// The countdown says the seconds left (it ran eased before).
@@ -107,10 +110,10 @@ public class ControlsTests : EngineTest
 		Group(2, true).RequestDestroyOnMerge(1, Vector3.zero, SwarmController.HitByType.Direct, false);
 		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
 		EngineHost.RunSeconds(0.3f);
-		Assert.Equal((0.6f, 1, 0.5f), (R(health.fillAmount), health.transform.childCount, F<Image>(button, "normalImage").color.a));
+		Assert.Equal((0.6f, 1, 0.5f), (R(health.fillAmount), health.transform.childCount, I(button, "normalImage").color.a));
 		// The sword card's health leaves the shield button's tier alone (it took the sword's before).
-		Assert.Equal((false, 1f, Tiers[0]), (F<Button>(broken, "button").enabled, F<Image>(broken, "fillImage").fillAmount, F<Image>(broken, "skillHealthBarBackgroundImage").sprite));
-		Assert.Equal(Tiers[2], F<Image>(Button<UISkillDragonButton>(), "bgImage").sprite);
+		Assert.Equal((false, 1f, Tiers[0]), (F<Button>(broken, "button").enabled, I(broken, "fillImage").fillAmount, I(broken, "skillHealthBarBackgroundImage").sprite));
+		Assert.Equal(Tiers[2], I(Button<UISkillDragonButton>(), "bgImage").sprite);
 	}
 
 	[Fact]
@@ -118,10 +121,10 @@ public class ControlsTests : EngineTest
 	{
 		StartMission(LiveMissionType.ArrowFestival, 60);
 		EngineHost.RunSeconds(1.1f);
-		var button = Button<UISkillRangeAttackButton>(("rangeAttackCancelImage", typeof(Image)));
-		var cancel = F<Image>(button, "rangeAttackCancelImage").gameObject;
+		var button = Button<UISkillRangeAttackButton>(("rangeAttackCancelImage", Img));
+		var cancel = I(button, "rangeAttackCancelImage").gameObject;
 		button.UseButton();
-		Assert.Equal((true, false), (cancel.activeSelf, F<Image>(button, "normalImage").gameObject.activeSelf));
+		Assert.Equal((true, false), (cancel.activeSelf, I(button, "normalImage").gameObject.activeSelf));
 		group.FireRangeAttack(Vector3.zero);
 		EngineHost.RunSeconds(1f);
 		Assert.Equal((false, "2"), (cancel.activeSelf, Timer(button)));
@@ -134,8 +137,8 @@ public class ControlsTests : EngineTest
 	{
 		var quickEquip = Make<UIQuickEquipActiveSkill>("QuickEquip", false, ("textSkill", new GameObject().AddComponent<Text>()));
 		Make<UIFeedbackController>(null, true, ("QuickEquipSkillCard", quickEquip.gameObject));
-		var press = Slot<UILongPressButton>(null, ("skillButton", Button<UISkillSwordButton>()), ("imageLongPressIndicator", typeof(Image)));
-		var indicator = F<Image>(press, "imageLongPressIndicator");
+		var press = Slot<UILongPressButton>(null, ("skillButton", Button<UISkillSwordButton>()), ("imageLongPressIndicator", Img));
+		var indicator = I(press, "imageLongPressIndicator");
 		var logs = new System.Collections.Generic.List<string>();
 		Application.logMessageReceived += (text, stack, type) => logs.Add(text);
 		press.OnPointerDown(null);
@@ -156,8 +159,8 @@ public class ControlsTests : EngineTest
 	{
 		Make<BuffController>();
 		PlayerPrefs.SetInt("Potions.Attack", 2);
-		var items = new[] { BuffEffect.BuffEffectType.Attack, BuffEffect.BuffEffectType.Speed }.Select(t => Slot<UIPotionWheelItem>(null, ("potionImage", typeof(Image)),
-			("potionCounterText", typeof(TextMeshProUGUI)), ("frameImage", typeof(Image)), ("backgroundImage", typeof(Image)), ("amountImage", typeof(Image)),
+		var items = new[] { BuffEffect.BuffEffectType.Attack, BuffEffect.BuffEffectType.Speed }.Select(t => Slot<UIPotionWheelItem>(null, ("potionImage", Img),
+			("potionCounterText", Tmp), ("frameImage", Img), ("backgroundImage", Img), ("amountImage", Img),
 			("button", typeof(Button)), ("potionType", t))).ToArray();
 		var (wheel, dark) = (new GameObject("Wheel"), Make<Image>("Dark").gameObject);
 		var potionWheel = Make<UIPotionWheel>(null, false, ("potionWheelItems", items), ("potionWheel", wheel), ("darkBackground", dark));
@@ -165,7 +168,7 @@ public class ControlsTests : EngineTest
 		potionWheel.gameObject.SetActive(true);
 		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
 		EngineHost.RunSeconds(0.5f);
-		var counts = items.Select(i => (F<TextMeshProUGUI>(i, "potionCounterText").text, F<Button>(i, "button").enabled, F<Image>(i, "potionImage").color.r));
+		var counts = items.Select(i => (F<TextMeshProUGUI>(i, "potionCounterText").text, F<Button>(i, "button").enabled, I(i, "potionImage").color.r));
 		Assert.Equal(new[] { ("2", true, 1f), ("0", false, 0f) }, counts.ToArray());
 		items[0].ActionOnPotionTapped();
 		EngineHost.RunSeconds(0.5f);
@@ -180,13 +183,13 @@ public class ControlsTests : EngineTest
 	public void TheMissionTimerTheBombAndTheSpectatorButton()
 	{
 		StartMission(LiveMissionType.LastManStanding, 12);
-		var timer = Slot<UILiveMissionTimerWidget>(null, ("timerTextMeshPro", typeof(TextMeshProUGUI)));
+		var timer = Slot<UILiveMissionTimerWidget>(null, ("timerTextMeshPro", Tmp));
 		EngineHost.RunSeconds(3.5f);
 		Assert.Equal("", F<TextMeshProUGUI>(timer, "timerTextMeshPro").text);
 		EngineHost.RunSeconds(1f);
 		Assert.Equal("09", F<TextMeshProUGUI>(timer, "timerTextMeshPro").text);
 
-		var bomb = Slot<UILiveMissionBombButton>(null, Parts.Append(("bwImage", typeof(Image))).ToArray());
+		var bomb = Slot<UILiveMissionBombButton>(null, Parts.Append(("bwImage", Img)).ToArray());
 		EngineHost.PressKey(KeyCode.Q);
 		EngineHost.RunSeconds(1f);
 		Assert.Equal((PowerUp.PowerUpType.Bomb, false, "4"), (group.LastPowerUpUsed, F<Button>(bomb, "button").enabled, Timer(bomb)));
