@@ -1,6 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.Reflection;
+using Billing;
 using CodeStage.AntiCheat.Detectors;
 using TinyArmies;
+using TinyArmies.ActiveSkills;
+using TinyArmies.Hero;
+using TinyArmies.Inapp_Billing;
+using TinyArmies.Mission;
+using TinyArmies.Networking;
 using TinyArmies.SwarmLogic;
 using TinyArmies.Tutorial;
 using TinyArmies.UI;
@@ -14,6 +22,8 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
+	private static GameObject kept;
+
 	/// <summary>Arguments: the ports of the storage and backend stand-ins (README); without them the game runs offline.</summary>
 	public static void Main(string[] args)
 	{
@@ -22,7 +32,9 @@ public static class Program
 		var backend = args.Length > 1 ? "http://127.0.0.1:" + args[1] + "/" : "http://127.0.0.1:1/";
 		EngineHost.MapUrl("https://storage.example/", storage);
 		EngineHost.MapUrl("https://backend.example/", backend);
-		var kept = new GameObject("Controllers");
+		PlayerPrefs.SetInt("TutorialStep", 8); // a player past the tutorial: pushes bring gifts only then
+		BillingService.AddProduct("tinyarmy.gold.free", "Free gold", "100 gold", "free"); // the store's product list
+		kept = new GameObject("Controllers");
 		kept.AddComponent<DontDestroyOnLoad>();
 
 		Balancing.OnBalancingUpdated += () => DebugController.Log("Balancing: max level " + Balancing.Instance.MaxPlayerLevel + ", " + Balancing.Instance.LeagueTeams.Count + " league teams");
@@ -36,10 +48,37 @@ public static class Program
 		Build<NetworkController>("NetworkController");
 		Build<TutorialController>("TutorialController");
 		Build<PerformanceMonitorController>("PerformanceMonitor");
-		var saveObject = new GameObject("SaveController");
-		saveObject.AddComponent<CloudSaveAndroid>();
-		saveObject.AddComponent<SaveController>();
-		SaveController.OnSaveGameLoaded += () => DebugController.Log("Save game loaded");
+		Build<OptionController>("OptionController");
+		Build<RemoteNotificationController>("RemoteNotificationController");
+		Build<OneSignalController>("OneSignalController");
+		var offers = Build<OfferController>("OfferController");
+		Build<IABController>("IABController");
+		Build<SpecialOfferController>("SpecialOfferController");
+		Build<MissionController>("MissionController");
+		Build<GameController>("GameController");
+		Build<Player>("Player");
+		Build<HeroSkillController>("HeroSkillController");
+		var cards = Build<SkillCardController>("SkillCardController", ("selectedSkillCards", new List<ActiveSkillData> { new ActiveSkillData { SkillType = ActiveSkillType.Sword, Stars = 2 } }));
+
+		// The main menu: one object per GameScreen under MainUIController (the main screen shown), the currency bar above them.
+		var screens = new GameObject[Enum.GetValues(typeof(GameScreen)).Length];
+		for (int i = 0; i < screens.Length; i++) { screens[i] = new GameObject(((GameScreen)i).ToString()); screens[i].SetActive(i == 0); }
+		var ui = Build<MainUIController>("MainUIController", ("screens", screens));
+		var bar = Under<UiCurrencyBar>(null, "CurrencyBar");
+		var main = screens[0];
+		Text name = Txt(main), level = Txt(main), nextLevel = Txt(main), xp = Txt(main);
+		UISelectedSkillCard slot1 = Card(main), slot2 = Card(main);
+		var heroLocked = new GameObject("HeroLocked");
+		var levels = Under<Dropdown>(main, "Levels");
+		var mainScreen = Under<UIMainScreen>(main, "UIMainScreen", ("levelDropDown", levels), ("selectedSkill1", slot1), ("selectedSkill2", slot2),
+			("heroIconBackgroundImage", Under<Image>(main, "HeroIcon")), ("heroLockedText", heroLocked));
+		Under<UIPlayerProgression>(main, "Progression", ("currentPlayerLevelText", level), ("nextPlayerLevelText", nextLevel), ("textXpProgress", xp));
+		Under<UiLabelPlayerName>(main, "PlayerName", ("textPlayerName", name));
+		UIStoreEntry gold = Entry(main), hero = Entry(main);
+		Under<UIMainMenuShop>(main, "Shop", ("goldOfferStoreEntry", gold), ("storeEntryHeroSale", hero), ("specialOfferHeroContainerGo", new GameObject("HeroOffer")), ("specialOfferTimerText", Txt(main)));
+		var upgrades = screens[(int)GameScreen.Upgrades];
+		var tabs = Array.ConvertAll(new[] { "Skills", "Heroes", "Treasure", "Potions" }, t => Under<Toggle>(upgrades, t));
+		var upgradeScreen = Fill(upgrades.AddComponent<UIUpgradeScreen>(), Array.ConvertAll(tabs, t => ("toggle" + t.name, (object)t)));
 
 		// The feedback dialogs: each an inactive child of the controller, the not-enough-currency one with its texts.
 		var feedback = Build<UIFeedbackController>("FeedbackController");
@@ -66,7 +105,21 @@ public static class Program
 		}
 		var welcome = Build<UIWelcomeModule>("WelcomeModule", ("pages", pages), ("pageIndicators", indicators));
 
+		// The save game loads once the device is registered with the backend, as in the game; then the finished offers come.
+		EngineHost.RunFrames(2);
+		var saveObject = new GameObject("SaveController");
+		saveObject.transform.SetParent(kept.transform);
+		saveObject.AddComponent<CloudSaveAndroid>();
+		saveObject.AddComponent<SaveController>();
+		SaveController.OnSaveGameLoaded += () => DebugController.Log("Save game loaded");
 		EngineHost.RunSeconds(1f);
+		DebugController.Log("Finished offers credited: " + offers.GetRewardedCoins() + " coins; gold " + (int)CurrencyGold.Gold + ", rubies " + (int)CurrencyRuby.Rubies + ", rewarded invites " + LeagueController.GetRewardedLeagueInvites());
+		Player.Instance.PlayerName = "Ada";
+		cards.SetSkillCardSelected(new ActiveSkillData { SkillType = ActiveSkillType.Dragon, Stars = 3 }, true);
+		DebugController.Log("Main screen: " + Shown(name, level, nextLevel, xp) + ", skills " + Shown(slot1, slot2) + ", hero locked " + heroLocked.activeSelf
+			+ ", levels " + string.Join("/", levels.options.ConvertAll(o => o.text)) + ", shop teaser " + Shown(gold) + ", currency bar " + bar.gameObject.activeSelf);
+		var mission = MissionController.Instance.GetCurrentMission();
+		DebugController.Log("Mission " + mission.MissionID + ": " + mission.CurrentValue + "/" + mission.TargetValue);
 		Level.AddXp(250);
 		DebugController.Log("Level " + (int)Level.PlayerLevel + ", XP " + (int)Level.CurrentXp + " (" + Level.GetXpAmountForLevelUp() + " to the next level), gold " + (int)CurrencyGold.Gold + ", user id " + GameState.Instance.UserIdFromServer);
 		SaveController.Instance.Save();
@@ -77,18 +130,57 @@ public static class Program
 		DebugController.Log("Welcome page 2 shown: " + pages[1].activeSelf);
 		welcome.ActionNextPage();
 		DebugController.Log("Welcome module closed: " + !welcome.gameObject.activeSelf);
+		OneSignal.OpenNotification(new Dictionary<string, object> { { "GiftGold", 100 }, { "OpenGameScreen", "Potions" } });
+		DebugController.Log("Push opened " + ui.CurrentGameScreen + " (potions tab on " + tabs[3].isOn + "), gold " + (int)CurrencyGold.Gold + ", currency bar " + bar.gameObject.activeSelf);
+		upgradeScreen.ActionClose();
+		DebugController.Log("Back on " + ui.CurrentGameScreen + ": " + Shown(name, level, nextLevel, xp) + ", currency bar " + bar.gameObject.activeSelf);
+		gold.GetComponentInChildren<Button>().onClick.Invoke();
+		DebugController.Log("Shop teaser tapped: " + ui.CurrentGameScreen + ", currency bar " + bar.gameObject.activeSelf);
+		ui.OpenScreen(GameScreen.MainScreen);
+		mainScreen.ActionPlay();
+		DebugController.Log("Play tapped: " + ui.CurrentGameScreen + " shown " + screens[(int)GameScreen.Waiting].activeSelf);
 		EngineHost.RunSeconds(2f);
-		DebugController.Log("Ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00") + " s");
+		DebugController.Log("Battle scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "; ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00") + " s");
 	}
 
-	/// <summary>Adds a component on a new inactive object, sets its inspector fields, then activates it (Awake sees them).</summary>
+	/// <summary>A controller: its object kept across scene loads (under the DontDestroyOnLoad object).</summary>
 	private static T Build<T>(string name, params (string field, object value)[] fields) where T : Component
+	{
+		return Under<T>(kept, name, fields);
+	}
+
+	/// <summary>Adds a component on a new inactive object under the parent, sets its inspector fields, then activates it (Awake sees them).</summary>
+	private static T Under<T>(GameObject parent, string name, params (string field, object value)[] fields) where T : Component
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
+		if (parent != null) go.transform.SetParent(parent.transform, false);
 		var component = Fill(go.AddComponent<T>(), fields);
 		go.SetActive(true);
 		return component;
+	}
+
+	private static Text Txt(GameObject parent) { return Under<Text>(parent, "Text"); }
+
+	private static UISelectedSkillCard Card(GameObject parent)
+	{
+		var card = Under<UISelectedSkillCard>(parent, "SkillCard", ("stars", new List<GameObject>()));
+		return Fill(card, ("text", Txt(card.gameObject)));
+	}
+
+	/// <summary>A store entry with its texts and its buy Button below it.</summary>
+	private static UIStoreEntry Entry(GameObject parent)
+	{
+		var entry = Under<UIStoreEntry>(parent, "StoreEntry");
+		Fill(entry, ("textTitle", Txt(entry.gameObject)), ("textPrice", Txt(entry.gameObject)));
+		Under<Button>(entry.gameObject, "Buy");
+		return entry;
+	}
+
+	/// <summary>The texts shown on each part ("off" for a hidden one).</summary>
+	private static string Shown(params Component[] parts)
+	{
+		return string.Join(" ", Array.ConvertAll(parts, p => p.gameObject.activeSelf ? string.Join(" ", Array.ConvertAll(p.GetComponentsInChildren<Text>(), t => "'" + t.text + "'")) : "off"));
 	}
 
 	private static T Fill<T>(T component, params (string field, object value)[] fields) where T : Component
