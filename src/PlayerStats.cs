@@ -26,6 +26,13 @@ namespace TinyArmies
 			return usages;
 		}
 
+		/// <summary>All the gold credited at the ends of matches, kept in prefs.</summary>
+		public uint TotalCollectedGold
+		{
+			get { return (uint)PlayerPrefs.GetInt("TotalCollectedGold", 0); }
+			set { PlayerPrefs.SetInt("TotalCollectedGold", (int)value); }
+		}
+
 		public int GetStatValue(PlayerStatsType type)
 		{
 			switch (type)
@@ -34,6 +41,12 @@ namespace TinyArmies
 				case PlayerStatsType.KcalBurned: return SaveController.Instance.PlayedTime * Balancing.Instance.KcalBurnedPerHour / 3600;
 				default: return 0;
 			}
+		}
+
+		/// <summary>Counts a potion used, per buff type, in prefs ("PotionEffectUsage.&lt;type&gt;").</summary>
+		public void AddPotionEffectUsage(BuffEffect.BuffEffectType type)
+		{
+			PlayerPrefs.SetInt("PotionEffectUsage." + type, PlayerPrefs.GetInt("PotionEffectUsage." + type, 0) + 1);
 		}
 	}
 
