@@ -62,5 +62,17 @@ namespace TinyArmies
 		{
 			return new Vector3(v.x, 0, v.y);
 		}
+
+		/// <summary>Loads the image at url into the image's sprite; a failed load leaves the sprite.</summary>
+		public static System.Collections.IEnumerator LoadImage(UnityEngine.UI.Image image, string url)
+		{
+			WWW www = new WWW(url);
+			yield return www;
+			if (string.IsNullOrEmpty(www.error))
+			{
+				Texture2D texture = www.texture;
+				image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+			}
+		}
 	}
 }

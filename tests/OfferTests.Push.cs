@@ -22,6 +22,7 @@ public partial class OfferTests
 		var screens = new GameObject[System.Enum.GetValues(typeof(GameScreen)).Length];
 		for (int i = 0; i < screens.Length; i++) screens[i] = new GameObject(((GameScreen)i).ToString());
 		var ui = Make<MainUIController>(fields: ("screens", screens));
+		Make<UIFeedbackController>(fields: ("leagueIntroductionWelcomeModule", new GameObject()));
 		MainUIController.OnRefreshScreen += (s, p, p2) => refreshedWith = p;
 		Make<OneSignalController>();
 		Make<SaveController>();
@@ -40,12 +41,14 @@ public partial class OfferTests
 		Assert.True(OneSignal.RegisteredForPush);
 		Assert.Equal(GameScreen.Upgrades, ui.CurrentGameScreen);
 		Assert.Equal(GameScreen.Potions, refreshedWith);
-		foreach (var (open, screen, parameter) in new (string, GameScreen, object)[] { ("Shop", GameScreen.Shop, IabShopType.Currency), ("Battle", GameScreen.Waiting, null), ("LeagueJoin", GameScreen.LeagueJoin, null), ("Stats", GameScreen.Stats, null) })
+		foreach (var (open, screen, parameter) in new (string, GameScreen, object)[] { ("Shop", GameScreen.Shop, IabShopType.Currency), ("Battle", GameScreen.Waiting, null), ("Stats", GameScreen.Stats, null) })
 		{
 			OneSignal.OpenNotification(new Dictionary<string, object> { { "OpenGameScreen", open } });
 			Assert.Equal(screen, ui.CurrentGameScreen);
 			Assert.Equal(parameter, refreshedWith);
 		}
+		OneSignal.OpenNotification(new Dictionary<string, object> { { "OpenGameScreen", "LeagueJoin" } });
+		Assert.Equal(FeedbackScreen.LeagueIntroductionWM, UIFeedbackController.Instance.CurrentFeedbackScreen); // the league, introduced first
 	}
 
 	[Fact]

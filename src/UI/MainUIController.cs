@@ -1,3 +1,4 @@
+using TinyArmies.SwarmLogic;
 using UnityEngine;
 
 namespace TinyArmies.UI
@@ -21,6 +22,15 @@ namespace TinyArmies.UI
 		[SerializeField]
 		private UIStatisticsScreen statisticsScreen;
 
+		[SerializeField]
+		private UILeagueJoinScreen leagueJoinScreen;
+		[SerializeField]
+		private UILeagueInviteScreen leagueInviteScreen;
+		[SerializeField]
+		private UILeagueProgressionScreen leagueProgressionScreen;
+		[SerializeField]
+		private GameObject waitingSpinner;
+
 		public GameScreen CurrentGameScreen { get; private set; }
 
 		public void OpenScreen(GameScreen gameScreen, object parameter = null, object parameter2 = null)
@@ -42,10 +52,40 @@ namespace TinyArmies.UI
 				OnRefreshScreen(gameScreen, parameter, parameter2);
 		}
 
-		/// <summary>The league's join screen (the league's phases choose among its screens later).</summary>
+		/// <summary>The league's screen of the current phase (join, invite, progression) inside the LeagueJoin
+		/// screen, the introduction first until the player was introduced; after the end the results, through
+		/// their welcome module until the player was notified. Nothing opens while no league is active.</summary>
 		public void OpenLeague()
 		{
-			OpenScreen(GameScreen.LeagueJoin);
+			Phase phase = LeagueController.GetCurrentLeagueState();
+			if (!LeagueController.IsPlayerIntroducedToLeague)
+				UIFeedbackController.Instance.OpenFeedbackScreen(FeedbackScreen.LeagueIntroductionWM);
+			else if (phase == Phase.Ended && !LeagueController.IsPlayerNotifiedAboutLeagueResult)
+				UIFeedbackController.Instance.OpenFeedbackScreen(FeedbackScreen.LeagueResultsKnownWM);
+			else if (phase == Phase.Ended)
+				OpenWebviewer(Balancing.Instance.LeagueResultUrl);
+			else if (phase != Phase.NotActive)
+			{
+				OpenScreen(GameScreen.LeagueJoin);
+				leagueJoinScreen.gameObject.SetActive(false);
+				leagueInviteScreen.gameObject.SetActive(false);
+				leagueProgressionScreen.gameObject.SetActive(false);
+				if (phase == Phase.Joining) { leagueJoinScreen.gameObject.SetActive(true); leagueJoinScreen.Init(); }
+				if (phase == Phase.Prewarm) { leagueInviteScreen.gameObject.SetActive(true); leagueInviteScreen.Init(); }
+				if (phase == Phase.Playing) { leagueProgressionScreen.gameObject.SetActive(true); leagueProgressionScreen.Init(); }
+			}
+		}
+
+		/// <summary>The page in the device's browser, which stands in for the in-game web viewer.</summary>
+		public void OpenWebviewer(string url)
+		{
+			Application.OpenURL(url);
+		}
+
+		/// <summary>Shows the spinner while the game waits for the backend.</summary>
+		public void SetWaitingSpinner(bool active)
+		{
+			waitingSpinner.SetActive(active);
 		}
 
 		/// <summary>Shows the waiting screen while NetworkController joins a battle.</summary>

@@ -20,6 +20,22 @@ namespace TinyArmies.UI
 		[SerializeField]
 		private Sprite[] skillCardHealthbarIngameSprites;
 
+		/// <summary>The currencies' art: gold, globes, rubies.</summary>
+		[SerializeField]
+		private Sprite[] currencySprites;
+
+		/// <summary>The currency's sprite; null for a reward type that is no currency.</summary>
+		public Sprite GetCurrencySprite(RewardType rewardType)
+		{
+			switch (rewardType)
+			{
+				case RewardType.Gold: return currencySprites[0];
+				case RewardType.Globes: return currencySprites[1];
+				case RewardType.Rubies: return currencySprites[2];
+				default: return null;
+			}
+		}
+
 		public Sprite GetSkillCardSlotInGameBackgroundSprites(int stars)
 		{
 			return skillCardSlotInGameBackgroundSprites[stars - 1];

@@ -122,10 +122,8 @@ namespace TinyArmies.UI
 				imageCardState.sprite = spriteChecked;
 			}
             // Checking slots keep their reward display but also get the overlay, so a reopened
-            // grid shows a pending invite.
-            if (state == LeagueController.InviteState.Checking) {
-                SetCheckingOverlay(true);
-            }
+            // grid shows a pending invite (and no longer one whose check ended).
+            SetCheckingOverlay(state == LeagueController.InviteState.Checking);
 		}
 
 		private void SetMessengerImage()

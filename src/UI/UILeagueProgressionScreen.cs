@@ -138,6 +138,7 @@ namespace TinyArmies.UI
 			if (isSetPlayerScore && isSetTeamScore)
 			{
 				// Rows are added in order: teams, then the own entry, then the top players.
+				Helpers.ClearSlot(Content.gameObject);
 				InitTeamScores();
 				if (LeagueController.LeagueJoinedTeamId != -1)
 				{

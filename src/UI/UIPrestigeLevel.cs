@@ -13,6 +13,8 @@ namespace TinyArmies.UI
         private Text levelText;
         [SerializeField]
         private List<GameObject> prestigeFrames = new List<GameObject>();
+        [SerializeField]
+        private Image facebookAvatarImage;
 
         /// <summary>isOwnPlayer: the local player's level (else another player's, whose avatar the caller sets).</summary>
         public void SetPrestigeLevel(int prestigeLevel, int playerLevel, bool isOwnPlayer)
@@ -22,6 +24,14 @@ namespace TinyArmies.UI
             {
                 prestigeFrames[i].SetActive(i == prestigeLevel);
             }
+        }
+
+        /// <summary>Another player's Facebook picture; no avatar for a player without a Facebook id.</summary>
+        public void SetOtherPlayerFacebookAvatar(string facebookId)
+        {
+            facebookAvatarImage.gameObject.SetActive(!string.IsNullOrEmpty(facebookId));
+            if (!string.IsNullOrEmpty(facebookId))
+                StartCoroutine(Helpers.LoadImage(facebookAvatarImage, "https://graph.facebook.com/" + facebookId + "/picture"));
         }
     }
 }

@@ -1,4 +1,3 @@
-using TinyArmies.Mobile_Heroes;
 using TinyArmies.SwarmLogic;
 using UnityEngine;
 

@@ -14,4 +14,11 @@ public static class AndroidSocialGate
 		Shared.Add((caption, message, texture, packageNamePattern));
 		Debug.Log("Android share: " + caption + " / " + message + " / image " + texture.width + "x" + texture.height);
 	}
+
+	/// <summary>A text share; an empty package name lets the user choose the app.</summary>
+	public static void StartShareIntent(string caption, string message, string packageNamePattern)
+	{
+		Shared.Add((caption, message, null, packageNamePattern));
+		Debug.Log("Android share: " + caption + " / " + message + " / to " + (packageNamePattern == "" ? "any app" : packageNamePattern));
+	}
 }

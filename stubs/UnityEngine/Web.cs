@@ -18,6 +18,18 @@ namespace UnityEngine
 		public bool isDone { get { return true; } }
 		public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
 
+		/// <summary>The answer as an image of a PNG's size (its pixels are not decoded: blank), else the 8x8
+		/// placeholder Unity gives for an answer that is no image.</summary>
+		public Texture2D texture
+		{
+			get
+			{
+				bool png = bytes != null && bytes.Length >= 24 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G';
+				return new Texture2D(png ? System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(16)) : 8,
+					png ? System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(20)) : 8, TextureFormat.RGB24, false);
+			}
+		}
+
 		public WWW(string url)
 		{
 			this.url = url;
