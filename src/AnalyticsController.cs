@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using TinyArmies.SwarmLogic;
 using UnityEngine;
 
 namespace TinyArmies
@@ -11,7 +10,6 @@ namespace TinyArmies
     public enum SinkType
     {
         UpgradeSkillCard,
-        SkipUpgradeTime,
         GlobesExchange
     }
 

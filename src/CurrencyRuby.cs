@@ -17,21 +17,7 @@ namespace TinyArmies
 
         public delegate void OnPlayerRubiesCountChangedHandler(int rubies, bool increase);
 
-        public delegate void OnPlayerNotEnoughRubiesCountHandler();
-
         public static event OnPlayerRubiesCountChangedHandler OnPlayerRubiesChanged;
-
-        public static event OnPlayerNotEnoughRubiesCountHandler OnPlayerNotEnoughRubies;
-
-        public static bool HasEnoughRubies(int amount)
-        {
-            if (Rubies < amount && OnPlayerNotEnoughRubies != null)
-            {
-                OnPlayerNotEnoughRubies();
-            }
-
-            return Rubies >= amount;
-        }
 
         public static void AddRubies(int amount)
         {
@@ -45,22 +31,6 @@ namespace TinyArmies
             {
                 OnPlayerRubiesChanged(Rubies, true);
             }
-        }
-
-        public static bool RemoveRubies(int amount, SinkType sinkType)
-        {
-            if (amount < 0 || !HasEnoughRubies(amount))
-            {
-                return false;
-            }
-
-            Rubies -= amount;
-            if (OnPlayerRubiesChanged != null)
-            {
-                OnPlayerRubiesChanged(Rubies, false);
-            }
-            AnalyticsController.Instance.LogCurrencySink(RewardType.Rubies, amount, sinkType);
-            return true;
         }
 
         public static void LoadFromCloud(JSONObject json)
