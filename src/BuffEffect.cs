@@ -5,6 +5,6 @@ namespace TinyArmies
 	/// </summary>
 	public class BuffEffect
 	{
-		public enum BuffEffectType { Attack, Defense, Speed, Experience, Energy }
+		public enum BuffEffectType { Attack, Speed }
 	}
 }

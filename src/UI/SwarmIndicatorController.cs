@@ -7,6 +7,6 @@ namespace TinyArmies.UI
     /// </summary>
     public class SwarmIndicatorController : MonoBehaviour
     {
-        public enum IndicatorType { Swarm, LiveMissionMercenaryCamp }
+        public enum IndicatorType { LiveMissionMercenaryCamp }
     }
 }
