@@ -1,12 +1,14 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace TinyArmies
 {
 	/// <summary>
-	/// Talks to Photon: connects to the player's preferred region or else the best one, tells when a
-	/// match has started (Photon's OnJoinedRoom), and measures the frames per second on the engine clock.
+	/// Talks to Photon: connects to the player's preferred region or else the best one, joins a battle
+	/// and leaves its room (Photon's OnLeftRoom then joins a new one), tells when a match has started
+	/// (Photon's OnJoinedRoom), and measures the frames per second on the engine clock.
 	/// </summary>
-	public partial class NetworkController : MonoBehaviour
+	public class NetworkController : MonoBehaviour
 	{
 		public static NetworkController Instance;
 
@@ -28,16 +30,63 @@ namespace TinyArmies
 				if (!reconnect) return;
 				PhotonNetwork.Disconnect();
 			}
-			CloudRegionCode region = CloudRegionCode.none;
-			GetPreferedRegion(ref region);
+			CloudRegionCode region = OptionController.Instance != null ? OptionController.Instance.PreferedRegion : CloudRegionCode.none;
 			if (region == CloudRegionCode.none)
 				PhotonNetwork.ConnectToBestCloudServer(GameVersion);
 			else
 				PhotonNetwork.ConnectToRegion(region, GameVersion);
 		}
 
-		/// <summary>The options' region, in OptionLinks.cs (compiled in with OptionController.cs).</summary>
-		partial void GetPreferedRegion(ref CloudRegionCode region);
+		/// <summary>The play scenes, each named as its scene. The prototype scene is last: the level list
+		/// leaves it out, so the list's index is the scene's value.</summary>
+		public enum PlayScene { Grassland_scene, Desert_scene, Winter_scene, SwarmPrototype_scene }
+
+		public PlayScene CurrentPlayScene { get; set; }
+
+		/// <summary>Joins a room on Photon (OnJoinedRoom starts the match) and loads the current play scene.</summary>
+		public void JoinBattle()
+		{
+			PhotonNetwork.JoinRandomRoom();
+			SceneManager.LoadScene(CurrentPlayScene.ToString());
+		}
+
+		public delegate void OnPrepareToConnectToRoomHandler();
+
+		/// <summary>Raised just before a new room is joined.</summary>
+		public static event OnPrepareToConnectToRoomHandler OnPrepareToConnectToRoom;
+
+		/// <summary>Set while the player's own leave is under way; a leave not asked for is not followed by a join.</summary>
+		public bool IsActiveLeaveRoom { get; set; }
+
+		/// <summary>The connection to Photon is gone.</summary>
+		public bool IsConnectionLost { get { return !PhotonNetwork.connected; } }
+
+		private string roomToJoin;
+
+		public void LeaveRoom()
+		{
+			PhotonNetwork.LeaveRoom();
+		}
+
+		/// <summary>Leaves the room, then joins the named room, or a random one for an empty name.</summary>
+		public void LeaveAndJoinNewRoom(string roomName)
+		{
+			roomToJoin = roomName;
+			IsActiveLeaveRoom = true;
+			LeaveRoom();
+		}
+
+		void OnLeftRoom()
+		{
+			if (!IsActiveLeaveRoom) return;
+			IsActiveLeaveRoom = false;
+			string room = roomToJoin;
+			roomToJoin = null;
+			if (room == null) return;
+			if (OnPrepareToConnectToRoom != null) OnPrepareToConnectToRoom();
+			if (room.Length == 0) PhotonNetwork.JoinRandomRoom();
+			else PhotonNetwork.JoinRoom(room);
+		}
 
 		void Awake()
 		{

@@ -4,7 +4,7 @@ namespace TinyArmies
 	/// The player's progress as one JSON document, the form the cloud keeps: level, prestige and XP,
 	/// gold, globes, rubies, the options and the played time in seconds.
 	/// </summary>
-	public partial class SaveGame
+	public class SaveGame
 	{
 		public int PlayedTime;
 		JSONObject data = new JSONObject();
@@ -18,7 +18,7 @@ namespace TinyArmies
 			data.AddField("Gold", CurrencyGold.Gold);
 			data.AddField("Globes", CurrencyGlobe.Globes);
 			data.AddField("Rubies", CurrencyRuby.Rubies);
-			SaveOptions(data);
+			if (OptionController.Instance != null) data.AddField("Options", OptionController.Instance.SaveValues());
 			data.AddField("PlayedTime", playedTime);
 			saveGame.PlayedTime = playedTime;
 			return saveGame;
@@ -51,8 +51,9 @@ namespace TinyArmies
 			json.GetField(out PlayedTime, "PlayedTime", 0);
 		}
 
-		// The options' part, in OptionLinks.cs (compiled in with OptionController.cs).
-		static partial void SaveOptions(JSONObject data);
-		static partial void LoadOptions(JSONObject options);
+		static void LoadOptions(JSONObject options)
+		{
+			if (OptionController.Instance != null) OptionController.Instance.LoadValues(options);
+		}
 	}
 }
