@@ -4,7 +4,7 @@ namespace TinyArmies
 {
 	/// <summary>
 	/// Pays a reward to the player: gold, globes and rubies to their currency, skill cards to the
-	/// player's count of won skill cards (kept in prefs); None gives nothing.
+	/// player's count of won skill cards (kept in prefs); the other types give nothing.
 	/// </summary>
 	public static class DailyRewardController
 	{

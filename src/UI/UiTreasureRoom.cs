@@ -3,8 +3,7 @@ using UnityEngine;
 namespace TinyArmies.UI
 {
 	/// <summary>
-	/// The treasure chamber tab of the upgrade screen; it keeps the screen whose counters its rewards
-	/// fly to (UIUpgradeScreen.GetChildObjectPosition).
+	/// The treasure chamber tab of the upgrade screen; Init gives it the screen it belongs to.
 	/// </summary>
 	public class UiTreasureRoom : MonoBehaviour
 	{
