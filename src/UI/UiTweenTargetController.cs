@@ -16,7 +16,7 @@ namespace TinyArmies.UI
 		{
 			foreach (UiTweenTarget target in tweenTargets)
 			{
-				if (target != null && target.Type == type) return target.transform.position;
+				if (target.Type == type) return target.transform.position;
 			}
 			return Vector3.zero;
 		}
