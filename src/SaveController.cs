@@ -57,7 +57,7 @@ namespace TinyArmies
 
 		void Start()
 		{
-			SaveGame.LoadLocalOptions();
+			if (OptionController.Instance != null) OptionController.Instance.LoadValues(null); // the options this device keeps
 			SetLoaded();
 		}
 

@@ -31,13 +31,7 @@ namespace TinyArmies
 			CurrencyGold.LoadFromCloud(data);
 			CurrencyGlobe.LoadFromCloud(data);
 			CurrencyRuby.LoadFromCloud(data);
-			LoadOptions(data.GetField("Options"));
-		}
-
-		/// <summary>Loads the options this device keeps.</summary>
-		public static void LoadLocalOptions()
-		{
-			LoadOptions(null);
+			if (OptionController.Instance != null) OptionController.Instance.LoadValues(data.GetField("Options"));
 		}
 
 		public JSONObject SerializeData()
@@ -49,11 +43,6 @@ namespace TinyArmies
 		{
 			data = json;
 			json.GetField(out PlayedTime, "PlayedTime", 0);
-		}
-
-		static void LoadOptions(JSONObject options)
-		{
-			if (OptionController.Instance != null) OptionController.Instance.LoadValues(options);
 		}
 	}
 }
