@@ -1,3 +1,4 @@
+using TinyArmies.Mobile_Heroes;
 using UnityEngine;
 using UnityEngine.UI;
 
