@@ -73,8 +73,8 @@ public class BalancingTests : EngineTest
 		var b = Make<Balancing>();
 		b.ParseConfigJSON(new JSONObject("{\"values\": {\"invite_rewards\": 5}}"));
 		Assert.Equal(8, b.LeagueInviteRewards.Count);
-		b.ParseConfigJSON(new JSONObject("{\"values\": {\"invite_rewards\": [[\"gems\", 7.9], [\"gold\"], [\"globes\", 20]]}}"));
-		Assert.Equal(new[] { (RewardType.Rubies, 7), (RewardType.Globes, 20) }, b.LeagueInviteRewards.Select(r => (r.RewardType, r.RewardValue)));
+		b.ParseConfigJSON(new JSONObject("{\"values\": {\"invite_rewards\": [[\"gems\", 7.9], [\"stars\", 3], [\"gold\"], [\"globes\", 20]]}}"));
+		Assert.Equal(new[] { (RewardType.Rubies, 7), (RewardType.None, 3), (RewardType.Globes, 20) }, b.LeagueInviteRewards.Select(r => (r.RewardType, r.RewardValue)));
 	}
 
 	[Fact]

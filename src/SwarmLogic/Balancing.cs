@@ -1310,12 +1310,9 @@ namespace TinyArmies.SwarmLogic
                 var leages = values.GetField("invite_rewards");
                 if (leages != null && leages.IsArray) {
                     LeagueInviteRewards.Clear();
-                    // _type is declared outside the loop, so an entry whose type string matches no
-                    // case takes the type of the entry before it. If no entry before it matched,
-                    // the type is None.
-                    RewardType _type = RewardType.None;
 
                     foreach (var reward in leages.list) {
+                        RewardType _type = RewardType.None; // a type string that matches no case gives None
                         // Each entry has to be a pair of [type string, number]. Entries that fail
                         // this check are skipped, so the list can end up shorter than the array,
                         // or empty.
