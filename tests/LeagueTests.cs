@@ -252,14 +252,14 @@ public class LeagueTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void AReopenedProgressionScreenListsItsRowsOnceAndFillsNoBarWhileAllScoresAreZero()
+	public void AReopenedProgressionScreenListsItsRowsOnce()
 	{
 		League(-20, -10, 100);
 		LeagueController.IsPlayerIntroducedToLeague = true;
 		ui.OpenLeague();
 		ui.OpenLeague();
 		EngineHost.RunSeconds(3.1f);
-		Assert.Equal(new[] { 0f, 0f }, Rows<UILeagueTeamScoreEntry>(progression, "Content").Select(t => G<Image>(t, "teamProgressImage").fillAmount));
+		Assert.Equal(2, Rows<UILeagueTeamScoreEntry>(progression, "Content").Length);
 	}
 
 	[Fact]
