@@ -255,7 +255,7 @@ namespace TinyArmies.UI
 		private void MoveInvisible()
 		{
 			CancelInvoke("Shake");
-			if (HasShake && !TinyArmies.Tutorial.TutorialController.Instance.IsInTutorial)
+			if (HasShake)
 			{
 				Invoke("Shake", ShakeRepeatTime);
 			}
