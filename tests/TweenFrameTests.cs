@@ -23,9 +23,9 @@ public class TweenFrameTests : EngineTest
 	}
 
 	/// <summary>A mission panel sliding on X between -300 (hidden) and 0, its button shaking every 2 s.</summary>
-	private static UITweenFrame Frame(Image button)
+	private static UITweenFrame Frame(Image button, bool tutorial = false)
 	{
-		Make<TutorialController>(null, true, ("StepCount", 0));
+		Make<TutorialController>(null, true, ("StepCount", tutorial ? 8 : 0));
 		return Make<UITweenFrame>("Frame", true, ("rectTransform", new GameObject("Panel").AddComponent<RectTransform>()), ("MoveX", true),
 			("xInvisible", -300f), ("isConnectedToMissionPanel", true), ("inOutImage", button), ("HasShake", true), ("ShakeRepeatTime", 2f),
 			("spriteButtonOut", Resources.Load<Sprite>("out")), ("spriteButtonIn", Resources.Load<Sprite>("in")));
@@ -184,15 +184,23 @@ public class TweenFrameTests : EngineTest
 	}
 
 	/// <summary>Mended: one shake chain at a time (a tap on the dark background slid an already hidden
-	/// panel out again and started a second chain).</summary>
+	/// panel out again and started a second chain), none after sliding out in the tutorial.</summary>
 	[Fact]
-	public void ButtonShakesOnOneChain()
+	public void ButtonShakesOnOneChainAndNeverInTheTutorial()
 	{
 		var button = Make<Image>("Button");
 		Frame(button);
 		EngineHost.RunSeconds(1f);
 		Make<UIScoreDarkBackground>().ActionTap();
 		Assert.Equal(1, Shakes(button.transform, 3.5f));
+
+		EngineHost.Reset();
+		button = Make<Image>("Button");
+		var frame = Frame(button, true);
+		frame.ActionMoveInOut();
+		EngineHost.RunSeconds(1f);
+		frame.ActionMoveInOut();
+		Assert.Equal(0, Shakes(button.transform, 5f));
 	}
 
 	/// <summary>Mended: a panel without a button image reports hidden when disabled.</summary>

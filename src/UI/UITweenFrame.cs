@@ -255,7 +255,7 @@ namespace TinyArmies.UI
 		private void MoveInvisible()
 		{
 			CancelInvoke("Shake");
-			if (HasShake)
+			if (HasShake && !TinyArmies.Tutorial.TutorialController.Instance.IsInTutorial)
 			{
 				Invoke("Shake", ShakeRepeatTime);
 			}
