@@ -7,8 +7,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
@@ -20,10 +18,7 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 
-		public GameObject(string name, params Type[] components) : this(name, typeof(Transform), true)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
+		public GameObject(string name) : this(name, typeof(Transform), true) { }
 
 		internal GameObject(string name, Type transformType, bool raw)
 		{
@@ -37,7 +32,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public Scene scene { get { var t = transform; while (t.parent != null) t = t.parent; return t.gameObject.sceneOfRoot; } }
 
 		public void SetActive(bool value)
 		{
@@ -53,8 +47,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			if (typeof(Transform).IsAssignableFrom(type))
 			{
 				if (!type.IsInstanceOfType(transform)) transform.ReplaceWith((Transform)NewComponent(type));
@@ -100,17 +93,15 @@ namespace UnityEngine
 			foreach (var child in go.transform.children) Collect(child.gameObject, includeInactive, list);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
-		/// <summary>Calls the method of that name on every MonoBehaviour of the object (not when inactive).</summary>
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		/// <summary>Calls the method of that name on every MonoBehaviour of the object (not when inactive);
+		/// an error is logged when none has it.</summary>
+		public void SendMessage(string methodName, object value = null)
 		{
 			bool received = false;
 			if (activeInHierarchy)
 				foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
 					if (!mb.destroyed && EngineHost.Send(mb, methodName, value, true)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
