@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	/// <summary>Writes to the console and raises Application.logMessageReceived.</summary>
 	public static class Debug
@@ -34,9 +34,9 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { IPhonePlayer, Android, LinuxPlayer }
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -89,21 +89,18 @@ namespace UnityEngine
 			File.WriteAllText(FilePath, JsonConvert.SerializeObject(all));
 		}
 
-		// Values are stored with their type ("i:", "f:", "s:"); a get of another type gives the default.
+		// Values are stored with their type ("i:", "s:"); a get of another type gives the default.
 		private static string Get(string key, string type)
 		{
 			return Load().TryGetValue(key, out var v) && v.StartsWith(type, StringComparison.Ordinal) ? v.Substring(2) : null;
 		}
 
 		public static void SetInt(string key, int value) { Put(key, "i:" + value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Put(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Put(key, "s:" + value); }
 		public static int GetInt(string key, int defaultValue = 0) { var v = Get(key, "i:"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
-		public static float GetFloat(string key, float defaultValue = 0f) { var v = Get(key, "f:"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, "s:") ?? defaultValue; }
 		public static bool HasKey(string key) { return Load().ContainsKey(key); }
 		public static void DeleteKey(string key) { Put(key, null); }
-		public static void DeleteAll() { if (File.Exists(FilePath)) File.Delete(FilePath); }
 
 		/// <summary>Every change is written at once; nothing left to save.</summary>
 		public static void Save() { }
@@ -150,7 +147,6 @@ namespace UnityEngine
 	public static class Screen
 	{
 		public static int width, height;
-		public static bool fullScreen;
 
 		/// <summary>Setting: the display's resolution.</summary>
 		public static Resolution currentResolution;
@@ -159,13 +155,13 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			width = 1280; height = 720; fullScreen = true;
+			width = 1280; height = 720;
 			currentResolution = new Resolution { width = 1280, height = 720 };
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
-			Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+			Screen.width = width; Screen.height = height;
 		}
 	}
 
@@ -182,20 +178,13 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		/// <summary>Setting: the quality levels, lowest first.</summary>
-		public static string[] names;
+		/// <summary>The level, of Unity's six (0 the lowest); the highest after EngineHost.Reset.</summary>
 		private static int level;
 
 		static QualitySettings() { EngineHost.Touch(); }
 
-		internal static void Reset()
-		{
-			names = new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-			level = names.Length - 1;
-		}
+		internal static void Reset() { level = 5; }
 
-		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { level = Mathf.Clamp(index, 0, names.Length - 1); }
-		public static void DecreaseLevel(bool applyExpensiveChanges = false) { SetQualityLevel(level - 1); }
+		public static void DecreaseLevel(bool applyExpensiveChanges = false) { if (level > 0) level--; }
 	}
 }
