@@ -94,9 +94,8 @@ namespace UnityEngine
 		/// <summary>Makes WWW requests to URLs starting with fromPrefix go to toPrefix instead.</summary>
 		public static void MapUrl(string fromPrefix, string toPrefix) { urlMap[fromPrefix] = toPrefix; }
 
-		/// <summary>Sends a message to every enabled MonoBehaviour on an active object, e.g.
-		/// ("OnApplicationPause", true) or ("OnApplicationQuit").</summary>
-		public static void Broadcast(string message, object value = null) { SendAll(message, false, value); }
+		/// <summary>Sends a message to every enabled MonoBehaviour on an active object (PUN's callbacks).</summary>
+		internal static void Broadcast(string message, object value = null) { SendAll(message, false, value); }
 
 		internal static readonly Dictionary<string, string> urlMap = new Dictionary<string, string>();
 

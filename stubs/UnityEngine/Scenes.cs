@@ -17,11 +17,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get; internal set; }
 
 		public bool IsValid() { return handle != 0; }
-
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
-		public override bool Equals(object o) { return o is Scene s && s.handle == handle; }
-		public override int GetHashCode() { return handle; }
 	}
 
 	public static class SceneManager
@@ -51,9 +46,7 @@ namespace UnityEngine.SceneManagement
 		/// <summary>The loaded scene of that name, or an invalid one.</summary>
 		public static Scene GetSceneByName(string name) { return loaded.FirstOrDefault(s => s.name == name); }
 
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode).progress = 0.9f; }
+		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName).progress = 0.9f; }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
 		{
@@ -63,12 +56,11 @@ namespace UnityEngine.SceneManagement
 		}
 
 		/// <summary>Destroys the scene's objects at once; the operation is done.</summary>
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
+		public static AsyncOperation UnloadSceneAsync(string sceneName)
 		{
-			foreach (var go in Roots(g => g.sceneOfRoot == scene)) EngineHost.DestroyNow(go);
-			loaded.RemoveAll(s => s == scene);
+			int handle = GetSceneByName(sceneName).handle;
+			foreach (var go in Roots(g => g.sceneOfRoot.handle == handle)) EngineHost.DestroyNow(go);
+			loaded.RemoveAll(s => s.handle == handle);
 			return new AsyncOperation { isDone = true, progress = 1 };
 		}
 
@@ -103,7 +95,7 @@ namespace UnityEngine.SceneManagement
 			var scene = new Scene { handle = ++handles, name = name };
 			if (mode == LoadSceneMode.Single)
 			{
-				foreach (var go in Roots(g => g.sceneOfRoot != dontDestroyScene)) EngineHost.DestroyNow(go);
+				foreach (var go in Roots(g => g.sceneOfRoot.handle != dontDestroyScene.handle)) EngineHost.DestroyNow(go);
 				loaded.Clear();
 				active = scene;
 			}

@@ -6,16 +6,13 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : IDisposable
+	public class WWW
 	{
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-
-		public string url { get; }
-		public byte[] bytes { get; }
+		private readonly byte[] bytes;
 
 		/// <summary>Null on success; else the status ("404 Not Found") or the failure's message.</summary>
 		public string error { get; }
-		public bool isDone { get { return true; } }
 		public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
 
 		/// <summary>The answer as an image of a PNG's size (its pixels are not decoded: blank), else the 8x8
@@ -32,7 +29,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			try
 			{
 				using (var response = client.GetAsync(EngineHost.MappedUrl(url)).GetAwaiter().GetResult())
@@ -46,8 +42,6 @@ namespace UnityEngine
 				error = e.Message;
 			}
 		}
-
-		public void Dispose() { }
 	}
 }
 
