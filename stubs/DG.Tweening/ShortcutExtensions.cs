@@ -1,7 +1,6 @@
 // Stands in for the DOTween plug-in's shortcut extension methods (namespace DG.Tweening) on the
 // engine's transforms, UI graphics and sprites. Start values are read when a tween starts (after its delay).
 using System;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

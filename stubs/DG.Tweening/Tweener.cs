@@ -8,7 +8,7 @@ namespace DG.Tweening
 {
 	public enum Ease { Linear, InSine, OutSine, OutQuad, InQuint, OutQuint, InOutBack }
 
-	public enum LoopType { Restart, Yoyo }
+	public enum LoopType { Yoyo }
 
 	public enum PathType { CatmullRom }
 
@@ -18,7 +18,7 @@ namespace DG.Tweening
 
 	/// <summary>
 	/// A running tween: waits its delay, then takes its start value from the target (OnStart),
-	/// plays its loops and ends on its last value (OnComplete, once). A killed tween stops where it
+	/// plays its loops (back and forth: Yoyo, the one loop type) and ends on its last value (OnComplete, once). A killed tween stops where it
 	/// is and calls nothing more; so does one whose target object was destroyed.
 	/// </summary>
 	public class Tweener
@@ -40,7 +40,6 @@ namespace DG.Tweening
 		private Ease ease = Ease.OutQuad;
 		private float delay, time;
 		private int loops = 1;
-		private LoopType loopType;
 		private TweenCallback onStart, onComplete;
 		private bool started, killed;
 
@@ -55,7 +54,7 @@ namespace DG.Tweening
 
 		public Tweener SetEase(Ease ease) { this.ease = ease; return this; }
 		public Tweener SetDelay(float delay) { this.delay = delay; return this; }
-		public Tweener SetLoops(int loops, LoopType loopType) { this.loops = loops; this.loopType = loopType; return this; }
+		public Tweener SetLoops(int loops, LoopType loopType) { this.loops = loops; return this; }
 		public Tweener OnStart(TweenCallback action) { onStart = action; return this; }
 		public Tweener OnComplete(TweenCallback action) { onComplete = action; return this; }
 
@@ -89,13 +88,13 @@ namespace DG.Tweening
 			if (loops >= 0 && t + Epsilon >= loops * duration)
 			{
 				Kill();
-				apply(Eased(loopType == LoopType.Yoyo && loops % 2 == 0 ? 0f : 1f));
+				apply(Eased(loops % 2 == 0 ? 0f : 1f));
 				if (onComplete != null) onComplete();
 				return;
 			}
 			int loop = (int)(t / duration);
 			float p = t / duration - loop;
-			apply(Eased(loopType == LoopType.Yoyo && loop % 2 == 1 ? 1f - p : p));
+			apply(Eased(loop % 2 == 1 ? 1f - p : p));
 		}
 
 		private float Eased(float t)
