@@ -40,7 +40,8 @@ public static partial class PhotonNetwork
 		Reset();
 	}
 
-	/// <summary>A fresh offline room: player 1 (with a new user id) alone in it and its master.</summary>
+	/// <summary>A fresh offline room: player 1 (with a new user id) alone in it and its master; no region
+	/// pings, no connection, a new peer.</summary>
 	private static void Reset()
 	{
 		views.Clear();
@@ -49,6 +50,9 @@ public static partial class PhotonNetwork
 		players.Add(player);
 		masterClient = player;
 		inRoom = true;
+		RegionPings.Clear();
+		Disconnect();
+		networkingPeer = new ExitGames.Client.Photon.PhotonPeer();
 	}
 
 	public static PhotonPlayer player { get; private set; }

@@ -3,22 +3,12 @@
 // PhotonNetwork really sends (one message and packet each) and delivers to the other clients' copies of a
 // view (incoming), with their size in bytes. Its round-trip time is the region's ping plus, while the
 // simulation is on, the simulated lag of both directions. Host entry: AddOtherPlayer.
-using System.Diagnostics;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
 public static partial class PhotonNetwork
 {
-	static readonly bool peerHooked = HookPeer();
-
 	public static PhotonPeer networkingPeer { get; private set; }
-
-	static bool HookPeer()
-	{
-		networkingPeer = new PhotonPeer();
-		EngineHost.OnReset += () => networkingPeer = new PhotonPeer();
-		return true;
-	}
 
 	public static bool SetMasterClient(PhotonPlayer masterClientPlayer)
 	{

@@ -13,7 +13,6 @@ public static partial class PhotonNetwork
 {
 	/// <summary>Setting: the round trip time in ms to each region; cleared by EngineHost.Reset.</summary>
 	public static readonly Dictionary<CloudRegionCode, int> RegionPings = new Dictionary<CloudRegionCode, int>();
-	static readonly bool regionsHooked = HookRegions();
 
 	public static bool connected { get; private set; }
 	public static CloudRegionCode CloudRegion { get; private set; } = CloudRegionCode.none;
@@ -44,11 +43,5 @@ public static partial class PhotonNetwork
 	{
 		int ms;
 		return RegionPings.TryGetValue(region, out ms) ? ms : 0;
-	}
-
-	static bool HookRegions()
-	{
-		EngineHost.OnReset += () => { RegionPings.Clear(); Disconnect(); };
-		return true;
 	}
 }

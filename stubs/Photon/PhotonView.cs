@@ -1,6 +1,5 @@
 // Stands in for Photon PUN's PhotonView and Photon.MonoBehaviour: a networked object's id and owner,
 // and the script base that reaches the view on its object.
-using UnityEngine;
 
 public class PhotonView : UnityEngine.MonoBehaviour
 {
