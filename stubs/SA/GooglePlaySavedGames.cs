@@ -12,7 +12,7 @@ using Newtonsoft.Json;
 using SA.Common.Pattern;
 using UnityEngine;
 
-public enum GPConnectionState { STATE_DISCONNECTED, STATE_CONNECTED }
+public enum GPConnectionState { STATE_CONNECTED }
 
 public enum GP_ConnectionResultCode { SUCCESS, NETWORK_ERROR }
 
@@ -26,7 +26,9 @@ public class GooglePlayConnection : Singleton<GooglePlayConnection>
 {
 	public static event Action<GooglePlayConnectionResult> ActionConnectionResultReceived;
 	public static event Action<GPConnectionState> ActionConnectionStateChanged;
-	static readonly bool hooked = Hook(() => { ActionConnectionResultReceived = null; ActionConnectionStateChanged = null; });
+
+	/// <summary>The events' subscribers go with the engine's objects on EngineHost.Reset.</summary>
+	static GooglePlayConnection() { EngineHost.OnReset += () => { ActionConnectionResultReceived = null; ActionConnectionStateChanged = null; }; }
 
 	public bool IsConnected { get; private set; }
 
@@ -46,14 +48,10 @@ public class GooglePlayConnection : Singleton<GooglePlayConnection>
 		if (ActionConnectionResultReceived != null) ActionConnectionResultReceived(result);
 		if (IsConnected && ActionConnectionStateChanged != null) ActionConnectionStateChanged(GPConnectionState.STATE_CONNECTED);
 	}
-
-	/// <summary>The events' subscribers go with the engine's objects on EngineHost.Reset.</summary>
-	internal static bool Hook(Action clear) { EngineHost.OnReset += clear; return true; }
 }
 
 public class GP_SnapshotMeta
 {
-	public string Description;
 	public long TotalPlayedTime;
 }
 
@@ -87,7 +85,7 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
 	public static event Action<GP_SpanshotLoadResult> ActionGameSaveLoaded;
 	public static event Action<GP_SpanshotLoadResult> ActionGameSaveResult;
 	public static event Action<GP_SnapshotConflict> ActionConflict;
-	static readonly bool hooked = GooglePlayConnection.Hook(() => { ActionGameSaveLoaded = null; ActionGameSaveResult = null; ActionConflict = null; });
+	static GooglePlaySavedGamesManager() { EngineHost.OnReset += () => { ActionGameSaveLoaded = null; ActionGameSaveResult = null; ActionConflict = null; }; }
 
 	/// <summary>A name's snapshot, the one in conflict with it, and the version each device saw last.</summary>
 	class Entry
@@ -104,7 +102,7 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
 		var all = Read();
 		Entry entry;
 		if (!all.TryGetValue(name, out entry)) all[name] = entry = new Entry();
-		var snapshot = new GP_Snapshot { stringData = data, meta = new GP_SnapshotMeta { Description = description, TotalPlayedTime = playedTime } };
+		var snapshot = new GP_Snapshot { stringData = data, meta = new GP_SnapshotMeta { TotalPlayedTime = playedTime } };
 		int seen;
 		entry.Seen.TryGetValue(Device, out seen);
 		string message = "Snapshot " + name + " saved";
