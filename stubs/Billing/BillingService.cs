@@ -8,7 +8,7 @@ namespace Billing
 {
 	public class BillingProduct
 	{
-		public string ProductId, Title, Description, Price;
+		public string Title, Description, Price;
 	}
 
 	public static class BillingService
@@ -20,7 +20,7 @@ namespace Billing
 		/// <summary>Host side: the store lists this product with its localized title, description and price.</summary>
 		public static void AddProduct(string productId, string title, string description, string price)
 		{
-			products[productId] = new BillingProduct { ProductId = productId, Title = title, Description = description, Price = price };
+			products[productId] = new BillingProduct { Title = title, Description = description, Price = price };
 		}
 
 		/// <summary>The product's details; null for a product the store does not list.</summary>

@@ -27,7 +27,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
 		public static implicit operator int(ObscuredInt value) { return value.Decrypt(); }
 		public static ObscuredInt operator ++(ObscuredInt value) { return value.Decrypt() + 1; }
-		public static ObscuredInt operator --(ObscuredInt value) { return value.Decrypt() - 1; }
 		public override string ToString() { return Decrypt().ToString(); }
 	}
 }

@@ -21,10 +21,10 @@ public static class OneSignal
 		public void EndInit()
 		{
 			builder = this;
-			UserId = Guid.NewGuid().ToString();
-			PushToken = Guid.NewGuid().ToString("N");
-			Debug.Log("OneSignal: initialised, user " + UserId);
-			foreach (var callback in idsWaiting) callback(UserId, PushToken);
+			userId = Guid.NewGuid().ToString();
+			pushToken = Guid.NewGuid().ToString("N");
+			Debug.Log("OneSignal: initialised, user " + userId);
+			foreach (var callback in idsWaiting) callback(userId, pushToken);
 			idsWaiting.Clear();
 			foreach (var result in openedWaiting) Deliver(result);
 			openedWaiting.Clear();
@@ -36,8 +36,7 @@ public static class OneSignal
 	static readonly List<OSNotificationOpenedResult> openedWaiting = new List<OSNotificationOpenedResult>();
 
 	/// <summary>The device's ids, set at init.</summary>
-	public static string UserId { get; private set; }
-	public static string PushToken { get; private set; }
+	static string userId, pushToken;
 	public static bool RegisteredForPush { get; private set; }
 	public static readonly Dictionary<string, string> Tags = new Dictionary<string, string>();
 
@@ -45,7 +44,7 @@ public static class OneSignal
 	{
 		EngineHost.OnReset += () =>
 		{
-			builder = null; UserId = PushToken = null; RegisteredForPush = false;
+			builder = null; userId = pushToken = null; RegisteredForPush = false;
 			Tags.Clear(); idsWaiting.Clear(); openedWaiting.Clear();
 		};
 	}
@@ -55,7 +54,7 @@ public static class OneSignal
 	/// <summary>Answers at once after init, else at init.</summary>
 	public static void IdsAvailable(IdsAvailableCallback callback)
 	{
-		if (builder != null) callback(UserId, PushToken);
+		if (builder != null) callback(userId, pushToken);
 		else idsWaiting.Add(callback);
 	}
 
