@@ -2,7 +2,6 @@
 // fields from it, Unity's AnimationCurve and Keyframe included. The JSON work is handed on to Newtonsoft.Json.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
@@ -23,11 +22,7 @@ namespace FullSerializer
 	public static class fsJsonParser
 	{
 		/// <summary>Throws on text that is not JSON.</summary>
-		public static fsData Parse(string input)
-		{
-			using (var reader = new JsonTextReader(new StringReader(input)) { DateParseHandling = DateParseHandling.None })
-				return new fsData(JToken.ReadFrom(reader));
-		}
+		public static fsData Parse(string input) { return new fsData(JSONObject.Read(input)); }
 	}
 
 	public struct fsResult

@@ -17,12 +17,16 @@ public class JSONObject
 	/// <summary>Text that is not JSON gives a null object, as the asset does.</summary>
 	public JSONObject(string json)
 	{
-		try
-		{
-			using (var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
-				token = JToken.ReadFrom(reader);
-		}
+		try { token = Read(json); }
 		catch (JsonException) { token = JValue.CreateNull(); }
+	}
+
+	/// <summary>Parses JSON text, strings that look like dates kept as strings; throws on text that is not JSON.
+	/// FullSerializer's stand-in parses with it too.</summary>
+	internal static JToken Read(string json)
+	{
+		using (var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
+			return JToken.ReadFrom(reader);
 	}
 
 	public bool IsArray { get { return token.Type == JTokenType.Array; } }
@@ -67,7 +71,6 @@ public class JSONObject
 
 	public void AddField(string name, int value) { ((JObject)token)[name] = value; }
 	public void AddField(string name, bool value) { ((JObject)token)[name] = value; }
-	public void AddField(string name, string value) { ((JObject)token)[name] = value; }
 	public void AddField(string name, JSONObject value) { ((JObject)token)[name] = value.token; }
 
 	public string Print() { return token.ToString(Formatting.None); }
