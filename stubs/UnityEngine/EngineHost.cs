@@ -17,10 +17,10 @@ namespace UnityEngine
 
 		/// <summary>Raised by Reset after the engine's own state is cleared; other stand-ins clear theirs.
 		/// Handlers stay subscribed across resets.</summary>
-		public static event Action OnReset;
+		internal static event Action OnReset;
 
 		/// <summary>Raised every frame after Update, coroutines and invokes, before LateUpdate.</summary>
-		public static event Action OnFrame;
+		internal static event Action OnFrame;
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
