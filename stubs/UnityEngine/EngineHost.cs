@@ -25,7 +25,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
-		internal static readonly List<(Object obj, double due)> destroyQueue = new List<(Object, double)>();
+		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static double now;
 		internal static int frame;
 		private static string tempDataPath;
@@ -72,8 +72,9 @@ namespace UnityEngine
 			OnFrame?.Invoke();
 			SendAll("LateUpdate", true);
 			RunRoutines(true);
-			foreach (var d in destroyQueue.ToArray())
-				if (d.due <= now + 1e-6) { destroyQueue.Remove(d); DestroyNow(d.obj); }
+			var destroys = destroyQueue.ToArray();
+			destroyQueue.Clear();
+			foreach (var d in destroys) DestroyNow(d);
 			Input.EndFrame();
 		}
 
@@ -151,8 +152,9 @@ namespace UnityEngine
 			if (mb.enabledFlag && !mb.destroyed && mb.go.activeInHierarchy) Send(mb, "OnEnable");
 		}
 
-		/// <summary>Destroys at once: OnDisable where active and enabled, then OnDestroy (where Awake ran),
-		/// children with their object.</summary>
+		/// <summary>Destroys at once: a GameObject with OnDisable where active and enabled, then OnDestroy
+		/// (where Awake ran), children with their object; an asset is just gone. (The game destroys no
+		/// single component.)</summary>
 		internal static void DestroyNow(Object obj)
 		{
 			if (obj.destroyed) return;
@@ -161,13 +163,6 @@ namespace UnityEngine
 				if (go.activeInHierarchy) Activation(go, false);
 				DestroyTree(go);
 				go.transform.parentT?.children.Remove(go.transform);
-			}
-			else if (obj is Transform) Debug.LogError("Destroying the transform component is not allowed; destroy the GameObject instead.");
-			else if (obj is Component c)
-			{
-				if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Send(mb, "OnDisable");
-				Finish(c);
-				c.go.components.Remove(c);
 			}
 			else obj.destroyed = true;
 		}

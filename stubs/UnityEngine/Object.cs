@@ -36,10 +36,10 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 
-		/// <summary>Destroys the object at the end of the frame (after t seconds when given).</summary>
-		public static void Destroy(Object obj, float t = 0f)
+		/// <summary>Destroys the object at the end of the frame.</summary>
+		public static void Destroy(Object obj)
 		{
-			if (obj) EngineHost.destroyQueue.Add((obj, EngineHost.now + t));
+			if (obj) EngineHost.destroyQueue.Add(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
