@@ -56,19 +56,13 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, Quaternion.identity); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation); }
 
-		/// <summary>Copies the whole tree of the original's GameObject: new objects and components with
-		/// their fields copied, references into the tree pointed at the copies; then Awake/OnEnable as
-		/// for new objects. Other objects (assets) are copied member-wise.</summary>
+		/// <summary>Copies the whole tree of the original GameObject (the game instantiates no other
+		/// object): new objects and components with their fields copied, references into the tree pointed
+		/// at the copies; then Awake/OnEnable as for new objects.</summary>
 		private static Object Clone(Object original, Transform parent, Vector3? position, Quaternion rotation)
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
-			if (srcGo == null)
-			{
-				var copy = (Object)original.MemberwiseClone();
-				copy.objectName = original.objectName + "(Clone)";
-				return copy;
-			}
+			var srcGo = (GameObject)original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<(Component, Component)>();
 			var root = CopyTree(srcGo, map, pairs);
@@ -79,7 +73,7 @@ namespace UnityEngine
 			root.transform.SetParent(parent, false);
 			if (position.HasValue) { root.transform.position = position.Value; root.transform.rotation = rotation; }
 			root.SetActive(srcGo.activeSelf);
-			return (Object)map[original];
+			return root;
 		}
 
 		private static GameObject CopyTree(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
