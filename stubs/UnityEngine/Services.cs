@@ -123,16 +123,10 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		/// <summary>The named layers: Unity's built-in ones; the host side adds the project's own.</summary>
+		/// <summary>The named layers: the host side adds the project's own (the game names no built-in one).</summary>
 		public static readonly Dictionary<string, int> Layers = new Dictionary<string, int>();
 
-		static LayerMask() { EngineHost.Touch(); }
-
-		internal static void Reset()
-		{
-			Layers.Clear();
-			Layers["Default"] = 0; Layers["TransparentFX"] = 1; Layers["Ignore Raycast"] = 2; Layers["Water"] = 4; Layers["UI"] = 5;
-		}
+		internal static void Reset() { Layers.Clear(); }
 
 		/// <summary>The layer's index, or -1 for an unknown name.</summary>
 		public static int NameToLayer(string layerName) { return Layers.TryGetValue(layerName, out var i) ? i : -1; }
