@@ -17,15 +17,15 @@ namespace UnityEngine
 
 		/// <summary>Raised by Reset after the engine's own state is cleared; other stand-ins clear theirs.
 		/// Handlers stay subscribed across resets.</summary>
-		public static event Action OnReset;
+		internal static event Action OnReset;
 
 		/// <summary>Raised every frame after Update, coroutines and invokes, before LateUpdate.</summary>
-		public static event Action OnFrame;
+		internal static event Action OnFrame;
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
-		internal static readonly List<(Object obj, double due)> destroyQueue = new List<(Object, double)>();
+		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static double now;
 		internal static int frame;
 		private static string tempDataPath;
@@ -72,8 +72,9 @@ namespace UnityEngine
 			OnFrame?.Invoke();
 			SendAll("LateUpdate", true);
 			RunRoutines(true);
-			foreach (var d in destroyQueue.ToArray())
-				if (d.due <= now + 1e-6) { destroyQueue.Remove(d); DestroyNow(d.obj); }
+			var destroys = destroyQueue.ToArray();
+			destroyQueue.Clear();
+			foreach (var d in destroys) DestroyNow(d);
 			Input.EndFrame();
 		}
 
@@ -94,9 +95,8 @@ namespace UnityEngine
 		/// <summary>Makes WWW requests to URLs starting with fromPrefix go to toPrefix instead.</summary>
 		public static void MapUrl(string fromPrefix, string toPrefix) { urlMap[fromPrefix] = toPrefix; }
 
-		/// <summary>Sends a message to every enabled MonoBehaviour on an active object, e.g.
-		/// ("OnApplicationPause", true) or ("OnApplicationQuit").</summary>
-		public static void Broadcast(string message, object value = null) { SendAll(message, false, value); }
+		/// <summary>Sends a message to every enabled MonoBehaviour on an active object (PUN's callbacks).</summary>
+		internal static void Broadcast(string message, object value = null) { SendAll(message, false, value); }
 
 		internal static readonly Dictionary<string, string> urlMap = new Dictionary<string, string>();
 
@@ -152,8 +152,9 @@ namespace UnityEngine
 			if (mb.enabledFlag && !mb.destroyed && mb.go.activeInHierarchy) Send(mb, "OnEnable");
 		}
 
-		/// <summary>Destroys at once: OnDisable where active and enabled, then OnDestroy (where Awake ran),
-		/// children with their object.</summary>
+		/// <summary>Destroys at once: a GameObject with OnDisable where active and enabled, then OnDestroy
+		/// (where Awake ran), children with their object; an asset is just gone. (The game destroys no
+		/// single component.)</summary>
 		internal static void DestroyNow(Object obj)
 		{
 			if (obj.destroyed) return;
@@ -162,13 +163,6 @@ namespace UnityEngine
 				if (go.activeInHierarchy) Activation(go, false);
 				DestroyTree(go);
 				go.transform.parentT?.children.Remove(go.transform);
-			}
-			else if (obj is Transform) Debug.LogError("Destroying the transform component is not allowed; destroy the GameObject instead.");
-			else if (obj is Component c)
-			{
-				if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Send(mb, "OnDisable");
-				Finish(c);
-				c.go.components.Remove(c);
 			}
 			else obj.destroyed = true;
 		}

@@ -36,10 +36,10 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 
-		/// <summary>Destroys the object at the end of the frame (after t seconds when given).</summary>
-		public static void Destroy(Object obj, float t = 0f)
+		/// <summary>Destroys the object at the end of the frame.</summary>
+		public static void Destroy(Object obj)
 		{
-			if (obj) EngineHost.destroyQueue.Add((obj, EngineHost.now + t));
+			if (obj) EngineHost.destroyQueue.Add(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -52,34 +52,17 @@ namespace UnityEngine
 				go.sceneOfRoot = SceneManagement.SceneManager.dontDestroyScene;
 		}
 
-		public static Object Instantiate(Object original) { return Clone(original, null, null, Quaternion.identity); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, null, Quaternion.identity); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			var src = (original as GameObject)?.transform ?? (original as Component)?.transform;
-			return src != null && instantiateInWorldSpace ? Clone(original, parent, src.position, src.rotation) : Clone(original, parent, null, Quaternion.identity);
-		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, Quaternion.identity); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, Quaternion.identity); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation); }
 
-		/// <summary>Copies the whole tree of the original's GameObject: new objects and components with
-		/// their fields copied, references into the tree pointed at the copies; then Awake/OnEnable as
-		/// for new objects. Other objects (assets) are copied member-wise.</summary>
+		/// <summary>Copies the whole tree of the original GameObject (the game instantiates no other
+		/// object): new objects and components with their fields copied, references into the tree pointed
+		/// at the copies; then Awake/OnEnable as for new objects.</summary>
 		private static Object Clone(Object original, Transform parent, Vector3? position, Quaternion rotation)
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
-			if (srcGo == null)
-			{
-				var copy = (Object)original.MemberwiseClone();
-				copy.objectName = original.objectName + "(Clone)";
-				return copy;
-			}
+			var srcGo = (GameObject)original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<(Component, Component)>();
 			var root = CopyTree(srcGo, map, pairs);
@@ -90,7 +73,7 @@ namespace UnityEngine
 			root.transform.SetParent(parent, false);
 			if (position.HasValue) { root.transform.position = position.Value; root.transform.rotation = rotation; }
 			root.SetActive(srcGo.activeSelf);
-			return (Object)map[original];
+			return root;
 		}
 
 		private static GameObject CopyTree(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
