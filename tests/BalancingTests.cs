@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using StandInServers;
 using TinyArmies;
 using TinyArmies.SwarmLogic;
@@ -18,10 +16,7 @@ public class BalancingTests : EngineTest
 	/// <summary>A Balancing as the host builds it, run for a few frames against the storage stand-in serving folder.</summary>
 	private Balancing Load(string folder, NetworkReachability reachability, string file = "balancing")
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		var port = FreePort();
 		using (StorageServer.Start(port, folder))
 		{
 			EngineHost.MapUrl("https://storage.example/", "http://127.0.0.1:" + port + "/");

@@ -36,6 +36,16 @@ public abstract class EngineTest
 		return c;
 	}
 
+	/// <summary>A port nothing listens on, for a server stand-in started by the test.</summary>
+	protected static int FreePort()
+	{
+		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
 	protected static void Set(object target, string field, object value)
 	{
 		for (var t = target.GetType(); t != null; t = t.BaseType)

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using StandInServers;
@@ -36,7 +34,7 @@ public class LeagueTests : EngineTest, IDisposable
 		Application.logMessageReceived += (text, stack, type) => log.Add(text);
 		string images = Directory.CreateTempSubdirectory().FullName;
 		File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(images, "42")).FullName, "picture"), new Texture2D(4, 2, TextureFormat.RGB24, false).EncodeToPNG());
-		int storagePort = Port(), backendPort = Port();
+		int storagePort = FreePort(), backendPort = FreePort();
 		servers.Add(StorageServer.Start(storagePort, images));
 		servers.Add(BackendServer.Start(backendPort, Seed.Replace('\'', '"'), out backend));
 		EngineHost.MapUrl("https://storage.example/", "http://127.0.0.1:" + storagePort + "/42/");
@@ -66,7 +64,6 @@ public class LeagueTests : EngineTest, IDisposable
 
 	public void Dispose() { servers.ForEach(s => s.Dispose()); }
 
-	static int Port() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return port; }
 
 	/// <summary>A component on a new object with its unset serialized fields filled: child objects (welcome modules
 	/// hidden), a child's component (filled the same way), blank sprites.</summary>

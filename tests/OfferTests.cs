@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using StandInServers;
 using TinyArmies;
@@ -24,10 +22,7 @@ public partial class OfferTests : EngineTest
 	[Fact]
 	public void FinishedOffersFromTheBackendAreCreditedOnceAfterTheSaveGameLoaded()
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		int port = FreePort();
 		const string seed = "{\"users\":{\"1001\":{\"device_id\":\"device-1\",\"transactions\":[" +
 			"{\"id\":\"a\",\"type\":\"custom\",\"currency\":\"gold\",\"amount\":500},{\"id\":\"a\",\"type\":\"custom\",\"currency\":\"gold\",\"amount\":500}," +
 			"{\"id\":\"b\",\"type\":\"custom\",\"currency\":\"gems\",\"amount\":20},{\"id\":\"c\",\"type\":\"invite\",\"currency\":\"globes\",\"amount\":3}," +

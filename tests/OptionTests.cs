@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using Enums;
 using I2.Loc;
@@ -37,10 +35,7 @@ public class OptionTests : EngineTest
 	[Fact]
 	public void OptionsLoadSaveLanguageRegionAppStartsAndDeviceCheck()
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		int port = FreePort();
 		using (StandInServers.BackendServer.Start(port, null, out var backend))
 		{
 			SystemInfo.processorCount = 2;

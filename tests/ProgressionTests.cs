@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using CodeStage.AntiCheat.Detectors;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -24,10 +22,7 @@ public class ProgressionTests : EngineTest
 	{
 		Application.logMessageReceived += (text, stack, type) => log.Add(text);
 		Debug.isDebugBuild = true;
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		var port = FreePort();
 		var server = withBackend ? BackendServer.Start(port, null, out backend) : null;
 		var curve = new AnimationCurve(new Keyframe(1, 100, 100, 100), new Keyframe(10, 1000, 100, 100));
 		Make<Balancing>(null, true, ("dontUpdateBalancing", true), ("PlayerLevelXpCurve", curve), ("MaxPlayerLevel", 6), ("BackendServerUrl", "http://127.0.0.1:" + port + "/"));
