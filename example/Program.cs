@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Billing;
 using CodeStage.AntiCheat.Detectors;
@@ -59,6 +60,10 @@ public static class Program
 		Build<Player>("Player");
 		Build<HeroSkillController>("HeroSkillController");
 		var cards = Build<SkillCardController>("SkillCardController", ("selectedSkillCards", new List<ActiveSkillData> { new ActiveSkillData { SkillType = ActiveSkillType.Sword, Stars = 2 } }));
+		// The save game loads once the device's registration with the backend has ended; then the finished offers come.
+		SaveController.OnSaveGameLoaded += () => DebugController.Log("Save game loaded");
+		Build<CloudSaveAndroid>("CloudSave");
+		Build<SaveController>("SaveController");
 
 		// The main menu: one object per GameScreen under MainUIController (the main screen shown), the currency bar above them.
 		var screens = new GameObject[Enum.GetValues(typeof(GameScreen)).Length];
@@ -77,8 +82,15 @@ public static class Program
 		UIStoreEntry gold = Entry(main), hero = Entry(main);
 		Under<UIMainMenuShop>(main, "Shop", ("goldOfferStoreEntry", gold), ("storeEntryHeroSale", hero), ("specialOfferHeroContainerGo", new GameObject("HeroOffer")), ("specialOfferTimerText", Txt(main)));
 		var upgrades = screens[(int)GameScreen.Upgrades];
+		// The upgrade screen's four tabs: a toggle each in one group, bound to its ActionShow method, and the tab's menu.
+		var tabGroup = Under<ToggleGroup>(upgrades, "Tabs");
 		var tabs = Array.ConvertAll(new[] { "Skills", "Heroes", "Treasure", "Potions" }, t => Under<Toggle>(upgrades, t));
-		var upgradeScreen = Fill(upgrades.AddComponent<UIUpgradeScreen>(), Array.ConvertAll(tabs, t => ("toggle" + t.name, (object)t)));
+		var menus = Array.ConvertAll(new[] { "SkillMenu", "HeroMenu", "TreasureMenu", "PotionMenu" }, m => new GameObject(m));
+		menus[2].AddComponent<UiTreasureRoom>();
+		var upgradeScreen = Fill(upgrades.AddComponent<UIUpgradeScreen>(), ("toggleSkills", tabs[0]), ("toggleHeroes", tabs[1]), ("toggleTreasure", tabs[2]), ("togglePotions", tabs[3]),
+			("goSkillMenu", menus[0]), ("goHeroMenu", menus[1]), ("goTreasureMenu", menus[2]), ("goPotionMenu", menus[3]));
+		UnityEngine.Events.UnityAction<bool>[] shows = { upgradeScreen.ActionShowSkills, upgradeScreen.ActionShowHeros, upgradeScreen.ActionShowTreasureChamber, upgradeScreen.ActionShowPotions };
+		for (int i = 0; i < tabs.Length; i++) { tabs[i].group = tabGroup; tabs[i].onValueChanged.AddListener(shows[i]); }
 
 		// The feedback dialogs: each an inactive child of the controller, the not-enough-currency one with its texts.
 		var feedback = Build<UIFeedbackController>("FeedbackController");
@@ -105,13 +117,6 @@ public static class Program
 		}
 		var welcome = Build<UIWelcomeModule>("WelcomeModule", ("pages", pages), ("pageIndicators", indicators));
 
-		// The save game loads once the device is registered with the backend, as in the game; then the finished offers come.
-		EngineHost.RunFrames(2);
-		var saveObject = new GameObject("SaveController");
-		saveObject.transform.SetParent(kept.transform);
-		saveObject.AddComponent<CloudSaveAndroid>();
-		saveObject.AddComponent<SaveController>();
-		SaveController.OnSaveGameLoaded += () => DebugController.Log("Save game loaded");
 		EngineHost.RunSeconds(1f);
 		DebugController.Log("Finished offers credited: " + offers.GetRewardedCoins() + " coins; gold " + (int)CurrencyGold.Gold + ", rubies " + (int)CurrencyRuby.Rubies + ", rewarded invites " + LeagueController.GetRewardedLeagueInvites());
 		Player.Instance.PlayerName = "Ada";
@@ -131,7 +136,7 @@ public static class Program
 		welcome.ActionNextPage();
 		DebugController.Log("Welcome module closed: " + !welcome.gameObject.activeSelf);
 		OneSignal.OpenNotification(new Dictionary<string, object> { { "GiftGold", 100 }, { "OpenGameScreen", "Potions" } });
-		DebugController.Log("Push opened " + ui.CurrentGameScreen + " (potions tab on " + tabs[3].isOn + "), gold " + (int)CurrencyGold.Gold + ", currency bar " + bar.gameObject.activeSelf);
+		DebugController.Log("Push opened " + ui.CurrentGameScreen + " (potions tab on " + tabs[3].isOn + ", menus shown: " + string.Join(" ", Array.FindAll(menus, m => m.activeSelf).Select(m => m.name)) + "), gold " + (int)CurrencyGold.Gold + ", currency bar " + bar.gameObject.activeSelf);
 		upgradeScreen.ActionClose();
 		DebugController.Log("Back on " + ui.CurrentGameScreen + ": " + Shown(name, level, nextLevel, xp) + ", currency bar " + bar.gameObject.activeSelf);
 		gold.GetComponentInChildren<Button>().onClick.Invoke();

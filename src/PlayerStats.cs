@@ -26,6 +26,23 @@ namespace TinyArmies
 			return usages;
 		}
 
+		/// <summary>Adds the seconds of a match to the hero's time.</summary>
+		public void AddHeroTimeUsage(int heroId, int seconds)
+		{
+			JSONObject usages = new JSONObject(PlayerPrefs.GetString("HeroTimeUsage", "[]"));
+			JSONObject entry = usages.list.Find(e => (int)e.GetField("HeroId").n == heroId);
+			if (entry == null)
+			{
+				entry = new JSONObject();
+				entry.AddField("HeroId", heroId);
+				usages.Add(entry);
+			}
+			int total;
+			entry.GetField(out total, "Seconds", 0);
+			entry.AddField("Seconds", total + seconds);
+			PlayerPrefs.SetString("HeroTimeUsage", usages.Print());
+		}
+
 		/// <summary>All the gold credited at the ends of matches, kept in prefs.</summary>
 		public uint TotalCollectedGold
 		{

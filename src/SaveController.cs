@@ -1,3 +1,4 @@
+using System.Collections;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 
@@ -55,10 +56,24 @@ namespace TinyArmies
 			Instance = this;
 		}
 
-		void Start()
+		/// <summary>The save game finishes loading once the device's registration with the backend has ended.</summary>
+		IEnumerator Start()
 		{
 			if (OptionController.Instance != null) OptionController.Instance.LoadValues(null); // the options this device keeps
+			while (ServerCommunicationController.Instance != null && !ServerCommunicationController.Instance.IsRegistrationEnded)
+				yield return null;
 			SetLoaded();
+		}
+
+		/// <summary>The game saves when the app is paused and when it quits.</summary>
+		void OnApplicationPause(bool pause)
+		{
+			if (pause) Save();
+		}
+
+		void OnApplicationQuit()
+		{
+			Save();
 		}
 
 		void SetLoaded()

@@ -17,14 +17,17 @@ namespace TinyArmies
 
         public bool IsRegisteredOnServer { get; private set; }
 
+        /// <summary>The registration has been answered, or has failed (the game then goes on offline).</summary>
+        public bool IsRegistrationEnded { get; private set; }
+
         private void Awake()
         {
             Instance = this;
         }
 
-        private void Start()
+        private IEnumerator Start()
         {
-            StartCoroutine(Call("register?device_id=" + Uri.EscapeDataString(SystemInfo.deviceUniqueIdentifier), reply =>
+            yield return StartCoroutine(Call("register?device_id=" + Uri.EscapeDataString(SystemInfo.deviceUniqueIdentifier), reply =>
             {
                 int serverTime;
                 if (reply.GetField(out serverTime, "server_time", 0) && TimeController.Instance != null)
@@ -35,6 +38,7 @@ namespace TinyArmies
                 GameState.Instance.UserIdFromServer = userId.str;
                 IsRegisteredOnServer = true;
             }));
+            IsRegistrationEnded = true;
         }
 
         /// <summary>

@@ -1,10 +1,11 @@
+using TinyArmies.UI;
 using UnityEngine;
 
 namespace TinyArmies
 {
 	/// <summary>
-	/// The running special offer (one at a time), kept in prefs: StartSpecialOffer begins it, and it ends
-	/// with an update once its time is up.
+	/// The running special offer (one at a time), kept in prefs: StartSpecialOffer begins it and opens its
+	/// announcer, and it ends with an update once its time is up.
 	/// </summary>
 	public class SpecialOfferController : MonoBehaviour
 	{
@@ -34,6 +35,7 @@ namespace TinyArmies
 			PlayerPrefs.SetString("SpecialOffer.ProductId", productId);
 			PlayerPrefs.SetInt("SpecialOffer.Start", Helpers.UnixTimestampFromDateTime(offer.StartTime));
 			if (OnSpecialOfferUpdated != null) OnSpecialOfferUpdated(true, productId);
+			UIFeedbackController.Instance.OpenFeedbackScreen(FeedbackScreen.SpecialOfferAnnouncer);
 		}
 
 		void Awake()

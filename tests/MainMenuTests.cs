@@ -33,12 +33,11 @@ public class MainMenuTests : EngineTest
 		ObscuredPrefs.SetInt("PlayerLevel", 7);
 		ObscuredPrefs.SetInt("XP", 120);
 		ObscuredPrefs.SetInt("PlayedTime", 7200);
-		PlayerPrefs.SetString("HeroTimeUsage", "[{\"HeroId\":1,\"Seconds\":300},{\"HeroId\":2,\"Seconds\":100}]");
 		Make<Balancing>(null, true, ("dontUpdateBalancing", true), ("PlayerLevelXpCurve", new AnimationCurve(new Keyframe(1, 100, 100, 100), new Keyframe(10, 1000, 100, 100))));
 		Make<NetworkController>().gameObject.AddComponent<DontDestroyOnLoad>();
 		Make<TimeController>();
 		Make<HeroSkillController>();
-		Make<Player>(null, true, ("nation", new Nation { Heroes = { new Hero { Id = 1, Name = "Knight" }, new Hero { Id = 2, Name = "Archer" } } }));
+		Make<Player>(null, true, ("nation", new Nation { Heroes = { new Hero { Id = 1, Name = "Knight" }, new Hero { Id = 2, Name = "Archer" } }, CurrentHeroId = 1 }));
 		cards = Make<SkillCardController>(null, true, ("selectedSkillCards", new List<ActiveSkillData> { Sword }));
 		prefabs = Go("Prefabs", null, false);
 	}
@@ -94,6 +93,10 @@ public class MainMenuTests : EngineTest
 		MainUIController.OnRefreshScreen += (s, p, p2) => opened.Add(s + ":" + p);
 		foreach (Action a in new Action[] { main.ActionOpenSettings, main.ActionOpenClan, main.ActionOpenStats, main.ActionOpenShop, main.ActionOpenSkills, main.ActionOpenHeroes }) a();
 		Assert.Equal("Options: Clan: Stats: Shop:Currency Upgrades:SkillCardMenu Upgrades:Hero", string.Join(" ", opened));
+		var introduction = Go("LeagueIntroduction", null, false);
+		Make<UIFeedbackController>(null, true, ("leagueIntroductionWelcomeModule", introduction));
+		main.ActionOpenLeague(); // a player new to the league sees its introduction first
+		Assert.True(introduction.activeSelf);
 		Assert.Equal("Grassland_scene Desert_scene Winter_scene", string.Join(" ", dropdown.options.Select(o => o.text)));
 		dropdown.value = 2;
 		main.OnLevelValueChanged();
@@ -144,8 +147,10 @@ public class MainMenuTests : EngineTest
 	[Fact]
 	public void CurrencyBarShowsOnTheShopScreensAndTheLabelShowsThePlayersName()
 	{
-		Screens(GameScreen.MainScreen);
 		var bar = Make<UiCurrencyBar>();
+		Screens(GameScreen.MainScreen);
+		EngineHost.Frame();
+		Assert.Equal((GameScreen.MainScreen, false), (mui.CurrentGameScreen, bar.gameObject.activeSelf));
 		var shownOn = Enum.GetValues(typeof(GameScreen)).Cast<GameScreen>().Where(s => { mui.OpenScreen(s); return bar.gameObject.activeSelf; });
 		Assert.Equal("Upgrades SkillCardMenu Hero Potions TreasureChamber Shop Stats", string.Join(" ", shownOn));
 		Player.Instance.PlayerName = "Ada";
@@ -190,6 +195,13 @@ public class MainMenuTests : EngineTest
 	[Fact]
 	public void StatisticsShowHeroUsageAndStatsAndShareWritesAPng()
 	{
+		foreach (var (hero, seconds) in new[] { (1, 3f), (2, 1f) }) // a match with each hero
+		{
+			Player.Instance.CurrentNation.CurrentHeroId = hero;
+			PhotonNetwork.JoinRandomRoom();
+			EngineHost.RunSeconds(seconds);
+			TimeController.Instance.StopBattleTimer();
+		}
 		Make<SaveController>();
 		screens[0] = Go("MainScreen", null);
 		var entry = Go("StatsEntry", prefabs);
@@ -212,6 +224,7 @@ public class MainMenuTests : EngineTest
 		var camera = Make<Camera>("GuiCamera");
 		camera.gameObject.tag = "GuiCamera";
 		Screens(GameScreen.MainScreen);
+		EngineHost.Frame();
 		mui.OpenScreen(GameScreen.Stats, GameScreen.Stats);
 		screen.ActionShowStatistics(true);
 		Assert.Equal((true, false, false, "Knight 75 % Archer 25 %"), (stats.isOn, soon1.isOn, soon1.interactable, Texts(content)));

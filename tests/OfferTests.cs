@@ -20,7 +20,7 @@ public partial class OfferTests : EngineTest
 	static JSONObject Offers(string transactions) { return new JSONObject("{\"transactions\":[" + transactions + "]}"); }
 
 	[Fact]
-	public void FinishedOffersFromTheBackendAreCreditedOnceAfterTheSaveGameLoaded()
+	public void FinishedOffersFromTheBackendAreCreditedOnceAfterTheRegistrationAndTheSaveGameLoad()
 	{
 		int port = FreePort();
 		const string seed = "{\"users\":{\"1001\":{\"device_id\":\"device-1\",\"transactions\":[" +
@@ -33,10 +33,9 @@ public partial class OfferTests : EngineTest
 			EngineHost.MapUrl("https://backend.example/", "http://127.0.0.1:" + port + "/");
 			Make<ServerCommunicationController>();
 			var offers = Make<OfferController>();
-			EngineHost.RunFrames(2);
-			Assert.Equal("1001", GameState.Instance.UserIdFromServer);
 			Make<SaveController>();
 			EngineHost.RunFrames(3);
+			Assert.Equal("1001", GameState.Instance.UserIdFromServer);
 			Assert.Equal(new[] { 2500, 13, 50 }, new int[] { CurrencyGold.Gold, CurrencyGlobe.Globes, CurrencyRuby.Rubies });
 			Assert.Equal(1, LeagueController.GetRewardedLeagueInvites());
 			Assert.Equal(530, offers.GetRewardedCoins());

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using Enums;
 using I2.Loc;
@@ -60,11 +61,33 @@ public class OptionTests : EngineTest
 			option.LoadValues(json);
 			Assert.Equal((1, true, true), (option.LanguageId, option.IsSaveEnergyMode, option.IsNotificationActivate));
 
-			option.OnApplicationPause(true);
+			EngineHost.Pause(true);
 			option.LastUtcAppPauseTime = TimeController.GetServerOrLocalUtcTime().AddMinutes(-31);
-			option.OnApplicationPause(false);
+			EngineHost.Pause(false);
 			Assert.Equal(2, option.AppStartCounter);
 		}
+	}
+
+	[Fact]
+	public void OptionsChangedInTheMenuAreKeptByTheSaveOnPauseAndOnQuit()
+	{
+		string device = Directory.CreateTempSubdirectory().FullName;
+		OptionController Start() // a start of the game on the device's prefs
+		{
+			ResetEngine();
+			Application.persistentDataPath = device;
+			var started = Scene();
+			EngineHost.RunFrames(2);
+			return started;
+		}
+		var option = Start();
+		option.ChangeLanguage(1);
+		EngineHost.Pause(true); // and the system ends the paused app
+		option = Start();
+		Assert.Equal(("German", 1), (LocalizationManager.CurrentLanguage, option.LanguageId));
+		option.IsSaveEnergyMode = true;
+		EngineHost.Quit();
+		Assert.True(Start().IsSaveEnergyMode);
 	}
 
 	[Fact]

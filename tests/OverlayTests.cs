@@ -51,11 +51,11 @@ public class OverlayTests : EngineTest
 			screen.gameObject.AddComponent<RectTransform>().SetParent(root.transform);
 			Set(screen, "liveMissionButtons", System.Enum.GetNames(typeof(LiveMissionType)).Select(n => n == "None" ? null : new GameObject(n)).ToArray());
 		});
+		EngineHost.Frame();
 		MainUIController.OnGameScreenChanged += s => screens.Add(s.ToString());
 		GUIController.OnGamePanelOpenClose += open => panelEvents.Add(open ? "open" : "closed");
 		Application.logMessageReceived += (text, stack, type) => logs.Add(text);
 		MainUIController.Instance.OpenScreen(GameScreen.Battle);
-		EngineHost.Frame();
 	}
 
 	/// <summary>The overlay under the canvas: its panels inactive children, the kill, hint and emoji panels with their scripts.</summary>

@@ -16,6 +16,7 @@ public class ShopTests : EngineTest
 	private static readonly DateTime Noon = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
 	private readonly MainUIController ui;
 	private readonly SpecialOfferController offers;
+	private readonly UISpecialOfferAnouncer announcer;
 	private readonly List<string> log = new List<string>();
 
 	public ShopTests()
@@ -27,7 +28,9 @@ public class ShopTests : EngineTest
 		ui = Make<MainUIController>();
 		Make<IABController>();
 		offers = Make<SpecialOfferController>();
+		announcer = Announcer();
 		BillingService.AddProduct("tinyarmy.hero.1", "Hero pack", "Unlocks a hero", "4.99");
+		EngineHost.Frame();
 		MainUIController.OnRefreshScreen += Refreshed;
 	}
 
@@ -116,7 +119,7 @@ public class ShopTests : EngineTest
 	}
 
 	/// <summary>The announcer as UIFeedbackController holds it: an inactive dialog with its texts and the hero entry.</summary>
-	private UISpecialOfferAnouncer Announcer()
+	private static UISpecialOfferAnouncer Announcer()
 	{
 		var panel = Make<UISpecialOfferAnouncer>(null, false, ("textTimer", Label()), ("textDescription", Label()), ("storeEntryHero", Entry()));
 		Make<UIFeedbackController>(null, true, ("SpecialOfferAnouncer", panel.gameObject));
@@ -124,12 +127,11 @@ public class ShopTests : EngineTest
 	}
 
 	[Fact]
-	public void AnnouncerShowsTheHeroOfferAndBuyingClosesIt()
+	public void StartingAnOfferAnnouncesItAndBuyingClosesTheAnnouncer()
 	{
+		var panel = announcer;
 		offers.StartSpecialOffer(SpecialOfferType.Hero, "tinyarmy.hero.1");
 		EngineHost.RunSeconds(61f);
-		var panel = Announcer();
-		UIFeedbackController.Instance.OpenFeedbackScreen(FeedbackScreen.SpecialOfferAnnouncer);
 		Assert.Equal("Unlock Freya the Swift now at a special price! 5h 58m Hero pack, 50 Rubies", ((Text)Get(panel, "textDescription")).text + " "
 			+ ((Text)Get(panel, "textTimer")).text + " " + Shown((UIStoreEntry)Get(panel, "storeEntryHero")));
 		Buy((UIStoreEntry)Get(panel, "storeEntryHero"));
@@ -140,11 +142,10 @@ public class ShopTests : EngineTest
 	[Fact]
 	public void AnnouncerClosesWithoutAnOfferAndWhenTheOfferEnds()
 	{
-		var panel = Announcer();
+		var panel = announcer;
 		UIFeedbackController.Instance.OpenFeedbackScreen(FeedbackScreen.SpecialOfferAnnouncer);
 		Assert.False(panel.gameObject.activeSelf);
 		offers.StartSpecialOffer(SpecialOfferType.Hero, "tinyarmy.hero.1");
-		UIFeedbackController.Instance.OpenFeedbackScreen(FeedbackScreen.SpecialOfferAnnouncer);
 		Assert.True(panel.gameObject.activeSelf);
 		TimeController.Instance.SetServerTime(Noon.AddHours(6));
 		EngineHost.RunSeconds(1.01f);
@@ -157,7 +158,7 @@ public class ShopTests : EngineTest
 	{
 		offers.StartSpecialOffer(SpecialOfferType.Hero, "tinyarmy.hero.1");
 		UnityEngine.Object.Destroy(offers.gameObject);
-		EngineHost.RunSeconds(60f);
+		EngineHost.RunSeconds(59f);
 		Make<SpecialOfferController>();
 		Assert.Equal(59, (int)SpecialOfferController.ActiveSpecialOffer.TimeLeft.TotalMinutes % 60);
 		var updates = new List<string>();

@@ -39,14 +39,22 @@ public class UpgradeTests : EngineTest
 		icon.transform.SetParent(prefab.transform);
 		menus = new[] { "Skills", "Heroes", "Treasure", "Potions" }.Select(n => new GameObject(n)).ToArray();
 		menus[2].AddComponent<UiTreasureRoom>();
+		var tabs = Make<ToggleGroup>();
 		toggles = menus.Select(m => Make<Toggle>()).ToArray();
+		foreach (var t in toggles) t.group = tabs;
 		screen = Make<UIUpgradeScreen>("Upgrades", false, ("goSkillMenu", menus[0]), ("goHeroMenu", menus[1]), ("goTreasureMenu", menus[2]),
 			("goPotionMenu", menus[3]), ("toggleSkills", toggles[0]), ("toggleHeroes", toggles[1]), ("toggleTreasure", toggles[2]),
 			("togglePotions", toggles[3]), ("battleRewardAnimationPrefab", prefab.gameObject));
+		// Each tab's toggle shows its menu, as the scene binds them.
+		toggles[0].onValueChanged.AddListener(screen.ActionShowSkills);
+		toggles[1].onValueChanged.AddListener(screen.ActionShowHeros);
+		toggles[2].onValueChanged.AddListener(screen.ActionShowTreasureChamber);
+		toggles[3].onValueChanged.AddListener(screen.ActionShowPotions);
 		var screens = new GameObject[Enum.GetValues(typeof(GameScreen)).Length];
 		screens[(int)GameScreen.MainScreen] = new GameObject("Main");
 		screens[(int)GameScreen.Upgrades] = screen.gameObject;
 		mui = Make<MainUIController>(fields: ("screens", screens));
+		EngineHost.Frame();
 	}
 
 	[Fact]
@@ -58,17 +66,19 @@ public class UpgradeTests : EngineTest
 		UIUpgradeScreen.OnSkillRepairFinish += d => repaired = d;
 		var dragon = new ActiveSkillData { SkillType = ActiveSkillType.Dragon };
 
+		mui.OpenScreen(GameScreen.Upgrades, GameScreen.Potions);
+		Assert.Equal(new[] { false, false, false, true }, menus.Select(m => m.activeSelf));
 		mui.OpenScreen(GameScreen.Upgrades, GameScreen.Hero, dragon);
 		Assert.Equal(new[] { false, true, false, false }, toggles.Select(t => t.isOn));
+		Assert.Equal(new[] { false, true, false, false }, menus.Select(m => m.activeSelf));
 		Assert.Same(dragon, repaired);
 		Assert.False(result.gameObject.activeSelf);
 
-		screen.ActionShowSkills(true);
-		screen.ActionShowTreasureChamber(true);
-		screen.ActionShowPotions(true);
-		screen.ActionShowHeros(true);
-		Assert.Equal(new[] { GameScreen.SkillCardMenu, GameScreen.TreasureChamber, GameScreen.Potions, GameScreen.Hero }, tabs);
-		Assert.Equal(new[] { false, true, false, false }, menus.Select(m => m.activeSelf));
+		toggles[0].isOn = true;
+		Assert.Equal(new[] { true, false, false, false }, menus.Select(m => m.activeSelf));
+		toggles[2].isOn = true;
+		Assert.Equal(new[] { GameScreen.Potions, GameScreen.Potions, GameScreen.Hero, GameScreen.Hero, GameScreen.SkillCardMenu, GameScreen.SkillCardMenu, GameScreen.TreasureChamber }, tabs);
+		Assert.Equal(new[] { false, false, true, false }, menus.Select(m => m.activeSelf));
 		Assert.Same(screen, Get(menus[2].GetComponent<UiTreasureRoom>(), "upgradeScreen"));
 
 		screen.ActionClose();

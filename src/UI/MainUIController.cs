@@ -100,6 +100,12 @@ namespace TinyArmies.UI
 			Instance = this;
 		}
 
+		/// <summary>The menu opens on the main screen.</summary>
+		private void Start()
+		{
+			OpenScreen(GameScreen.MainScreen);
+		}
+
 		public delegate void OnPotionWheelVisibilityChangedHandler(bool visible);
 		public static event OnPotionWheelVisibilityChangedHandler OnPotionWheelVisibilityChanged;
 

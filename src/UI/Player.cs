@@ -4,7 +4,8 @@ using UnityEngine;
 namespace TinyArmies.UI
 {
 	/// <summary>
-	/// The local player: its name, kept in prefs, and its nation (set in the inspector).
+	/// The local player: its name, kept in prefs, and its nation (set in the inspector). The time of each
+	/// match, from the start of its battle timer to its stop, goes to the current hero's usage.
 	/// </summary>
 	public class Player : MonoBehaviour
 	{
@@ -38,9 +39,34 @@ namespace TinyArmies.UI
 			DailyRewardController.GiveUserReward(reward.RewardType, reward.RewardValue);
 		}
 
+		private float battleStartedAt = -1f;
+
 		void Awake()
 		{
 			Instance = this;
+		}
+
+		void OnEnable()
+		{
+			TimeController.OnTimeIsRunning += HandleOnTimeIsRunning;
+		}
+
+		void OnDisable()
+		{
+			TimeController.OnTimeIsRunning -= HandleOnTimeIsRunning;
+		}
+
+		private void HandleOnTimeIsRunning(bool isRunning)
+		{
+			if (isRunning)
+			{
+				battleStartedAt = Time.time;
+			}
+			else if (battleStartedAt >= 0f && nation.GetCurrentHero() != null)
+			{
+				PlayerStats.Instance.AddHeroTimeUsage(nation.CurrentHeroId, Mathf.RoundToInt(Time.time - battleStartedAt));
+				battleStartedAt = -1f;
+			}
 		}
 
 		public Nation CurrentNation

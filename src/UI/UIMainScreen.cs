@@ -40,6 +40,7 @@ namespace TinyArmies.UI
 
         public void ActionOpenLeague()
         {
+            MainUIController.Instance.OpenLeague();
         }
 
         public void ActionOpenClan()

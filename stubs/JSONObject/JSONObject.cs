@@ -73,6 +73,9 @@ public class JSONObject
 	public void AddField(string name, bool value) { ((JObject)token)[name] = value; }
 	public void AddField(string name, JSONObject value) { ((JObject)token)[name] = value.token; }
 
+	/// <summary>Appends to an array.</summary>
+	public void Add(JSONObject value) { ((JArray)token).Add(value.token); }
+
 	public string Print() { return token.ToString(Formatting.None); }
 
 	public override string ToString() { return Print(); }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
 
 	/// <summary>Runtime listeners are not serialized: a copy made by Instantiate starts without them.</summary>
 	[Serializable]
@@ -20,5 +21,17 @@ namespace UnityEngine.Events
 
 		/// <summary>Calls the listeners registered when the invoke starts, in order.</summary>
 		public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
+	}
+
+	/// <summary>An event with one argument, for the widgets' value changes.</summary>
+	[Serializable]
+	public class UnityEvent<T0>
+	{
+		[NonSerialized]
+		private readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
+		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
 	}
 }

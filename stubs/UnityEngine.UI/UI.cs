@@ -42,9 +42,46 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 	}
 
+	/// <summary>Keeps one of its toggles on: a toggle turned on turns the others off first.</summary>
+	public class ToggleGroup : MonoBehaviour
+	{
+		internal readonly List<Toggle> toggles = new List<Toggle>();
+	}
+
 	public class Toggle : Selectable
 	{
-		public bool isOn;
+		[Serializable]
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		/// <summary>Raised with the new value whenever isOn changes.</summary>
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		private bool on;
+		private ToggleGroup toggleGroup;
+
+		public bool isOn
+		{
+			get { return on; }
+			set
+			{
+				if (on == value) return;
+				on = value;
+				if (on && toggleGroup != null)
+					foreach (var other in toggleGroup.toggles.ToArray())
+						if (other != this) other.isOn = false;
+				onValueChanged.Invoke(on);
+			}
+		}
+
+		public ToggleGroup group
+		{
+			get { return toggleGroup; }
+			set
+			{
+				toggleGroup?.toggles.Remove(this);
+				toggleGroup = value;
+				toggleGroup?.toggles.Add(this);
+			}
+		}
 	}
 
 	public class Slider : Selectable

@@ -92,6 +92,12 @@ namespace UnityEngine
 		/// <summary>Input.GetKeyDown(key) is true during the next frame.</summary>
 		public static void PressKey(KeyCode key) { Input.Press(key); }
 
+		/// <summary>The app goes to the background (true) or comes back: OnApplicationPause(paused) to every enabled script.</summary>
+		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
+
+		/// <summary>The app quits: OnApplicationQuit to every enabled script.</summary>
+		public static void Quit() { Broadcast("OnApplicationQuit"); }
+
 		/// <summary>Makes WWW requests to URLs starting with fromPrefix go to toPrefix instead.</summary>
 		public static void MapUrl(string fromPrefix, string toPrefix) { urlMap[fromPrefix] = toPrefix; }
 
