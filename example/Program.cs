@@ -145,7 +145,7 @@ public static class Program
 		mainScreen.ActionPlay();
 		DebugController.Log("Play tapped: " + ui.CurrentGameScreen + " shown " + screens[(int)GameScreen.Waiting].activeSelf);
 		EngineHost.RunSeconds(2f);
-		DebugController.Log("Battle scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "; ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00") + " s");
+		DebugController.Log("Battle scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", screen " + ui.CurrentGameScreen + "; ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00") + " s");
 	}
 
 	/// <summary>A controller: its object kept across scene loads (under the DontDestroyOnLoad object).</summary>

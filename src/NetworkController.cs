@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -43,11 +44,23 @@ namespace TinyArmies
 
 		public PlayScene CurrentPlayScene { get; set; }
 
-		/// <summary>Joins a room on Photon (OnJoinedRoom starts the match) and loads the current play scene.</summary>
+		/// <summary>Loads the current play scene, then joins a room on Photon (OnJoinedRoom starts the match),
+		/// leaving the room of a finished match first.</summary>
 		public void JoinBattle()
 		{
+			StartCoroutine(LoadPlaySceneAndJoin());
+		}
+
+		private IEnumerator LoadPlaySceneAndJoin()
+		{
+			yield return SceneManager.LoadSceneAsync(CurrentPlayScene.ToString());
+			if (PhotonNetwork.inRoom)
+			{
+				LeaveAndJoinNewRoom(string.Empty);
+				yield break;
+			}
+			if (OnPrepareToConnectToRoom != null) OnPrepareToConnectToRoom();
 			PhotonNetwork.JoinRandomRoom();
-			SceneManager.LoadScene(CurrentPlayScene.ToString());
 		}
 
 		public delegate void OnPrepareToConnectToRoomHandler();

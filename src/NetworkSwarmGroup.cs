@@ -309,6 +309,15 @@ namespace TinyArmies
         }
 
         [PunRPC]
+        private void RequestOnFiredHeroRangeAttack(byte skillEffectType, bool isFullUpgrade)
+        {
+            if (LoggingEnabled)
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " RequestOnFiredHeroRangeAttack: " + name + ", " + skillEffectType + ", " + isFullUpgrade);
+
+            swarmGroupController.RequestOnFiredHeroRangeAttack();
+        }
+
+        [PunRPC]
         private void RequestMergeSwarms(int swarmID1, int swarmID2) { swarmGroupController.RequestMergeSwarms(swarmID1, swarmID2); }
 
         [PunRPC]

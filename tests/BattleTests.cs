@@ -187,9 +187,12 @@ public class BattleTests : EngineTest, System.IDisposable
 	}
 
 	[Fact]
-	public void TheSwordHitsEachEnemyOnceAUseWithDamageCappedByItsBoids()
+	public void TheSwordHitsEachEnemyInItsZoneOnceAUseWithDamageCappedByItsBoids()
 	{
-		var group = Group(1, new ActiveSkillData { SkillType = ActiveSkillType.Sword, Stars = 2, Damage = 30 });
+		Make<Player>();
+		Make<SkillCardController>(null, true, ("selectedSkillCards", new List<ActiveSkillData> { new ActiveSkillData { SkillType = ActiveSkillType.Sword, Stars = 2, Damage = 30, CoolDown = 1, Health = 1 } }));
+		Make<NetworkController>();
+		var group = Group(1);
 		var (own, enemy, ally) = (Swarm(group, 11, 20), Swarm(Group(2), 21, 20), Swarm(Group(3), 31, 50));
 		ally.CurrentSubSwarmState = SwarmController.SubSwarmState.ApproachingAllie;
 		var holder = Child(own.GetComponentInChildren<SwarmCenter>(), "Holder").transform; // scales with the centre
@@ -206,13 +209,17 @@ public class BattleTests : EngineTest, System.IDisposable
 		for (int i = 0; i < 3; i++) Set(sword, "colliderLevel" + (i + 1), zones[i]);
 		go.SetActive(true);
 		EngineHost.Frame();
+		PhotonNetwork.JoinRandomRoom(); // the match starts: the group takes the selected sword card
 		Assert.Equal(new Vector3(8.5f, 1, 8.5f), sword.transform.localScale); // strength 2: radius 2, (2 + 15) / 2
 		Assert.Equal(new[] { false, true, false }, levels.Select(l => l.activeSelf));
-		Raise(typeof(ActiveSkillSword), "OnUseActiveSkillSword", own, true, 2);
+		group.UseActiveSkill(ActiveSkillType.Sword);
 		Assert.Equal(new[] { false, true, false }, zones.Select(z => z.enabled));
 		Assert.Contains("Attack", fx.GetComponent<Animator>().Triggers);
 		foreach (var s in new[] { enemy, enemy, ally, own }) Trigger<SwarmCollider>(sword, "OnTriggerEnter", s);
-		Raise(typeof(ActiveSkillSword), "OnUseActiveSkillSword", own, true, 2);
+		EngineHost.Frame();
+		Assert.DoesNotContain(zones, z => z.enabled);
+		EngineHost.RunSeconds(1f);
+		group.UseActiveSkill(ActiveSkillType.Sword);
 		Trigger<SwarmCollider>(sword, "OnTriggerEnter", enemy);
 		var fights = group.GetComponent<RpcProbe>().Calls;
 		Assert.Equal(new[] { "11 21 True 20 Sword", "11 21 True 0 Sword" }, fights.Select(c => string.Join(" ", c)));

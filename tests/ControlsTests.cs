@@ -18,8 +18,8 @@ using Skill = TinyArmies.ActiveSkills.ActiveSkillData;
 /// shield and a range attack card, the hero's dragon card, the pools and controllers the buttons read.</summary>
 public class ControlsTests : EngineTest
 {
-	private static readonly System.Type Img = typeof(Image), Tmp = typeof(TextMeshProUGUI);
-	private static readonly Sprite[] Tiers = { new Sprite(), new Sprite(), new Sprite() };
+	internal static readonly System.Type Img = typeof(Image), Tmp = typeof(TextMeshProUGUI);
+	internal static readonly Sprite[] Tiers = { new Sprite(), new Sprite(), new Sprite() };
 	private readonly SwarmGroupController group;
 
 	public ControlsTests()
@@ -30,24 +30,26 @@ public class ControlsTests : EngineTest
 		Make<FXPool>(null, true, ("prefabs", new[] { null, Make<Transform>("SkillHealthFx", false).gameObject }));
 		var hero = new TinyArmies.Hero.Hero { Id = 4, ActiveHeroSkillDataId = 9 };
 		Make<TinyArmies.UI.Player>(null, true, ("nation", new TinyArmies.Player.Nation { Heroes = { hero }, CurrentHeroId = 4 }));
-		var sword = new Skill { SkillType = ActiveSkillType.Sword, Stars = 2, CoolDown = 10, Health = 200 };
-		Make<SkillCardController>(null, true, ("selectedSkillCards", new[] { sword }.ToList()),
+		var selected = new[] { new Skill { SkillType = ActiveSkillType.Sword, Stars = 2, CoolDown = 10, Health = 200 }, new Skill { SkillType = ActiveSkillType.Schild, Stars = 1 },
+			new Skill { SkillType = ActiveSkillType.RangeAttack, Stars = 1, CoolDown = 20, Health = 1 } };
+		Make<SkillCardController>(null, true, ("selectedSkillCards", selected.ToList()),
 			("heroSkillCards", new[] { new Skill { Id = 9, SkillType = ActiveSkillType.Dragon, Stars = 3, Health = 1 } }.ToList()));
-		Make<MainUIController>().OpenScreen(GameScreen.Battle);
+		Make<MainUIController>();
+		Make<NetworkController>();
 		Make<PhotonView>().gameObject.AddComponent<LiveMissionController>();
 		foreach (var t in new[] { typeof(GuiGame), typeof(InputController), typeof(AnalyticsController), typeof(SwarmsController) }) new GameObject().AddComponent(t);
 		Make<TinyArmies.Tutorial.TutorialController>().StepCount = 0;
-		group = Group(1, true, sword, new Skill { SkillType = ActiveSkillType.Schild, Stars = 1 }, new Skill { SkillType = ActiveSkillType.RangeAttack, Stars = 1, CoolDown = 20, Health = 1 });
+		group = Group(1, true);
 		group.SwarmUpgrades.CoolDown = 0.5f;
+		PhotonNetwork.JoinRandomRoom(); // the match starts: the group takes the selected cards
 	}
 
-	private static SwarmGroupController Group(int id, bool alive, params Skill[] skills)
+	private static SwarmGroupController Group(int id, bool alive)
 	{
 		var go = Make<PhotonView>(null, false, ("viewID", id * 1000 + 1)).gameObject;
 		go.transform.SetParent(SwarmsController.Instance.transform);
 		var group = go.AddComponent<SwarmGroupController>();
 		Set(group, "groupID", id);
-		Set(group, "activeSkillData", skills.ToList());
 		go.AddComponent<NetworkSwarmGroup>();
 		var swarm = Make<SwarmController>(null, false, ("swarmId", id * 10));
 		swarm.transform.SetParent(go.transform);
@@ -58,26 +60,21 @@ public class ControlsTests : EngineTest
 	}
 
 	/// <summary>A component with its parts: a type gives a new object with that component.</summary>
-	private static T Slot<T>(string name, params (string, object)[] parts) where T : Component
+	internal static T Slot<T>(string name, params (string, object)[] parts) where T : Component
 	{
 		return Make<T>(name, true, parts.Select(p => (p.Item1, p.Item2 is System.Type t ? new GameObject(p.Item1).AddComponent(t) : p.Item2)).ToArray());
 	}
 
 	/// <summary>The parts a skill button and the bomb button share.</summary>
-	private static readonly (string, object)[] Parts = { ("button", typeof(Button)), ("bgImage", Img), ("frameImage", Img),
+	internal static readonly (string, object)[] Parts = { ("button", typeof(Button)), ("bgImage", Img), ("frameImage", Img),
 		("normalImage", Img), ("fillImage", Img), ("coolDownTimerText", Tmp) };
 
-	private static T Button<T>(params (string, object)[] more) where T : UISkillButton
+	internal static T Button<T>(params (string, object)[] more) where T : UISkillButton
 	{
 		return Slot<T>(null, Parts.Concat(more).Append(("skillHealthBarImage", Img)).Append(("skillHealthBarBackgroundImage", Img)).ToArray());
 	}
 
 	private static string Timer(object button) { return F<TextMeshProUGUI>(button, "coolDownTimerText").text; }
-
-	private static void Raise(System.Type type, string evt, params object[] args)
-	{
-		((System.Delegate)type.GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke(args);
-	}
 
 	private ActiveSkillState State(ActiveSkillType type) { return group.GetActiveSkill(type).GetActiveSkillState(); }
 
@@ -108,7 +105,7 @@ public class ControlsTests : EngineTest
 		Assert.Equal((ActiveSkillState.CanUse, true, false), (State(ActiveSkillType.Sword), enabled.enabled, fill.gameObject.activeSelf));
 		var broken = Button<UISkillShieldButton>();
 		Group(2, true).RequestDestroyOnMerge(1, Vector3.zero, SwarmController.HitByType.Direct, false);
-		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
+		GuiGame.Instance.ActionOpenPotionWheel();
 		EngineHost.RunSeconds(0.3f);
 		Assert.Equal((0.6f, 1, 0.5f), (R(health.fillAmount), health.transform.childCount, I(button, "normalImage").color.a));
 		// The sword card's health leaves the shield button's tier alone (it took the sword's before).
@@ -166,14 +163,14 @@ public class ControlsTests : EngineTest
 		var potionWheel = Make<UIPotionWheel>(null, false, ("potionWheelItems", items), ("potionWheel", wheel), ("darkBackground", dark));
 		potionWheel.transform.SetParent(new GameObject("Canvas").transform);
 		potionWheel.gameObject.SetActive(true);
-		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
+		GuiGame.Instance.ActionOpenPotionWheel();
 		EngineHost.RunSeconds(0.5f);
 		var counts = items.Select(i => (F<TextMeshProUGUI>(i, "potionCounterText").text, F<Button>(i, "button").enabled, I(i, "potionImage").color.r));
 		Assert.Equal(new[] { ("2", true, 1f), ("0", false, 0f) }, counts.ToArray());
 		items[0].ActionOnPotionTapped();
 		EngineHost.RunSeconds(0.5f);
 		Assert.Equal((1, 1, false, false), (PlayerPrefs.GetInt("Potions.Attack"), PlayerPrefs.GetInt("PotionEffectUsage.Attack"), wheel.activeSelf, dark.activeSelf));
-		Raise(typeof(MainUIController), "OnPotionWheelVisibilityChanged", true);
+		GuiGame.Instance.ActionOpenPotionWheel();
 		Make<LeaderboardController>().AddScoreToPlayer(2, "", 1, 0, 0, Balancing.Instance.PointsNeededToWinRound, LeaderboardController.PointIncreaseSource.Mercenary);
 		EngineHost.RunSeconds(0.5f);
 		Assert.False(wheel.activeSelf);

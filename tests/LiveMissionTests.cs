@@ -82,7 +82,6 @@ public class LiveMissionTests : EngineTest
 		var camp = go.AddComponent<MercenaryCamp>();
 		Set(camp, "uiConquerObject", ui);
 		go.SetActive(true);
-		camp.SetIndicatorActivity(true);
 		return camp;
 	}
 
@@ -143,13 +142,16 @@ public class LiveMissionTests : EngineTest
 	{
 		var c = Controller(true, LiveMissionType.CampRace, 300, 2);
 		var field = Make<BattlefieldInfo>();
-		var (seven, eight) = (Camp(field, 7), Camp(field, 8));
+		var (seven, eight, nine) = (Camp(field, 7), Camp(field, 8), Camp(field, 9));
 		var (mine, remote) = (Swarm(Group(1), 11), Swarm(Group(2, 2), 21));
-		EngineHost.RunSeconds(41f);
+		var indicators = new[] { seven, eight, nine }.Select(camp => camp.GetComponent<IndicatorPositionReporter>()).ToArray();
+		EngineHost.RunSeconds(39f);
+		Assert.DoesNotContain(indicators, i => i.enabled);
+		EngineHost.RunSeconds(2f);
+		Assert.All(indicators, i => Assert.True(i.enabled)); // the race shows the camps
 		seven.SendMessage("OnTriggerEnter", mine);
 		eight.SendMessage("OnTriggerEnter", remote);
 		EngineHost.RunSeconds(11f);
-		var indicators = new[] { seven, eight }.Select(camp => camp.GetComponent<IndicatorPositionReporter>()).ToArray();
 		Assert.Equal(("1:1 2:0", false, true), (Score(c), indicators[0].enabled, indicators[1].enabled)); // group 2's owner sends its own
 		c.SendOnLiveMissionCampRaceConquerEvent(LiveMissionType.CampRace, 2, 8); // as group 2's client does
 		eight.SendMessage("OnTriggerExit", remote);
@@ -158,6 +160,7 @@ public class LiveMissionTests : EngineTest
 		eight.SendMessage("OnTriggerEnter", mine);
 		EngineHost.RunSeconds(11f);
 		Assert.Equal(new[] { "start CampRace", "end Ann 1" }, log);
+		Assert.DoesNotContain(indicators, i => i.enabled);
 	}
 
 	[Fact]

@@ -103,9 +103,9 @@ public class MainMenuTests : EngineTest
 		bool started = false;
 		NetworkController.OnMatchStated += () => started = true;
 		main.ActionPlay();
-		Assert.Equal((GameScreen.Waiting, true, true), (mui.CurrentGameScreen, screens[(int)GameScreen.Waiting].activeSelf, started));
-		EngineHost.Frame();
-		Assert.Equal("Winter_scene", SceneManager.GetActiveScene().name);
+		Assert.Equal((GameScreen.Waiting, true, false), (mui.CurrentGameScreen, screens[(int)GameScreen.Waiting].activeSelf, started));
+		EngineHost.RunFrames(2); // the play scene loads, then the room is joined
+		Assert.Equal(("Winter_scene", true), (SceneManager.GetActiveScene().name, started));
 	}
 
 	[Fact]

@@ -12,13 +12,6 @@ using Xunit;
 /// and group 2 (swarm 21); the view's copy on the other side receives what goes to Others.</summary>
 public class NetworkTests : EngineTest
 {
-	/// <summary>Stands for the range attack skill that receives the fired attack beside the group.</summary>
-	public class RangeAttackProbe : MonoBehaviour
-	{
-		public string Fired;
-		[PunRPC] private void RequestOnFiredHeroRangeAttack(byte type, bool full) { Fired = type + " " + full; }
-	}
-
 	public NetworkTests()
 	{
 		Make<Balancing>(null, true, ("dontUpdateBalancing", true));
@@ -40,7 +33,6 @@ public class NetworkTests : EngineTest
 		(view.viewID, view.ownerId) = (id * 1000 + 1, owner);
 		Set(go.AddComponent<SwarmGroupController>(), "groupID", id);
 		go.AddComponent<NetworkSwarmGroup>().LoggingEnabled = logging;
-		go.AddComponent<RangeAttackProbe>();
 		foreach (int s in swarmIds)
 		{
 			var swarm = new GameObject("Swarm" + s);
@@ -86,8 +78,10 @@ public class NetworkTests : EngineTest
 		Assert.All(both, g => Assert.Equal((new Vector3(3, 0, 4), true), (g.MoveTarget, g.IsMoving)));
 		net.SendOnSwarmStop(new Vector3(5, 1, 6));
 		Assert.All(both, g => Assert.Equal((new Vector3(5, 0, 6), false), (g.MoveTarget, g.IsMoving)));
+		var fired = new System.Collections.Generic.List<(Vector3, int)>();
+		ActiveSkillRangeAttack.OnRangeAttackFired += (origin, group, mine, player) => fired.Add((origin, group));
 		net.SendFireHeroRangeAttack(3, true);
-		Assert.All(both, g => Assert.Equal("3 True", g.GetComponent<RangeAttackProbe>().Fired));
+		Assert.Equal(new[] { (new Vector3(11, 0, 0), 1), (new Vector3(11, 0, 0), 1) }, fired); // the hero's shot from swarm 11, on both sides
 		Update(here, (11, 33, 2f));
 		net.SendGroupUpdate(Package(here), NetworkSwarmGroup.RequestType.Update);
 		Assert.Equal("21:20 11:33(2.0, 0.0, 2.0) 12:20", Swarms(there));

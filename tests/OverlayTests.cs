@@ -73,7 +73,7 @@ public class OverlayTests : EngineTest
 
 	private static GameObject Panel(Component c, string field) { return (GameObject)Get(c, field); }
 
-	private static T Build<T>(bool active = true) where T : Component
+	internal static T Build<T>(bool active = true) where T : Component
 	{
 		var c = Make<T>(null, false);
 		Fill(c);
@@ -174,7 +174,7 @@ public class OverlayTests : EngineTest
 		gui.StartGameUI();
 		EngineHost.RunSeconds(2.2f);
 		gui.ActionContinueBattle();
-		Assert.Equal((1, "Waiting", true, true), (GameController.Instance.GamePoints, screens.Last(), PhotonNetwork.inRoom, GuiGame.Instance.gameObject.activeSelf));
+		Assert.Equal((1, "Waiting Battle", true, true), (GameController.Instance.GamePoints, string.Join(" ", screens.TakeLast(2)), PhotonNetwork.inRoom, GuiGame.Instance.gameObject.activeSelf));
 		Assert.Equal("3", Countdown);
 		EngineHost.RunSeconds(3.1f);
 		Assert.Equal(("-", true), (Countdown, GuiGame.Instance.InGameButtonsAvailable));

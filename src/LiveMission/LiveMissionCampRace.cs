@@ -51,12 +51,16 @@ namespace TinyArmies.LiveMission
 
             ConquerObject.ConquerObject.OnObjectSuccessfulConquered += HandleOnObjectSuccessfulConquered;
 
+            SetMercenaryCampIndicatorsActivity(true);
+
             base.StartLiveMission(setEndTime);
         }
 
         public override void Destroy()
         {
             ConquerObject.ConquerObject.OnObjectSuccessfulConquered -= HandleOnObjectSuccessfulConquered;
+
+            SetMercenaryCampIndicatorsActivity(false);
 
             base.Destroy();
         }
@@ -66,6 +70,17 @@ namespace TinyArmies.LiveMission
             ConquerObject.ConquerObject.OnObjectSuccessfulConquered -= HandleOnObjectSuccessfulConquered;
 
             base.FinishMission(winnerID);
+        }
+
+        /// <summary>
+        /// The camps' indicators show while the race runs (on every client; the master ends it everywhere).
+        /// </summary>
+        private static void SetMercenaryCampIndicatorsActivity(bool setToActive)
+        {
+            foreach (int photonViewID in BattlefieldInfo.Instance.GetMercenaryCampPhotonViewIDs())
+            {
+                BattlefieldInfo.Instance.SetMercenaryCampIndicatorActivity(photonViewID, setToActive);
+            }
         }
 
         protected override void Evaluate()

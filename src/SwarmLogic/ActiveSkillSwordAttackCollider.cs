@@ -151,6 +151,7 @@ namespace TinyArmies.SwarmLogic
 				return;
 			}
 
+			activeSwordSkill = CurrentSwarmController.ParentGroup.GetActiveSkill(ActiveSkills.ActiveSkillType.Sword);
 			swordAttackFx.Init(activeSkillData.Stars);
 		}
 

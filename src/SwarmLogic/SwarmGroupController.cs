@@ -77,6 +77,7 @@ namespace TinyArmies.SwarmLogic
 
         private void OnEnable()
         {
+            NetworkController.OnMatchStated += HandleOnMatchStated;
             SwarmController.OnSwarmDestroyed += HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat += HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
@@ -85,10 +86,31 @@ namespace TinyArmies.SwarmLogic
 
         private void OnDisable()
         {
+            NetworkController.OnMatchStated -= HandleOnMatchStated;
             SwarmController.OnSwarmDestroyed -= HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat -= HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
             SwarmsController.SwarmGroupActivationChanged(groupID, false);
+        }
+
+        /// <summary>
+        /// As a match starts, the local player's group takes the skill cards the player selected and the
+        /// skill of the player's current hero.
+        /// </summary>
+        private void HandleOnMatchStated()
+        {
+            if (this != Instance)
+                return;
+            activeSkills.Clear();
+            foreach (ActiveSkillData data in SkillCardController.Instance.GetCurrentSelectedSkillCards())
+            {
+                activeSkills.Add(new ActiveSkill(data));
+            }
+            Hero.Hero hero = UI.Player.Instance.CurrentNation.GetCurrentHero();
+            ActiveSkillData heroSkillData = hero != null ? SkillCardController.Instance.GetHeroSkillDataById(hero.GetActiveHeroSkillDataId()) : null;
+            activeHeroSkill = heroSkillData != null ? new ActiveSkill(heroSkillData) : null;
+            ActiveSkill sword = GetActiveSkill(ActiveSkillType.Sword);
+            ActiveSkillSword.Init(groupID, sword != null ? sword.GetActiveSkillData() : null);
         }
 
         private void HandleOnPlayerBecomeGoldenGoat(int playerId)
@@ -142,15 +164,19 @@ namespace TinyArmies.SwarmLogic
         }
 
         /// <summary>
-        /// Uses the group's skill of that type if it can be used: it cools down for its CoolDown times
-        /// SwarmUpgrades.CoolDown seconds. The range attack is aimed first (used again while aimed: given
-        /// up) and cools down once fired.
+        /// Uses the group's skill of that type (a card's, else the hero's) if it can be used: it cools down
+        /// for its CoolDown times SwarmUpgrades.CoolDown seconds; the sword strikes. The range attack is
+        /// aimed first (used again while aimed: given up) and cools down once fired.
         /// </summary>
         public void UseActiveSkill(ActiveSkillType skillType)
         {
             ActiveSkill skill = GetActiveSkill(skillType);
+            if (skill == null && activeHeroSkill != null && activeHeroSkill.GetActiveSkillData().SkillType == skillType)
+                skill = activeHeroSkill;
             if (skill == null || skill.GetActiveSkillState() != ActiveSkillState.CanUse)
                 return;
+            if (skillType == ActiveSkillType.Sword)
+                StartCoroutine(ActiveSkillSword.Strike(this, skill.GetActiveSkillData().Stars));
             if (skillType != ActiveSkillType.RangeAttack)
                 StartCoroutine(CoolDown(skill, skill.GetActiveSkillData().CoolDown));
             else if (aimedRangeAttack == null)
@@ -286,6 +312,15 @@ namespace TinyArmies.SwarmLogic
             defender.BoidCount -= damage;
             if (fightType == SwarmController.FightType.Direct)
                 attacker.BoidCount -= damage;
+        }
+
+        /// <summary>
+        /// The group's hero fires its range attack, from the group's first swarm.
+        /// </summary>
+        public void RequestOnFiredHeroRangeAttack()
+        {
+            SwarmController swarm = GetComponentInChildren<SwarmController>();
+            ActiveSkillRangeAttack.Fire(this, swarm != null ? swarm.transform.position : transform.position);
         }
 
         public void RequestPowerUpUsed(PowerUp.PowerUpType powerUpType)

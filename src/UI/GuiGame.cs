@@ -59,6 +59,12 @@ namespace TinyArmies.UI
 			Invoke("HideFeedbackText", FeedbackSeconds);
 		}
 
+		/// <summary>The potion button opens the potion wheel.</summary>
+		public void ActionOpenPotionWheel()
+		{
+			MainUIController.Instance.ShowPotionWheel();
+		}
+
 		public bool IsPotionWheelOpen()
 		{
 			return potionWheelOpen;

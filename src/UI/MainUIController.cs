@@ -88,7 +88,7 @@ namespace TinyArmies.UI
 			waitingSpinner.SetActive(active);
 		}
 
-		/// <summary>Shows the waiting screen while NetworkController joins a battle.</summary>
+		/// <summary>Shows the waiting screen while NetworkController joins a battle (the battle screen follows as the match starts).</summary>
 		public void CheckAndStartBattle()
 		{
 			OpenScreen(GameScreen.Waiting);
@@ -106,11 +106,34 @@ namespace TinyArmies.UI
 			OpenScreen(GameScreen.MainScreen);
 		}
 
+		private void OnEnable()
+		{
+			NetworkController.OnMatchStated += HandleOnMatchStated;
+		}
+
+		private void OnDisable()
+		{
+			NetworkController.OnMatchStated -= HandleOnMatchStated;
+		}
+
+		/// <summary>A match has started: its battle screen opens.</summary>
+		private void HandleOnMatchStated()
+		{
+			OpenScreen(GameScreen.Battle);
+		}
+
 		public delegate void OnPotionWheelVisibilityChangedHandler(bool visible);
 		public static event OnPotionWheelVisibilityChangedHandler OnPotionWheelVisibilityChanged;
 
 		/// <summary>Set as the player leaves a match with the button (for the skill card menu's repair check, which is not in this code).</summary>
 		public bool CheckRepairAtSkillCardMenu { get; set; }
+
+		/// <summary>The battle screen's potion button opens the wheel.</summary>
+		public void ShowPotionWheel()
+		{
+			if (OnPotionWheelVisibilityChanged != null)
+				OnPotionWheelVisibilityChanged(true);
+		}
 
 		public void HidePotionWheel()
 		{

@@ -40,8 +40,8 @@ public static partial class PhotonNetwork
 		Reset();
 	}
 
-	/// <summary>A fresh offline room: player 1 (with a new user id) alone in it and its master; no region
-	/// pings, no connection, a new peer.</summary>
+	/// <summary>A fresh offline client: player 1 (with a new user id), the master, in no room until it joins one;
+	/// no region pings, no connection, a new peer.</summary>
 	private static void Reset()
 	{
 		views.Clear();
@@ -49,7 +49,7 @@ public static partial class PhotonNetwork
 		player = new PhotonPlayer(1, Guid.NewGuid().ToString());
 		players.Add(player);
 		masterClient = player;
-		inRoom = true;
+		inRoom = false;
 		RegionPings.Clear();
 		Disconnect();
 		networkingPeer = new ExitGames.Client.Photon.PhotonPeer();

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TinyArmies;
+using TinyArmies.ActiveSkills;
+using TinyArmies.FX;
+using TinyArmies.Game;
+using TinyArmies.Mission;
+using TinyArmies.SwarmLogic;
+using TinyArmies.Tutorial;
+using TinyArmies.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Skill = TinyArmies.ActiveSkills.ActiveSkillData;
+
+/// <summary>A match from the main menu's Play, past the tutorial. The menu's controllers are kept across scene loads (the
+/// player's hero 4 with its dragon card, the selected sword card); the play scene's builder makes the overlay under a
+/// canvas, the countdown and the swarms: the local group 1 and Rex's group 2, a swarm each; the game UI scene's builder
+/// makes the game screen with the sword and the dragon button.</summary>
+public class MatchTests : EngineTest
+{
+	private readonly PhotonPlayer rex = PhotonNetwork.AddOtherPlayer(2);
+	private readonly List<string> logs = new List<string>(), errors = new List<string>(), screens = new List<string>();
+	private UISkillButton sword, dragon;
+
+	public MatchTests()
+	{
+		PlayerPrefs.SetInt("TutorialStep", 8);
+		rex.NickName = "Rex";
+		Application.logMessageReceived += (text, stack, type) => (type == LogType.Log ? logs : errors).Add(text);
+		var menu = Make<DontDestroyOnLoad>("Menu").transform;
+		void Kept(Component c) { c.transform.SetParent(menu); }
+		Kept(Make<Balancing>(null, true, ("dontUpdateBalancing", true)));
+		foreach (var t in new[] { typeof(GameState), typeof(TutorialController), typeof(NetworkController), typeof(TimeController), typeof(MissionController),
+			typeof(LeaderboardController), typeof(GameController), typeof(InputController), typeof(AnalyticsController), typeof(UISkillButtonController) })
+			Kept(new GameObject(t.Name).AddComponent(t));
+		var pool = Make<SpritePool>();
+		foreach (var f in typeof(SpritePool).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(pool, ControlsTests.Tiers);
+		Kept(pool);
+		Kept(Make<FXPool>(null, true, ("prefabs", new[] { null, Make<Transform>("SkillHealthFx", false).gameObject })));
+		var hero = new TinyArmies.Hero.Hero { Id = 4, ActiveHeroSkillDataId = 9 };
+		Kept(Make<Player>(null, true, ("nation", new TinyArmies.Player.Nation { Heroes = { hero }, CurrentHeroId = 4 })));
+		Kept(Make<SkillCardController>(null, true, ("selectedSkillCards", new List<Skill> { new Skill { SkillType = ActiveSkillType.Sword, Stars = 2, CoolDown = 10, Health = 200 } }),
+			("heroSkillCards", new List<Skill> { new Skill { Id = 9, SkillType = ActiveSkillType.Dragon, Stars = 3, CoolDown = 6, Health = 400 } })));
+		Kept(OverlayTests.Build<UIFeedbackController>());
+		var screenObjects = System.Enum.GetNames(typeof(GameScreen)).Select(n => new GameObject(n)).ToArray();
+		foreach (var s in screenObjects) s.transform.SetParent(menu);
+		Kept(Make<MainUIController>(null, true, ("screens", screenObjects)));
+		EngineHost.RegisterScene("Grassland_scene", () =>
+		{
+			OverlayTests.Overlay(new GameObject("Canvas").AddComponent<RectTransform>());
+			OverlayTests.Build<LogoAnimationCanvas>();
+			var swarms = Make<SwarmsController>();
+			Group(swarms, 1, 0);
+			Group(swarms, 2, 2);
+		});
+		EngineHost.RegisterScene("GameUI_Scene", () =>
+		{
+			var root = new GameObject("GameUI") { tag = "GameScreen" };
+			root.AddComponent<SceneChildActivator>();
+			var screen = OverlayTests.Build<GuiGame>(false);
+			screen.gameObject.AddComponent<RectTransform>().SetParent(root.transform);
+			var buttons = ((GameObject)Get(screen, "inGameButtons")).transform;
+			(sword = ControlsTests.Button<UISkillSwordButton>()).transform.SetParent(buttons);
+			(dragon = ControlsTests.Button<UISkillDragonButton>()).transform.SetParent(buttons);
+		});
+		EngineHost.Frame();
+		MainUIController.OnGameScreenChanged += s => screens.Add(s.ToString());
+	}
+
+	/// <summary>A group (view id * 1000 + 1, owned by that player) with its swarm id * 10 of 20 boids at (id * 10, 0, 0).</summary>
+	private static SwarmGroupController Group(Component swarms, int id, int owner)
+	{
+		var go = new GameObject("Group" + id);
+		go.transform.SetParent(swarms.transform);
+		go.SetActive(false);
+		var view = go.AddComponent<PhotonView>();
+		(view.viewID, view.ownerId) = (id * 1000 + 1, owner);
+		Set(go.AddComponent<SwarmGroupController>(), "groupID", id);
+		go.AddComponent<NetworkSwarmGroup>();
+		var swarm = new GameObject("Swarm" + id * 10);
+		swarm.transform.SetParent(go.transform);
+		new GameObject("Center").AddComponent<SwarmCenter>().transform.SetParent(swarm.transform);
+		var c = swarm.AddComponent<SwarmController>();
+		(c.BoidCount, c.transform.position) = (20, new Vector3(id * 10, 0, 0));
+		Set(c, "swarmId", id * 10);
+		go.SetActive(true);
+		return go.GetComponent<SwarmGroupController>();
+	}
+
+	private static string Timer(UISkillButton button) { return ((TextMeshProUGUI)Get(button, "coolDownTimerText")).text; }
+
+	private static Sprite Tier(UISkillButton button) { return ((Image)Get(button, "bgImage")).sprite; }
+
+	/// <summary>The main screen's Play, then the play scene's load and the join.</summary>
+	private static void Play()
+	{
+		MainUIController.Instance.CheckAndStartBattle();
+		EngineHost.RunFrames(2);
+	}
+
+	[Fact]
+	public void PlayOpensTheBattleWithItsGameUiAndThePlayersSkillsAndPlayAfterAFinishedMatchJoinsANewRoom()
+	{
+		Play();
+		Assert.Equal(("Grassland_scene", "Waiting Battle", true), (SceneManager.GetActiveScene().name, string.Join(" ", screens), PhotonNetwork.inRoom));
+		EngineHost.RunSeconds(3.1f); // the game UI comes after 2 s, the countdown ends after 3 s
+		Assert.True(GuiGame.Instance.InGameButtonsAvailable);
+		Assert.Empty(errors);
+		Assert.Equal((ControlsTests.Tiers[1], ControlsTests.Tiers[2]), (Tier(sword), Tier(dragon))); // the sword card's 2 stars, the hero's 3
+		dragon.UseButton();
+		EngineHost.RunSeconds(1f);
+		Assert.Equal((ActiveSkillState.CoolDown, "5"), (SwarmGroupController.Instance.GetActiveHeroSkill().GetActiveSkillState(), Timer(dragon)));
+
+		MainUIController.Instance.OpenScreen(GameScreen.MainScreen); // back from the treasure chamber, the room still joined
+		Play();
+		Assert.Equal(("Battle", 1, 2), (screens.Last(), logs.Count(l => l == "Photon: left the room"), logs.Count(l => l == "Photon: joined a room")));
+	}
+}
