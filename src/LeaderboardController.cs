@@ -7,13 +7,13 @@ using UnityEngine;
 namespace TinyArmies
 {
 	/// <summary>
-	/// The match's leaderboard: each player's (or bot's) points by id. The first to reach
+	/// The match's leaderboard: each player's (or bot's) points by id, PointsPerKill for each kill. The first to reach
 	/// Balancing.PointsNeededToWinRound wins the round (not in endless play). What the local player
 	/// scores and collects counts for the session in GameController.
 	/// </summary>
 	public class LeaderboardController : MonoBehaviour
 	{
-		public enum PointIncreaseSource { Mercenary }
+		public enum PointIncreaseSource { Mercenary, Kill }
 
 		public static LeaderboardController Instance;
 
@@ -56,6 +56,24 @@ namespace TinyArmies
 		private void Awake()
 		{
 			Instance = this;
+		}
+
+		private void OnEnable()
+		{
+			SwarmGroupController.OnPlayerKilled += HandleOnPlayerKilled;
+		}
+
+		private void OnDisable()
+		{
+			SwarmGroupController.OnPlayerKilled -= HandleOnPlayerKilled;
+		}
+
+		/// <summary>A kill gives the winner (a player, or a bot known by its group's name) PointsPerKill and counts it.</summary>
+		private void HandleOnPlayerKilled(int victimId, int killerId, bool victimWasPlayer, SwarmController.HitByType hitByType)
+		{
+			PhotonPlayer killer = Array.Find(PhotonNetwork.playerList, p => p.ID == killerId);
+			string userId = killer != null ? killer.UserId : SwarmsController.Instance.GetSwarmGroupByID(killerId).name;
+			AddScoreToPlayer(killerId, userId, 1, 0, 0, Balancing.Instance.PointsPerKill, PointIncreaseSource.Kill);
 		}
 	}
 }

@@ -123,8 +123,11 @@ namespace TinyArmies
 			}
 		}
 
+		/// <summary>A player in a league team tells the room its team ("Team", the team's id).</summary>
 		void OnJoinedRoom()
 		{
+			if (LeagueController.LeagueJoinedTeamId != -1)
+				PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "Team", LeagueController.LeagueJoinedTeamId } });
 			if (OnMatchStated != null) OnMatchStated();
 		}
 	}

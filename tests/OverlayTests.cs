@@ -24,12 +24,13 @@ public class OverlayTests : EngineTest
 	private readonly GUIController gui;
 	private readonly UIFeedbackController feedback;
 	private readonly SwarmGroupController enemy;
-	private readonly PhotonPlayer rex = PhotonNetwork.AddOtherPlayer(2);
+	private readonly PhotonPlayer rex;
 	private readonly List<string> screens = new List<string>(), panelEvents = new List<string>(), logs = new List<string>();
 
 	public OverlayTests()
 	{
 		PlayerPrefs.SetInt("TutorialStep", 8);
+		rex = PhotonNetwork.AddOtherPlayer(2);
 		rex.NickName = "Rex";
 		Make<Balancing>(null, true, ("dontUpdateBalancing", true));
 		foreach (var t in new[] { typeof(GameState), typeof(TutorialController), typeof(MainUIController), typeof(NetworkController), typeof(TimeController), typeof(MissionController),
@@ -64,7 +65,12 @@ public class OverlayTests : EngineTest
 		var gui = Build<GUIController>(false);
 		gui.transform.SetParent(canvas);
 		Fill(Panel(gui, "panelKilled").AddComponent<SetKilledByName>());
-		Fill(Panel(gui, "panelKilledBy").AddComponent<UIKilledBy>());
+		var killedBy = Panel(gui, "panelKilledBy").AddComponent<UIKilledBy>();
+		Fill(killedBy);
+		var membership = Build<UILeagueTeamMembership>();
+		membership.transform.SetParent(killedBy.transform);
+		Set(membership, "teamNameText", new GameObject("TeamName").AddComponent<TMPro.TextMeshProUGUI>());
+		Set(killedBy, "leagueTeamMembership", membership);
 		Fill(Panel(gui, "panelHint").AddComponent<GUIHintPanel>());
 		Panel(gui, "panelEmojiReaction").AddComponent<UIShowEmojiReactionButtons>();
 		gui.gameObject.SetActive(true);
@@ -98,6 +104,8 @@ public class OverlayTests : EngineTest
 	{
 		var group = Make<SwarmGroupController>("Group" + id, false, ("groupID", id));
 		group.transform.SetParent(swarms.transform);
+		group.gameObject.AddComponent<PhotonView>().viewID = id * 1000 + 1;
+		group.gameObject.AddComponent<NetworkSwarmGroup>();
 		Make<SwarmController>(null, false).transform.SetParent(group.transform);
 		group.gameObject.SetActive(true);
 		return group;
@@ -138,10 +146,9 @@ public class OverlayTests : EngineTest
 		EngineHost.RunSeconds(0.2f);
 		Assert.Equal("Critical hit!", Feedback);
 
-		gui.ShowKilledPlayer("Rex");
-		SwarmGroupController.Instance.RequestDestroyOnMerge(2, Vector3.zero, SwarmController.HitByType.Direct, false);
+		enemy.RequestDestroyOnMerge(1, Vector3.zero, SwarmController.HitByType.Direct, false); // the player's army takes Rex's
+		SwarmGroupController.Instance.RequestDestroyOnMerge(2, Vector3.zero, SwarmController.HitByType.Direct, false); // and Rex's the player's
 		Assert.True(Panel("panelDeathVignette").activeSelf && !gui.PanelLeaderboard.activeSelf);
-		gui.ShowKilledByAndRespawnDelayed(rex, enemy);
 		var (killed, killedBy) = (Panel("panelKilled").GetComponent<SetKilledByName>(), Panel("panelKilledBy").GetComponent<UIKilledBy>());
 		Assert.Equal(("Rex", "Rex", Red, false), (TextOf(killed, "killedByText").text, TextOf(killedBy, "enemyNameText").text, TextOf(killedBy, "enemyNameText").color, screen.activeSelf));
 		killed.ActionSkip();

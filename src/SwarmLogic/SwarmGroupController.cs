@@ -78,6 +78,7 @@ namespace TinyArmies.SwarmLogic
         private void OnEnable()
         {
             NetworkController.OnMatchStated += HandleOnMatchStated;
+            UI.GUIController.OnShowInGameUI += HandleOnShowInGameUI;
             SwarmController.OnSwarmDestroyed += HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat += HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
@@ -87,6 +88,7 @@ namespace TinyArmies.SwarmLogic
         private void OnDisable()
         {
             NetworkController.OnMatchStated -= HandleOnMatchStated;
+            UI.GUIController.OnShowInGameUI -= HandleOnShowInGameUI;
             SwarmController.OnSwarmDestroyed -= HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat -= HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
@@ -111,6 +113,21 @@ namespace TinyArmies.SwarmLogic
             activeHeroSkill = heroSkillData != null ? new ActiveSkill(heroSkillData) : null;
             ActiveSkill sword = GetActiveSkill(ActiveSkillType.Sword);
             ActiveSkillSword.Init(groupID, sword != null ? sword.GetActiveSkillData() : null);
+            startPosition = Helpers.Vector3ToVector2(GetComponentsInChildren<SwarmController>(true)[0].transform.position);
+        }
+
+        private Vector2 startPosition;
+
+        /// <summary>
+        /// The game UI is back after the respawn countdown: the local player's dead group respawns, with its
+        /// hero, where it started the match.
+        /// </summary>
+        private void HandleOnShowInGameUI(bool afterRespawn)
+        {
+            if (this == Instance && !IsAlive())
+            {
+                GetComponent<NetworkSwarmGroup>().SendRespawn(startPosition, 0, (byte)UI.Player.Instance.CurrentNation.CurrentHeroId, false);
+            }
         }
 
         private void HandleOnPlayerBecomeGoldenGoat(int playerId)
@@ -264,7 +281,8 @@ namespace TinyArmies.SwarmLogic
         }
 
         /// <summary>
-        /// A swarm of the group goes: merged into another (no death marker) or killed.
+        /// A swarm of the group goes: merged into another (no death marker) or killed. When it was the
+        /// last, the group was killed by the group that fought it last.
         /// </summary>
         public void RequestDeactivateSwarm(int swarmID, bool isSwarmMerge, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
         {
@@ -273,7 +291,15 @@ namespace TinyArmies.SwarmLogic
                 swarm.gameObject.SetActive(false);
             else
                 swarm.Deactivate();
+            if (!IsAlive())
+            {
+                LastDeath = (lastAttackerId, swarm.transform.position, hitByType, isLastManStandingRespawnKill);
+                if (OnPlayerKilled != null)
+                    OnPlayerKilled(groupID, lastAttackerId, IsPlayerGroup(), hitByType);
+            }
         }
+
+        private int lastAttackerId;
 
         /// <summary>
         /// The group's first swarm comes back at pos with the boids of its legion (1..3; none:
@@ -302,12 +328,13 @@ namespace TinyArmies.SwarmLogic
         /// <summary>
         /// This group's swarm 1 fights swarm 2 of the battle: swarm 2 loses damageOverride boids when
         /// one is given, else as many as the smaller swarm has, at most all it has; in a direct
-        /// fight swarm 1 loses as many.
+        /// fight swarm 1 loses as many. Swarm 2's group notes this group as its last attacker.
         /// </summary>
         public void RequestFightSwarms(int swarmID1, int swarmID2, bool isSwarmStunned, int damageOverride, SwarmController.FightType fightType)
         {
             SwarmsController swarms = transform.parent.GetComponent<SwarmsController>();
             SwarmController attacker = swarms.GetSwarmControllerOfSwarmId(swarmID1), defender = swarms.GetSwarmControllerOfSwarmId(swarmID2);
+            defender.ParentGroup.lastAttackerId = groupID;
             int damage = Mathf.Min(damageOverride >= 0 ? damageOverride : attacker.BoidCount, defender.BoidCount);
             defender.BoidCount -= damage;
             if (fightType == SwarmController.FightType.Direct)

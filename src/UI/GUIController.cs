@@ -569,6 +569,16 @@ namespace TinyArmies.UI
 			{
 				panelGameUI.SetActive(false);
 			}
+			// The killer's player is null for a bot; the killed one's name is its group's for a bot.
+			if (id == PhotonNetwork.player.ID)
+			{
+				ShowKilledByAndRespawnDelayed(System.Array.Find(PhotonNetwork.playerList, p => p.ID == winnerId), SwarmsController.Instance.GetSwarmGroupByID(winnerId));
+			}
+			else if (winnerId == PhotonNetwork.player.ID)
+			{
+				PhotonPlayer killed = System.Array.Find(PhotonNetwork.playerList, p => p.ID == id);
+				ShowKilledPlayer(killed != null ? killed.NickName : SwarmsController.Instance.GetSwarmGroupByID(id).name);
+			}
 		}
 
 		private void HandleOnRoundFinished(PhotonPlayer playerWhoWon)

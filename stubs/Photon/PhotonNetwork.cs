@@ -26,6 +26,12 @@ public class PhotonPlayer
 		ID = id;
 		UserId = userId;
 	}
+
+	/// <summary>Sets the player's properties; the other clients see them (the clients in this process share the player).</summary>
+	public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
+	{
+		foreach (var property in propertiesToSet) CustomProperties[property.Key] = property.Value;
+	}
 }
 
 public static partial class PhotonNetwork
