@@ -7,9 +7,9 @@ using UnityEngine;
 namespace TinyArmies
 {
 	/// <summary>
-	/// The match's leaderboard: each player's (or bot's) points by id, PointsPerKill for each kill. The first to reach
-	/// Balancing.PointsNeededToWinRound wins the round (not in endless play). What the local player
-	/// scores and collects counts for the session in GameController.
+	/// The match's leaderboard: each player's (or bot's) points by id, PointsPerKill for each kill. The
+	/// first to reach Balancing.PointsNeededToWinRound wins the round (not in endless play). What the
+	/// local player scores and collects counts for the session in GameController.
 	/// </summary>
 	public class LeaderboardController : MonoBehaviour
 	{

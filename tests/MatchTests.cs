@@ -18,8 +18,8 @@ using Skill = TinyArmies.ActiveSkills.ActiveSkillData;
 
 /// <summary>A match from the main menu's Play, past the tutorial. The menu's controllers are kept across scene loads (the
 /// player's hero 4 with its dragon card, the selected sword card); the play scene's builder makes the overlay under a
-/// canvas, the countdown and the swarms: the local group 1, Rex's group 2 and a bot's group 3, a swarm each; the game UI scene's builder
-/// makes the game screen with the sword and the dragon button. Two kills win a round.</summary>
+/// canvas, the countdown and the swarms: the local group 1, Rex's group 2 and a bot's group 3, a swarm each; the game UI
+/// scene's builder makes the game screen with the sword and the dragon button. Two kills win a round.</summary>
 public class MatchTests : EngineTest, System.IDisposable
 {
 	private readonly PhotonPlayer rex;
@@ -57,9 +57,8 @@ public class MatchTests : EngineTest, System.IDisposable
 			OverlayTests.Overlay(new GameObject("Canvas").AddComponent<RectTransform>());
 			OverlayTests.Build<LogoAnimationCanvas>();
 			var swarms = Make<SwarmsController>();
-			Group(swarms, 1, 0);
-			Group(swarms, 2, 2);
-			Group(swarms, 3, 0); // a bot's
+			foreach (var (id, owner) in new[] { (1, 0), (2, 2), (3, 0) }) // the bot's group 3 is the master's
+				NetworkTests.Group(swarms, id, owner, false, id * 10);
 		});
 		EngineHost.RegisterScene("GameUI_Scene", () =>
 		{
@@ -77,26 +76,6 @@ public class MatchTests : EngineTest, System.IDisposable
 
 	/// <summary>No exception or error in any step.</summary>
 	public void Dispose() { Assert.Empty(errors); }
-
-	/// <summary>A group (view id * 1000 + 1, owned by that player) with its swarm id * 10 of 20 boids at (id * 10, 0, 0).</summary>
-	private static SwarmGroupController Group(Component swarms, int id, int owner)
-	{
-		var go = new GameObject("Group" + id);
-		go.transform.SetParent(swarms.transform);
-		go.SetActive(false);
-		var view = go.AddComponent<PhotonView>();
-		(view.viewID, view.ownerId) = (id * 1000 + 1, owner);
-		Set(go.AddComponent<SwarmGroupController>(), "groupID", id);
-		go.AddComponent<NetworkSwarmGroup>();
-		var swarm = new GameObject("Swarm" + id * 10);
-		swarm.transform.SetParent(go.transform);
-		new GameObject("Center").AddComponent<SwarmCenter>().transform.SetParent(swarm.transform);
-		var c = swarm.AddComponent<SwarmController>();
-		(c.BoidCount, c.transform.position) = (20, new Vector3(id * 10, 0, 0));
-		Set(c, "swarmId", id * 10);
-		go.SetActive(true);
-		return go.GetComponent<SwarmGroupController>();
-	}
 
 	private static string Timer(UISkillButton button) { return ((TextMeshProUGUI)Get(button, "coolDownTimerText")).text; }
 

@@ -24,7 +24,8 @@ public class NetworkTests : EngineTest
 		return Group(swarms, 1, owner, logging, 11, 12);
 	}
 
-	private static SwarmGroupController Group(Component parent, int id, int owner, bool logging, params int[] swarmIds)
+	/// <summary>A group (view id * 1000 + 1) with its swarms of 20 boids, each at (its id, 0, 0).</summary>
+	internal static SwarmGroupController Group(Component parent, int id, int owner, bool logging, params int[] swarmIds)
 	{
 		var go = new GameObject("Group" + id);
 		go.transform.SetParent(parent.transform);

@@ -34,7 +34,7 @@ public class OverlayTests : EngineTest
 		rex.NickName = "Rex";
 		Make<Balancing>(null, true, ("dontUpdateBalancing", true));
 		foreach (var t in new[] { typeof(GameState), typeof(TutorialController), typeof(MainUIController), typeof(NetworkController), typeof(TimeController), typeof(MissionController),
-			typeof(LeaderboardController), typeof(GameController), typeof(InputController), typeof(AnalyticsController), typeof(TreasureChestController) })
+			typeof(LeaderboardController), typeof(GameController), typeof(InputController), typeof(AnalyticsController), typeof(TreasureChestController), typeof(Player), typeof(TinyArmies.ActiveSkills.SkillCardController) })
 			new GameObject(t.Name).AddComponent(t);
 		feedback = Build<UIFeedbackController>();
 		Build<LogoAnimationCanvas>();
@@ -106,7 +106,9 @@ public class OverlayTests : EngineTest
 		group.transform.SetParent(swarms.transform);
 		group.gameObject.AddComponent<PhotonView>().viewID = id * 1000 + 1;
 		group.gameObject.AddComponent<NetworkSwarmGroup>();
-		Make<SwarmController>(null, false).transform.SetParent(group.transform);
+		var swarm = Make<SwarmController>(null, false);
+		swarm.transform.SetParent(group.transform);
+		Make<SwarmCenter>().transform.SetParent(swarm.transform);
 		group.gameObject.SetActive(true);
 		return group;
 	}

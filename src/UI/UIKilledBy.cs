@@ -5,8 +5,8 @@ using UnityEngine.UI;
 namespace TinyArmies.UI
 {
 	/// <summary>
-	/// The killed-by screen: the enemy's name in its group's colour and its league team; the overlay respawns the player
-	/// RespawnDelay seconds after it opens.
+	/// The killed-by screen: the enemy's name in its group's colour and its league team; the overlay
+	/// respawns the player RespawnDelay seconds after it opens.
 	/// </summary>
 	public class UIKilledBy : MonoBehaviour
 	{
