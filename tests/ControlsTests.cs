@@ -18,7 +18,7 @@ using Skill = TinyArmies.ActiveSkills.ActiveSkillData;
 /// shield and a range attack card, the hero's dragon card, the pools and controllers the buttons read.</summary>
 public class ControlsTests : EngineTest
 {
-	internal static readonly System.Type Img = typeof(Image), Tmp = typeof(TextMeshProUGUI);
+	private static readonly System.Type Img = typeof(Image), Tmp = typeof(TextMeshProUGUI);
 	internal static readonly Sprite[] Tiers = { new Sprite(), new Sprite(), new Sprite() };
 	private readonly SwarmGroupController group;
 
@@ -60,13 +60,13 @@ public class ControlsTests : EngineTest
 	}
 
 	/// <summary>A component with its parts: a type gives a new object with that component.</summary>
-	internal static T Slot<T>(string name, params (string, object)[] parts) where T : Component
+	private static T Slot<T>(string name, params (string, object)[] parts) where T : Component
 	{
 		return Make<T>(name, true, parts.Select(p => (p.Item1, p.Item2 is System.Type t ? new GameObject(p.Item1).AddComponent(t) : p.Item2)).ToArray());
 	}
 
 	/// <summary>The parts a skill button and the bomb button share.</summary>
-	internal static readonly (string, object)[] Parts = { ("button", typeof(Button)), ("bgImage", Img), ("frameImage", Img),
+	private static readonly (string, object)[] Parts = { ("button", typeof(Button)), ("bgImage", Img), ("frameImage", Img),
 		("normalImage", Img), ("fillImage", Img), ("coolDownTimerText", Tmp) };
 
 	internal static T Button<T>(params (string, object)[] more) where T : UISkillButton
