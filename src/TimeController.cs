@@ -6,7 +6,8 @@ namespace TinyArmies
 {
 	/// <summary>
 	/// The game's clock: a one-second tick for the screens, the battle timer that runs from the start
-	/// of a match until StopBattleTimer, and the server's UTC time once the backend has told it.
+	/// of a match until its round ends, it is cancelled or StopBattleTimer, and the server's UTC time once
+	/// the backend has told it.
 	/// </summary>
 	public class TimeController : MonoBehaviour
 	{
@@ -49,6 +50,10 @@ namespace TinyArmies
 			if (OnTimeIsRunning != null) OnTimeIsRunning(true);
 		}
 
+		void HandleOnRoundFinished(PhotonPlayer playerWhoWon) { StopBattleTimer(); }
+
+		void HandleOnCancelGame(bool forceCancel) { StopBattleTimer(); }
+
 		void Awake()
 		{
 			Instance = this;
@@ -57,12 +62,16 @@ namespace TinyArmies
 		void OnEnable()
 		{
 			NetworkController.OnMatchStated += HandleOnMatchStated;
+			LeaderboardController.OnRoundFinished += HandleOnRoundFinished;
+			GameController.OnCancelGame += HandleOnCancelGame;
 			StartCoroutine(Tick());
 		}
 
 		void OnDisable()
 		{
 			NetworkController.OnMatchStated -= HandleOnMatchStated;
+			LeaderboardController.OnRoundFinished -= HandleOnRoundFinished;
+			GameController.OnCancelGame -= HandleOnCancelGame;
 		}
 
 		IEnumerator Tick()

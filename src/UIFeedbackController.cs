@@ -465,6 +465,7 @@ namespace TinyArmies
 
 		private void OpenSpecialOfferAnnouncer()
 		{
+			SpecialOfferAnouncer.SetActive(false); // an open announcer shows the offer started since
 			SpecialOfferAnouncer.SetActive(true);
 		}
 

@@ -195,12 +195,13 @@ public class MainMenuTests : EngineTest
 	[Fact]
 	public void StatisticsShowHeroUsageAndStatsAndShareWritesAPng()
 	{
-		foreach (var (hero, seconds) in new[] { (1, 3f), (2, 1f) }) // a match with each hero
-		{
+		Make<GameController>();
+		foreach (var (hero, seconds, end) in new (int, float, Action)[] { (1, 3f, TimeController.Instance.StopBattleTimer), (2, 1f, () => GameController.Instance.CancelGame(false)) })
+		{ // a match with each hero: left, then cancelled (the player idle)
 			Player.Instance.CurrentNation.CurrentHeroId = hero;
 			PhotonNetwork.JoinRandomRoom();
 			EngineHost.RunSeconds(seconds);
-			TimeController.Instance.StopBattleTimer();
+			end();
 		}
 		Make<SaveController>();
 		screens[0] = Go("MainScreen", null);

@@ -144,6 +144,9 @@ public class MatchTests : EngineTest, System.IDisposable
 		rexGroup.SendDestroyOnMerge(1, Vector3.zero, SwarmController.HitByType.Direct, false);
 		EngineHost.RunSeconds(5.1f);
 		Assert.Equal((200, "Upgrades"), (GameController.Instance.GamePoints, screens.Last()));
+		GUIController.Instance.ActionContinueBattle(); // the treasure chamber's Continue: the next match starts
+		EngineHost.RunSeconds(3f);
+		Assert.Equal(("Battle", "[{\"HeroId\":4,\"Seconds\":3}]"), (screens.Last(), PlayerPrefs.GetString("HeroTimeUsage"))); // the won match's 3 s
 	}
 
 	[Fact]

@@ -91,8 +91,10 @@ public class NetworkTests : EngineTest
 		Assert.All(both, g => Assert.Equal("21:0 11:33(2.0, 0.0, 2.0) 12:0off", Swarms(g)));
 		net.SendDeactivateSwarm(11, true, SwarmController.HitByType.Direct, false);
 		Assert.All(both, g => Assert.Equal("21:0 11:33off(2.0, 0.0, 2.0) 12:0off", Swarms(g)));
+		var kills = new System.Collections.Generic.List<(int, int, SwarmController.HitByType)>();
+		SwarmGroupController.OnPlayerKilled += (victim, killer, wasPlayer, hit) => kills.Add((victim, killer, hit));
 		net.SendDestroyOnMerge(2, new Vector3(8, 1, 9), SwarmController.HitByType.RangeAttack, true);
-		Assert.All(both, g => Assert.Equal((2, new Vector3(8, 0, 9), SwarmController.HitByType.RangeAttack, true), g.LastDeath));
+		Assert.Equal(new[] { (1, 2, SwarmController.HitByType.RangeAttack), (1, 2, SwarmController.HitByType.RangeAttack) }, kills); // on both sides
 		net.SendRespawn(new Vector2(4, 5), 2, 7, true);
 		Assert.All(both, g => Assert.Equal(("21:0 11:25(4.0, 0.0, 5.0) 12:0off", (byte)7, true), (Swarms(g), g.HeroId, g.IsBot)));
 		net.SendPowerUpUsed(PowerUp.PowerUpType.Bomb);

@@ -130,7 +130,10 @@ public class ShopTests : EngineTest
 	public void StartingAnOfferAnnouncesItAndBuyingClosesTheAnnouncer()
 	{
 		var panel = announcer;
-		offers.StartSpecialOffer(SpecialOfferType.Hero, "tinyarmy.hero.1");
+		BillingService.AddProduct("tinyarmy.hero.2", "Ragnar pack", "Unlocks a hero", "4.99");
+		offers.StartSpecialOffer(SpecialOfferType.Hero, "tinyarmy.hero.2");
+		EngineHost.RunSeconds(60f);
+		offers.StartSpecialOffer(SpecialOfferType.Hero, "tinyarmy.hero.1"); // in place of Ragnar's, whose announcer is still open
 		EngineHost.RunSeconds(61f);
 		Assert.Equal("Unlock Freya the Swift now at a special price! 5h 58m Hero pack, 50 Rubies", ((Text)Get(panel, "textDescription")).text + " "
 			+ ((Text)Get(panel, "textTimer")).text + " " + Shown((UIStoreEntry)Get(panel, "storeEntryHero")));

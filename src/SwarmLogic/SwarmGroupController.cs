@@ -55,12 +55,6 @@ namespace TinyArmies.SwarmLogic
         public PowerUp.PowerUpType? LastPowerUpUsed { get; private set; }
         public (int photonActorId, Vector3 position, int emojiId, int swarmGroupId, bool isInViewportEmoji) LastEmojiReaction { get; private set; }
 
-        /// <summary>
-        /// The group's last end by a merge: the winner, where its last swarm stood, the hit, and
-        /// whether it was a respawn kill in last man standing.
-        /// </summary>
-        public (int winnerId, Vector3 position, SwarmController.HitByType hitByType, bool lastManStandingRespawnKill) LastDeath { get; private set; }
-
         private void Awake()
         {
             foreach (ActiveSkillData data in activeSkillData)
@@ -264,7 +258,6 @@ namespace TinyArmies.SwarmLogic
         /// </summary>
         public void RequestDestroyOnMerge(int winnerID, Vector3 lastSwarmPosition, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
         {
-            LastDeath = (winnerID, lastSwarmPosition, hitByType, isLastManStandingRespawnKill);
             IsMoving = false;
             foreach (SwarmController swarm in GetComponentsInChildren<SwarmController>())
             {
@@ -293,7 +286,6 @@ namespace TinyArmies.SwarmLogic
                 swarm.Deactivate();
             if (!IsAlive())
             {
-                LastDeath = (lastAttackerId, swarm.transform.position, hitByType, isLastManStandingRespawnKill);
                 if (OnPlayerKilled != null)
                     OnPlayerKilled(groupID, lastAttackerId, IsPlayerGroup(), hitByType);
             }
