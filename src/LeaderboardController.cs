@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using TinyArmies.SwarmLogic;
 using TinyArmies.UI;
@@ -41,7 +40,7 @@ namespace TinyArmies
 				roundFinished = true;
 				if (OnRoundFinished != null)
 				{
-					OnRoundFinished(Array.Find(PhotonNetwork.playerList, p => p.ID == playerId));
+					OnRoundFinished(PhotonPlayer.Find(playerId));
 				}
 			}
 		}
@@ -71,7 +70,7 @@ namespace TinyArmies
 		/// <summary>A kill gives the winner (a player, or a bot known by its group's name) PointsPerKill and counts it.</summary>
 		private void HandleOnPlayerKilled(int victimId, int killerId, bool victimWasPlayer, SwarmController.HitByType hitByType)
 		{
-			PhotonPlayer killer = Array.Find(PhotonNetwork.playerList, p => p.ID == killerId);
+			PhotonPlayer killer = PhotonPlayer.Find(killerId);
 			string userId = killer != null ? killer.UserId : SwarmsController.Instance.GetSwarmGroupByID(killerId).name;
 			AddScoreToPlayer(killerId, userId, 1, 0, 0, Balancing.Instance.PointsPerKill, PointIncreaseSource.Kill);
 		}

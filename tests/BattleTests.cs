@@ -70,7 +70,7 @@ public class BattleTests : EngineTest, System.IDisposable
 		return go;
 	}
 
-	private SwarmGroupController Group(int id, params ActiveSkillData[] skills)
+	private SwarmGroupController Group(int id)
 	{
 		var go = Child(swarms, "Group" + id);
 		go.SetActive(false);
@@ -78,7 +78,6 @@ public class BattleTests : EngineTest, System.IDisposable
 		go.AddComponent<RpcProbe>();
 		var group = go.AddComponent<SwarmGroupController>();
 		Set(group, "groupID", id);
-		Set(group, "activeSkillData", skills.ToList());
 		group.GroupColor = new Color(1, 0, 0, 1);
 		go.AddComponent<NetworkSwarmGroup>();
 		go.SetActive(true);

@@ -41,7 +41,7 @@ public class TweenFrameTests : EngineTest
 		for (int i = 0; i < seconds / EngineHost.DeltaTime; i++)
 		{
 			EngineHost.Frame();
-			bool tilted = Math.Abs(button.localRotation.w) < 0.99999f;
+			bool tilted = button.localEulerAngles.magnitude > 0.5f;
 			if (tilted && !was) count++;
 			was = tilted;
 		}

@@ -27,8 +27,7 @@ namespace TinyArmies.ActiveSkills
 
         public TimeSpan GetUpgradeTimeLeft()
         {
-            TimeSpan left = Helpers.TimeFromUnixTimestamp(UpgradeEndTime) - TimeController.GetServerOrLocalUtcTime();
-            return left > TimeSpan.Zero ? left : TimeSpan.Zero;
+            return Helpers.TimeFromUnixTimestamp(UpgradeEndTime) - TimeController.GetServerOrLocalUtcTime();
         }
     }
 }

@@ -77,9 +77,9 @@ namespace TinyArmies.LiveMission
         /// </summary>
         private static void SetMercenaryCampIndicatorsActivity(bool setToActive)
         {
-            foreach (int photonViewID in BattlefieldInfo.Instance.GetMercenaryCampPhotonViewIDs())
+            foreach (MercenaryCamp camp in BattlefieldInfo.Instance.GetComponentsInChildren<MercenaryCamp>(true))
             {
-                BattlefieldInfo.Instance.SetMercenaryCampIndicatorActivity(photonViewID, setToActive);
+                camp.SetIndicatorActivity(setToActive);
             }
         }
 

@@ -146,7 +146,7 @@ namespace TinyArmies.LiveMission
             currentLiveMission.Destroy();
             currentLiveMission = null;
             nextStartTimeStamp = PhotonNetwork.ServerTimestamp + Balancing.Instance.LiveMissionDelayBetweenMissions * 1000;
-            PhotonPlayer winner = Array.Find(PhotonNetwork.playerList, p => p.ID == winnerId);
+            PhotonPlayer winner = PhotonPlayer.Find(winnerId);
             if (OnLiveMissionFinished != null)
             {
                 OnLiveMissionFinished(winner != null ? winner.NickName : string.Empty, winnerId);

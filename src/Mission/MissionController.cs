@@ -45,11 +45,12 @@ namespace TinyArmies.Mission
         public void CheckCurrentMission()
         {
             var index = PlayerPrefs.GetInt(IndexKey);
-            if (currentMission.IsDone() && index + 1 < GetAllMissionsForOverview().Count)
+            var missions = GetAllMissionsForOverview();
+            if (currentMission.IsDone() && index + 1 < missions.Count)
             {
                 PlayerPrefs.SetInt(IndexKey, index + 1);
                 PlayerPrefs.SetInt(ValueKey, 0);
-                currentMission = GetCurrentMission();
+                currentMission = missions[index + 1];
             }
         }
 

@@ -27,22 +27,10 @@ namespace TinyArmies.SwarmLogic
         /// </summary>
         public static event OnFocusOnDeathPositionHandler OnFocusOnDeathPosition;
 
-        private void HandleOnSwarmDestroyed(int swarmId, Vector3 origin)
-        {
-            SwarmController[] alive = GetComponentsInChildren<SwarmController>();
-            if (this == Instance && alive.Length == 1 && alive[0].GetSwarmId() == swarmId && OnFocusOnDeathPosition != null)
-            {
-                OnFocusOnDeathPosition(true);
-            }
-        }
-
         [SerializeField]
         private int groupID;
 
         public Color GroupColor = Color.white;
-
-        [SerializeField]
-        private List<ActiveSkillData> activeSkillData = new List<ActiveSkillData>();
 
         private readonly List<ActiveSkill> activeSkills = new List<ActiveSkill>();
 
@@ -57,12 +45,6 @@ namespace TinyArmies.SwarmLogic
 
         private void Awake()
         {
-            foreach (ActiveSkillData data in activeSkillData)
-            {
-                activeSkills.Add(new ActiveSkill(data));
-            }
-            if (activeHeroSkillData.SkillType != ActiveSkillType.None)
-                activeHeroSkill = new ActiveSkill(activeHeroSkillData);
             if (groupID == PhotonNetwork.player.ID)
             {
                 Instance = this;
@@ -73,7 +55,6 @@ namespace TinyArmies.SwarmLogic
         {
             NetworkController.OnMatchStated += HandleOnMatchStated;
             UI.GUIController.OnShowInGameUI += HandleOnShowInGameUI;
-            SwarmController.OnSwarmDestroyed += HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat += HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
             SwarmsController.SwarmGroupActivationChanged(groupID, true);
@@ -83,7 +64,6 @@ namespace TinyArmies.SwarmLogic
         {
             NetworkController.OnMatchStated -= HandleOnMatchStated;
             UI.GUIController.OnShowInGameUI -= HandleOnShowInGameUI;
-            SwarmController.OnSwarmDestroyed -= HandleOnSwarmDestroyed;
             LiveMissionGoldenGoat.OnPlayerBecomeGoldenGoat -= HandleOnPlayerBecomeGoldenGoat;
             LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
             SwarmsController.SwarmGroupActivationChanged(groupID, false);
@@ -144,7 +124,7 @@ namespace TinyArmies.SwarmLogic
         /// </summary>
         public bool IsPlayerGroup()
         {
-            return System.Array.Exists(PhotonNetwork.playerList, p => p.ID == groupID);
+            return PhotonPlayer.Find(groupID) != null;
         }
 
         #endregion
@@ -164,9 +144,7 @@ namespace TinyArmies.SwarmLogic
         /// <summary>The cool-down factor of the group's upgrades (1: none).</summary>
         public SwarmUpgrades SwarmUpgrades = new SwarmUpgrades();
 
-        /// <summary>The skill of the group's hero (SkillType None: the hero has none).</summary>
-        [SerializeField]
-        private ActiveSkillData activeHeroSkillData = new ActiveSkillData();
+        /// <summary>The skill of the group's hero (null: the hero has none).</summary>
         private ActiveSkill activeHeroSkill;
 
         public ActiveSkill GetActiveHeroSkill()
@@ -286,6 +264,8 @@ namespace TinyArmies.SwarmLogic
                 swarm.Deactivate();
             if (!IsAlive())
             {
+                if (!isSwarmMerge && this == Instance && OnFocusOnDeathPosition != null)
+                    OnFocusOnDeathPosition(true);
                 if (OnPlayerKilled != null)
                     OnPlayerKilled(groupID, lastAttackerId, IsPlayerGroup(), hitByType);
             }

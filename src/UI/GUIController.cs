@@ -572,11 +572,11 @@ namespace TinyArmies.UI
 			// The killer's player is null for a bot; the killed one's name is its group's for a bot.
 			if (id == PhotonNetwork.player.ID)
 			{
-				ShowKilledByAndRespawnDelayed(System.Array.Find(PhotonNetwork.playerList, p => p.ID == winnerId), SwarmsController.Instance.GetSwarmGroupByID(winnerId));
+				ShowKilledByAndRespawnDelayed(PhotonPlayer.Find(winnerId), SwarmsController.Instance.GetSwarmGroupByID(winnerId));
 			}
 			else if (winnerId == PhotonNetwork.player.ID)
 			{
-				PhotonPlayer killed = System.Array.Find(PhotonNetwork.playerList, p => p.ID == id);
+				PhotonPlayer killed = PhotonPlayer.Find(id);
 				ShowKilledPlayer(killed != null ? killed.NickName : SwarmsController.Instance.GetSwarmGroupByID(id).name);
 			}
 		}

@@ -19,7 +19,6 @@ namespace TinyArmies.UI
 		private GameObject[] liveMissionButtons = new GameObject[0];
 		[SerializeField]
 		private Text feedbackText;
-		private bool potionWheelOpen;
 
 		/// <summary>The in-game buttons are shown and take input.</summary>
 		public bool InGameButtonsAvailable
@@ -67,7 +66,7 @@ namespace TinyArmies.UI
 
 		public bool IsPotionWheelOpen()
 		{
-			return potionWheelOpen;
+			return MainUIController.Instance.IsPotionWheelOpen;
 		}
 
 		private void HideFeedbackText()
@@ -75,24 +74,9 @@ namespace TinyArmies.UI
 			feedbackText.gameObject.SetActive(false);
 		}
 
-		private void HandleOnPotionWheelVisibilityChanged(bool visible)
-		{
-			potionWheelOpen = visible;
-		}
-
 		private void Awake()
 		{
 			Instance = this;
-		}
-
-		private void OnEnable()
-		{
-			MainUIController.OnPotionWheelVisibilityChanged += HandleOnPotionWheelVisibilityChanged;
-		}
-
-		private void OnDisable()
-		{
-			MainUIController.OnPotionWheelVisibilityChanged -= HandleOnPotionWheelVisibilityChanged;
 		}
 	}
 }

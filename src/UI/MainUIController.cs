@@ -128,15 +128,19 @@ namespace TinyArmies.UI
 		/// <summary>Set as the player leaves a match with the button (for the skill card menu's repair check, which is not in this code).</summary>
 		public bool CheckRepairAtSkillCardMenu { get; set; }
 
+		public bool IsPotionWheelOpen { get; private set; }
+
 		/// <summary>The battle screen's potion button opens the wheel.</summary>
 		public void ShowPotionWheel()
 		{
+			IsPotionWheelOpen = true;
 			if (OnPotionWheelVisibilityChanged != null)
 				OnPotionWheelVisibilityChanged(true);
 		}
 
 		public void HidePotionWheel()
 		{
+			IsPotionWheelOpen = false;
 			if (OnPotionWheelVisibilityChanged != null)
 				OnPotionWheelVisibilityChanged(false);
 		}

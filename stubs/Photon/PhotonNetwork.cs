@@ -27,6 +27,12 @@ public class PhotonPlayer
 		UserId = userId;
 	}
 
+	/// <summary>The player in the room with that id; null when there is none (a bot).</summary>
+	public static PhotonPlayer Find(int ID)
+	{
+		return Array.Find(PhotonNetwork.playerList, p => p.ID == ID);
+	}
+
 	/// <summary>Sets the player's properties; the other clients see them (the clients in this process share the player).</summary>
 	public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
 	{

@@ -18,9 +18,9 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 
-		public GameObject(string name) : this(name, typeof(Transform), true) { }
+		public GameObject(string name) : this(name, typeof(Transform)) { }
 
-		internal GameObject(string name, Type transformType, bool raw)
+		internal GameObject(string name, Type transformType)
 		{
 			objectName = name;
 			sceneOfRoot = SceneManager.creationScene;

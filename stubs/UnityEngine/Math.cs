@@ -40,52 +40,14 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
+	/// <summary>A rotation kept as its Euler angles (degrees); nothing here turns a vector by it.</summary>
 	public struct Quaternion
 	{
-		public float x, y, z, w;
+		public Vector3 eulerAngles;
 
-		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Quaternion identity { get { return default(Quaternion); } }
 
-		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
-
-		public static Quaternion operator *(Quaternion a, Quaternion b)
-		{
-			return new Quaternion(
-				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		}
-
-		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-
-		/// <summary>Unity's order: rotate about z, then x, then y (degrees).</summary>
-		public static Quaternion Euler(Vector3 e)
-		{
-			double h = Math.PI / 360;
-			Quaternion qx = new Quaternion((float)Math.Sin(e.x * h), 0, 0, (float)Math.Cos(e.x * h));
-			Quaternion qy = new Quaternion(0, (float)Math.Sin(e.y * h), 0, (float)Math.Cos(e.y * h));
-			Quaternion qz = new Quaternion(0, 0, (float)Math.Sin(e.z * h), (float)Math.Cos(e.z * h));
-			return qy * qx * qz;
-		}
-
-		/// <summary>Angles in [0, 360) that Euler turns back into this rotation.</summary>
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double m12 = 2 * (y * z - w * x), m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
-				double m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
-				double d = 180 / Math.PI;
-				return new Vector3(Wrap(Math.Asin(Math.Clamp(-m12, -1, 1)) * d), Wrap(Math.Atan2(m02, m22) * d), Wrap(Math.Atan2(m10, m11) * d));
-			}
-		}
-
-		private static float Wrap(double a)
-		{
-			a = Math.Round(a, 4) % 360;
-			return (float)(a < 0 ? a + 360 : a);
-		}
+		public static Quaternion Euler(Vector3 e) { return new Quaternion { eulerAngles = e }; }
 	}
 
 	public struct Color

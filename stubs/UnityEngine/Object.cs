@@ -78,7 +78,7 @@ namespace UnityEngine
 
 		private static GameObject CopyTree(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
 		{
-			var go = new GameObject(src.objectName, src.transform.GetType(), true) { active = false, tag = src.tag, layer = src.layer };
+			var go = new GameObject(src.objectName, src.transform.GetType()) { active = false, tag = src.tag, layer = src.layer };
 			Transform st = src.transform, dt = go.transform;
 			dt.localPosition = st.localPosition; dt.localRotation = st.localRotation; dt.localScale = st.localScale;
 			map[src] = go;

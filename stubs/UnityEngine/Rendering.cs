@@ -27,10 +27,9 @@ namespace UnityEngine
 		}
 
 		/// <summary>Fills the image with the blank render: opaque black.</summary>
-		internal Texture Clear()
+		internal void Clear()
 		{
 			for (int i = 3; i < pixels.Length; i += 4) { pixels[i - 3] = pixels[i - 2] = pixels[i - 1] = 0; pixels[i] = 255; }
-			return this;
 		}
 	}
 
@@ -45,11 +44,11 @@ namespace UnityEngine
 	{
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : base(width, height) { }
 
-		/// <summary>Copies the source rect of the active render texture (the screen when none is
-		/// active) to destX/destY; the part outside either image is left out.</summary>
+		/// <summary>Copies the source rect of the active render texture to destX/destY; the part outside
+		/// either image is left out.</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			Texture from = RenderTexture.active ?? new Texture(Screen.width, Screen.height).Clear();
+			Texture from = RenderTexture.active;
 			int sx = (int)source.x, sy = (int)source.y;
 			for (int y = 0; y < (int)source.height; y++)
 				for (int x = 0; x < (int)source.width; x++)

@@ -1,6 +1,6 @@
 // Stands in for the Unity engine's Transform and RectTransform: parent, ordered children and
 // positions. Kept simple: the world position is the parent's world position plus the local one
-// (parent rotation and scale do not move children); world rotation composes the rotations.
+// (parent rotation and scale do not move children); world rotation adds the angles to the parent's.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,8 +22,8 @@ namespace UnityEngine
 
 		public Quaternion rotation
 		{
-			get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
-			set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+			get { return parentT == null ? localRotation : Quaternion.Euler(parentT.rotation.eulerAngles + localRotation.eulerAngles); }
+			set { localRotation = parentT == null ? value : Quaternion.Euler(value.eulerAngles - parentT.rotation.eulerAngles); }
 		}
 
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
