@@ -11,8 +11,6 @@ public class BalancingTests : EngineTest
 {
 	private int updates;
 
-	private void Counted() { updates++; }
-
 	/// <summary>A Balancing as the host builds it, run for a few frames against the storage stand-in serving folder.</summary>
 	private Balancing Load(string folder, NetworkReachability reachability, string file = "balancing")
 	{
@@ -21,14 +19,10 @@ public class BalancingTests : EngineTest
 		{
 			EngineHost.MapUrl("https://storage.example/", "http://127.0.0.1:" + port + "/");
 			Application.internetReachability = reachability;
-			Balancing.OnBalancingUpdated += Counted;
-			try
-			{
-				var balancing = Make<Balancing>(null, true, ("BalancingFileName", file));
-				EngineHost.RunFrames(3);
-				return balancing;
-			}
-			finally { Balancing.OnBalancingUpdated -= Counted; }
+			Balancing.OnBalancingUpdated += () => updates++;
+			var balancing = Make<Balancing>(null, true, ("BalancingFileName", file));
+			EngineHost.RunFrames(3);
+			return balancing;
 		}
 	}
 

@@ -45,17 +45,14 @@ public class BattleTests : EngineTest, System.IDisposable
 		canvas.localScale = Vector3.one * 0.25f;
 		OverlayTests.Overlay(canvas);
 		Make<MissionController>();
-		ConquerObject.OnObjectSuccessfulConquered += Conquered;
+		ConquerObject.OnObjectSuccessfulConquered += (owner, type, origin, view) => conquered.Add((owner, view));
 		Application.logMessageReceived += (text, stack, type) => { if (type != LogType.Log) errors.Add(text); };
 	}
 
 	public void Dispose()
 	{
-		ConquerObject.OnObjectSuccessfulConquered -= Conquered;
 		Assert.Empty(errors);
 	}
-
-	private void Conquered(int owner, ConquerObject.Type type, Vector3 origin, int view) { conquered.Add((owner, view)); }
 
 	/// <summary>Raises a static event as the skill and live mission code of later issues will.</summary>
 	private static void Raise(System.Type type, string evt, params object[] args)
@@ -63,24 +60,11 @@ public class BattleTests : EngineTest, System.IDisposable
 		((System.Delegate)type.GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke(args);
 	}
 
-	private static GameObject Child(Component parent, string name, int layer = 0)
-	{
-		var go = new GameObject(name) { layer = layer };
-		go.transform.SetParent(parent.transform);
-		return go;
-	}
-
 	private SwarmGroupController Group(int id)
 	{
-		var go = Child(swarms, "Group" + id);
-		go.SetActive(false);
-		go.AddComponent<PhotonView>().viewID = id * 1000 + 1;
-		go.AddComponent<RpcProbe>();
-		var group = go.AddComponent<SwarmGroupController>();
-		Set(group, "groupID", id);
+		var group = NetworkTests.Group(swarms, id, 0, false);
+		group.gameObject.AddComponent<RpcProbe>();
 		group.GroupColor = new Color(1, 0, 0, 1);
-		go.AddComponent<NetworkSwarmGroup>();
-		go.SetActive(true);
 		return group;
 	}
 

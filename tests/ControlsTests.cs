@@ -25,11 +25,9 @@ public class ControlsTests : EngineTest
 	public ControlsTests()
 	{
 		Make<Balancing>(null, true, ("dontUpdateBalancing", true));
-		var pool = Make<SpritePool>();
-		foreach (var f in typeof(SpritePool).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(pool, Tiers);
-		Make<FXPool>(null, true, ("prefabs", new[] { null, Make<Transform>("SkillHealthFx", false).gameObject }));
-		var hero = new TinyArmies.Hero.Hero { Id = 4, ActiveHeroSkillDataId = 9 };
-		Make<TinyArmies.UI.Player>(null, true, ("nation", new TinyArmies.Player.Nation { Heroes = { hero }, CurrentHeroId = 4 }));
+		TierSpritePool();
+		SkillHealthFxPool();
+		HeroPlayer();
 		var selected = new[] { new Skill { SkillType = ActiveSkillType.Sword, Stars = 2, CoolDown = 10, Health = 200 }, new Skill { SkillType = ActiveSkillType.Schild, Stars = 1 },
 			new Skill { SkillType = ActiveSkillType.RangeAttack, Stars = 1, CoolDown = 20, Health = 1 } };
 		Make<SkillCardController>(null, true, ("selectedSkillCards", selected.ToList()),
@@ -44,7 +42,30 @@ public class ControlsTests : EngineTest
 		PhotonNetwork.JoinRandomRoom(); // the match starts: the group takes the selected cards
 	}
 
-	private static SwarmGroupController Group(int id, bool alive)
+	/// <summary>The sprite pool with the tier sprites in each of its lists.</summary>
+	internal static SpritePool TierSpritePool()
+	{
+		var pool = Make<SpritePool>();
+		foreach (var f in typeof(SpritePool).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(pool, Tiers);
+		return pool;
+	}
+
+	/// <summary>The FX pool with its SkillHealthFx prefab (an inactive object).</summary>
+	internal static (FXPool pool, GameObject skillHealthFx) SkillHealthFxPool()
+	{
+		var skillHealthFx = Make<Transform>("SkillHealthFx", false).gameObject;
+		return (Make<FXPool>(null, true, ("prefabs", new[] { null, skillHealthFx })), skillHealthFx);
+	}
+
+	/// <summary>The player with hero 4, whose skill is the hero skill card 9.</summary>
+	internal static TinyArmies.UI.Player HeroPlayer()
+	{
+		var hero = new TinyArmies.Hero.Hero { Id = 4, ActiveHeroSkillDataId = 9 };
+		return Make<TinyArmies.UI.Player>(null, true, ("nation", new TinyArmies.Player.Nation { Heroes = { hero }, CurrentHeroId = 4 }));
+	}
+
+	/// <summary>A group (view id * 1000 + 1) under the SwarmsController with one swarm (id * 10), alive or not.</summary>
+	internal static SwarmGroupController Group(int id, bool alive)
 	{
 		var go = Make<PhotonView>(null, false, ("viewID", id * 1000 + 1)).gameObject;
 		go.transform.SetParent(SwarmsController.Instance.transform);
@@ -74,7 +95,7 @@ public class ControlsTests : EngineTest
 		return Slot<T>(null, Parts.Concat(more).Append(("skillHealthBarImage", Img)).Append(("skillHealthBarBackgroundImage", Img)).ToArray());
 	}
 
-	private static string Timer(object button) { return F<TextMeshProUGUI>(button, "coolDownTimerText").text; }
+	internal static string Timer(object button) { return F<TextMeshProUGUI>(button, "coolDownTimerText").text; }
 
 	private ActiveSkillState State(ActiveSkillType type) { return group.GetActiveSkill(type).GetActiveSkillState(); }
 

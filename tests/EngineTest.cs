@@ -36,6 +36,14 @@ public abstract class EngineTest
 		return c;
 	}
 
+	/// <summary>A new object under the parent, on the layer.</summary>
+	protected static GameObject Child(Component parent, string name, int layer = 0)
+	{
+		var go = new GameObject(name) { layer = layer };
+		go.transform.SetParent(parent.transform);
+		return go;
+	}
+
 	/// <summary>A port nothing listens on, for a server stand-in started by the test.</summary>
 	protected static int FreePort()
 	{

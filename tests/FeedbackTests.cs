@@ -12,7 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class FeedbackTests : EngineTest, IDisposable
+public class FeedbackTests : EngineTest
 {
 	private static readonly Dictionary<string, Type> Panels = new Dictionary<string, Type>
 	{
@@ -46,21 +46,10 @@ public class FeedbackTests : EngineTest, IDisposable
 			}
 			f.SetValue(fc, dialog);
 		}
-		UIFeedbackController.OnFeedbackScreenChanged += Changed;
-		UIFeedbackController.OnFeedbackScreenOpened += Opened;
-		UIFeedbackController.OnFeedbackScreenClosed += Closed;
+		UIFeedbackController.OnFeedbackScreenChanged += s => events.Add(s.ToString());
+		UIFeedbackController.OnFeedbackScreenOpened += () => events.Add("opened");
+		UIFeedbackController.OnFeedbackScreenClosed += () => events.Add("closed");
 	}
-
-	public void Dispose()
-	{
-		UIFeedbackController.OnFeedbackScreenChanged -= Changed;
-		UIFeedbackController.OnFeedbackScreenOpened -= Opened;
-		UIFeedbackController.OnFeedbackScreenClosed -= Closed;
-	}
-
-	private void Changed(FeedbackScreen s) { events.Add(s.ToString()); }
-	private void Opened() { events.Add("opened"); }
-	private void Closed() { events.Add("closed"); }
 
 	private GameObject Dialog(string field) { return (GameObject)Get(fc, field); }
 

@@ -44,8 +44,7 @@ public class LeagueTests : EngineTest, IDisposable
 			("MaxLeagueTeamSize", 3), ("LeagueJoinTeamLocalDelayInSeconds", 2), ("LeagueInviteCardCheckingLockedInMinutes", 1));
 		Make<GameState>(); Make<TimeController>(); Make<ServerCommunicationController>(); Make<AppPackageController>(); Make<ShareController>();
 		Make<SpritePool>(null, true, ("currencySprites", new[] { new Sprite(), new Sprite(), new Sprite() }));
-		feedback = Ui<UIFeedbackController>();
-		for (int i = 0; i < feedback.transform.childCount; i++) feedback.transform.GetChild(i).gameObject.SetActive(false);
+		feedback = OverlayTests.Build<UIFeedbackController>();
 		foreach (var (dialog, panel) in new[] { ("leagueJoinTeam", typeof(UILeagueJoinTeam)), ("leagueIntroductionWelcomeModule", typeof(UIWelcomeModuleLeagueIntroduction)), ("leagueResultsKnownWelcomeModule", typeof(UIWelcomeModuleLeagueResultsKnown)) })
 			Dialog(dialog).AddComponent(panel);
 		var screens = new GameObject[17];
@@ -69,13 +68,10 @@ public class LeagueTests : EngineTest, IDisposable
 	/// hidden), a child's component (filled the same way), blank sprites.</summary>
 	static T Ui<T>(Transform parent = null, bool active = true, params (string field, object value)[] fields) where T : Component
 	{
-		var go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		go.transform.SetParent(parent);
-		var c = go.AddComponent<T>();
-		foreach (var (field, value) in fields) Set(c, field, value);
+		var c = Make<T>(null, false, fields);
+		c.transform.SetParent(parent);
 		Fill(c);
-		go.SetActive(active);
+		c.gameObject.SetActive(active);
 		return c;
 	}
 

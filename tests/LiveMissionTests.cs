@@ -43,24 +43,7 @@ public class LiveMissionTests : EngineTest
 
 	private static string Score(LiveMissionController c) { return string.Join(" ", Mission(c).GetLiveMissionScore().Select(s => s.Key + ":" + s.Value)); }
 
-	private static GameObject Child(Component parent, string name, int layer = 0)
-	{
-		var go = new GameObject(name) { layer = layer };
-		go.transform.SetParent(parent.transform);
-		return go;
-	}
-
-	private SwarmGroupController Group(int id, int owner = 0)
-	{
-		var go = Child(swarms, "Group" + id);
-		go.SetActive(false);
-		var view = go.AddComponent<PhotonView>();
-		(view.viewID, view.ownerId) = (id * 1000 + 1, owner);
-		Set(go.AddComponent<SwarmGroupController>(), "groupID", id);
-		go.AddComponent<NetworkSwarmGroup>();
-		go.SetActive(true);
-		return go.GetComponent<SwarmGroupController>();
-	}
+	private SwarmGroupController Group(int id, int owner = 0) { return NetworkTests.Group(swarms, id, owner, false); }
 
 	private static Collider Swarm(SwarmGroupController group, int id)
 	{

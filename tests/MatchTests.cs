@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TinyArmies;
 using TinyArmies.ActiveSkills;
-using TinyArmies.FX;
 using TinyArmies.Game;
 using TinyArmies.Mission;
 using TinyArmies.SwarmLogic;
@@ -38,14 +36,11 @@ public class MatchTests : EngineTest, System.IDisposable
 		foreach (var t in new[] { typeof(GameState), typeof(TutorialController), typeof(NetworkController), typeof(TimeController), typeof(MissionController),
 			typeof(LeaderboardController), typeof(GameController), typeof(InputController), typeof(AnalyticsController), typeof(UISkillButtonController) })
 			Kept(new GameObject(t.Name).AddComponent(t));
-		var pool = Make<SpritePool>();
-		foreach (var f in typeof(SpritePool).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(pool, ControlsTests.Tiers);
-		Kept(pool);
-		var healthFx = Make<Transform>("SkillHealthFx", false);
-		Kept(healthFx);
-		Kept(Make<FXPool>(null, true, ("prefabs", new[] { null, healthFx.gameObject })));
-		var hero = new TinyArmies.Hero.Hero { Id = 4, ActiveHeroSkillDataId = 9 };
-		Kept(Make<Player>(null, true, ("nation", new TinyArmies.Player.Nation { Heroes = { hero }, CurrentHeroId = 4 })));
+		Kept(ControlsTests.TierSpritePool());
+		var (fxPool, skillHealthFx) = ControlsTests.SkillHealthFxPool();
+		Kept(skillHealthFx.transform);
+		Kept(fxPool);
+		Kept(ControlsTests.HeroPlayer());
 		Kept(Make<SkillCardController>(null, true, ("selectedSkillCards", new List<Skill> { new Skill { SkillType = ActiveSkillType.Sword, Stars = 2, CoolDown = 10, Health = 200 } }),
 			("heroSkillCards", new List<Skill> { new Skill { Id = 9, SkillType = ActiveSkillType.Dragon, Stars = 3, CoolDown = 6, Health = 400 } })));
 		Kept(OverlayTests.Build<UIFeedbackController>());
@@ -62,10 +57,7 @@ public class MatchTests : EngineTest, System.IDisposable
 		});
 		EngineHost.RegisterScene("GameUI_Scene", () =>
 		{
-			var root = new GameObject("GameUI") { tag = "GameScreen" };
-			root.AddComponent<SceneChildActivator>();
-			var screen = OverlayTests.Build<GuiGame>(false);
-			screen.gameObject.AddComponent<RectTransform>().SetParent(root.transform);
+			var screen = OverlayTests.GameUiScreen();
 			var buttons = ((GameObject)Get(screen, "inGameButtons")).transform;
 			(sword = ControlsTests.Button<UISkillSwordButton>()).transform.SetParent(buttons);
 			(dragon = ControlsTests.Button<UISkillDragonButton>()).transform.SetParent(buttons);
@@ -76,8 +68,6 @@ public class MatchTests : EngineTest, System.IDisposable
 
 	/// <summary>No exception or error in any step.</summary>
 	public void Dispose() { Assert.Empty(errors); }
-
-	private static string Timer(UISkillButton button) { return ((TextMeshProUGUI)Get(button, "coolDownTimerText")).text; }
 
 	private static Sprite Tier(UISkillButton button) { return ((Image)Get(button, "bgImage")).sprite; }
 
@@ -98,7 +88,7 @@ public class MatchTests : EngineTest, System.IDisposable
 		Assert.Equal((ControlsTests.Tiers[1], ControlsTests.Tiers[2]), (Tier(sword), Tier(dragon))); // the sword card's 2 stars, the hero's 3
 		dragon.UseButton();
 		EngineHost.RunSeconds(1f);
-		Assert.Equal((ActiveSkillState.CoolDown, "5"), (SwarmGroupController.Instance.GetActiveHeroSkill().GetActiveSkillState(), Timer(dragon)));
+		Assert.Equal((ActiveSkillState.CoolDown, "5"), (SwarmGroupController.Instance.GetActiveHeroSkill().GetActiveSkillState(), ControlsTests.Timer(dragon)));
 
 		MainUIController.Instance.OpenScreen(GameScreen.MainScreen); // back from the treasure chamber, the room still joined
 		Play();

@@ -19,9 +19,7 @@ public partial class OfferTests
 		Make<OptionController>();
 		Make<NetworkController>();
 		Make<RemoteNotificationController>();
-		var screens = new GameObject[System.Enum.GetValues(typeof(GameScreen)).Length];
-		for (int i = 0; i < screens.Length; i++) screens[i] = new GameObject(((GameScreen)i).ToString());
-		var ui = Make<MainUIController>(fields: ("screens", screens));
+		var ui = Make<MainUIController>(fields: ("screens", Screens()));
 		Make<UIFeedbackController>(fields: ("leagueIntroductionWelcomeModule", new GameObject()));
 		MainUIController.OnRefreshScreen += (s, p, p2) => refreshedWith = p;
 		Make<OneSignalController>();

@@ -19,6 +19,14 @@ public partial class OfferTests : EngineTest
 
 	static JSONObject Offers(string transactions) { return new JSONObject("{\"transactions\":[" + transactions + "]}"); }
 
+	/// <summary>One object per game screen, named after it, in the enum's order.</summary>
+	static GameObject[] Screens()
+	{
+		var screens = new GameObject[Enum.GetValues(typeof(GameScreen)).Length];
+		for (int i = 0; i < screens.Length; i++) screens[i] = new GameObject(((GameScreen)i).ToString());
+		return screens;
+	}
+
 	[Fact]
 	public void FinishedOffersFromTheBackendAreCreditedOnceAfterTheRegistrationAndTheSaveGameLoad()
 	{
@@ -59,8 +67,7 @@ public partial class OfferTests : EngineTest
 	[Fact]
 	public void OpenScreenShowsOnlyItsObjectAndHandsOnTheParameters()
 	{
-		var screens = new GameObject[Enum.GetValues(typeof(GameScreen)).Length];
-		for (int i = 0; i < screens.Length; i++) screens[i] = new GameObject(((GameScreen)i).ToString());
+		var screens = Screens();
 		var ui = Make<MainUIController>(fields: ("screens", screens));
 		var changed = new List<GameScreen>();
 		object[] refreshed = null;

@@ -39,19 +39,13 @@ public class OverlayTests : EngineTest
 		feedback = Build<UIFeedbackController>();
 		Build<LogoAnimationCanvas>();
 		Build<CutsceneController>();
-		var swarms = Make<SwarmsController>();
-		Group(swarms, 1);
-		enemy = Group(swarms, 2);
+		Make<SwarmsController>();
+		ControlsTests.Group(1, false);
+		enemy = ControlsTests.Group(2, false);
 		enemy.GroupColor = Red;
 		gui = Overlay(new GameObject("Canvas").AddComponent<RectTransform>());
 		EngineHost.RegisterScene("GameUI_Scene", () =>
-		{
-			var root = new GameObject("GameUI") { tag = "GameScreen" };
-			root.AddComponent<SceneChildActivator>();
-			var screen = Build<GuiGame>(false);
-			screen.gameObject.AddComponent<RectTransform>().SetParent(root.transform);
-			Set(screen, "liveMissionButtons", System.Enum.GetNames(typeof(LiveMissionType)).Select(n => n == "None" ? null : new GameObject(n)).ToArray());
-		});
+			Set(GameUiScreen(), "liveMissionButtons", System.Enum.GetNames(typeof(LiveMissionType)).Select(n => n == "None" ? null : new GameObject(n)).ToArray()));
 		EngineHost.Frame();
 		MainUIController.OnGameScreenChanged += s => screens.Add(s.ToString());
 		GUIController.OnGamePanelOpenClose += open => panelEvents.Add(open ? "open" : "closed");
@@ -77,6 +71,16 @@ public class OverlayTests : EngineTest
 		return gui;
 	}
 
+	/// <summary>The game UI scene's objects: a GameScreen-tagged root whose child is the game screen (inactive), returned.</summary>
+	internal static GuiGame GameUiScreen()
+	{
+		var root = new GameObject("GameUI") { tag = "GameScreen" };
+		root.AddComponent<SceneChildActivator>();
+		var screen = Build<GuiGame>(false);
+		screen.gameObject.AddComponent<RectTransform>().SetParent(root.transform);
+		return screen;
+	}
+
 	private static GameObject Panel(Component c, string field) { return (GameObject)Get(c, field); }
 
 	internal static T Build<T>(bool active = true) where T : Component
@@ -98,19 +102,6 @@ public class OverlayTests : EngineTest
 				go.transform.SetParent(c.transform);
 				f.SetValue(c, f.FieldType == typeof(Text) ? go.AddComponent<Text>() : (object)go);
 			}
-	}
-
-	private static SwarmGroupController Group(Component swarms, int id)
-	{
-		var group = Make<SwarmGroupController>("Group" + id, false, ("groupID", id));
-		group.transform.SetParent(swarms.transform);
-		group.gameObject.AddComponent<PhotonView>().viewID = id * 1000 + 1;
-		group.gameObject.AddComponent<NetworkSwarmGroup>();
-		var swarm = Make<SwarmController>(null, false);
-		swarm.transform.SetParent(group.transform);
-		Make<SwarmCenter>().transform.SetParent(swarm.transform);
-		group.gameObject.SetActive(true);
-		return group;
 	}
 
 	private static void Raise(System.Type type, string evt, params object[] args)

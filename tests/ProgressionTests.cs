@@ -39,9 +39,8 @@ public class ProgressionTests : EngineTest
 		{
 			var levels = new List<int>();
 			var progress = new List<(float, int)>();
-			Level.OnLevelUpHandler onLevelUp = levels.Add;
-			Level.OnProgressChangedHandler onProgress = (p, n) => progress.Add((p, n));
-			Level.OnLevelUp += onLevelUp; Level.OnProgressChanged += onProgress;
+			Level.OnLevelUp += levels.Add;
+			Level.OnProgressChanged += (p, n) => progress.Add((p, n));
 			Level.AddXp(100 + 200 + 300 + 50);
 			Assert.Equal(new[] { 2, 3, 4 }, levels);
 			Assert.Equal((0.125f, 3), progress.Single());
@@ -62,7 +61,6 @@ public class ProgressionTests : EngineTest
 			Assert.Equal((1, 0f), (levels.Last(), Level.GetLevelProgress()));
 			Level.LoadFromCloud(json);
 			Assert.Equal((1, 1, 20), ((int)Level.PlayerLevel, (int)Level.PrestigeLevel, (int)Level.CurrentXp));
-			Level.OnLevelUp -= onLevelUp; Level.OnProgressChanged -= onProgress;
 		}
 	}
 
@@ -73,9 +71,8 @@ public class ProgressionTests : EngineTest
 		{
 			var changes = new List<(int, bool)>();
 			int notEnough = 0;
-			CurrencyGold.OnPlayerGoldCountChangedHandler onChanged = (g, up) => changes.Add((g, up));
-			CurrencyGold.OnPlayerNotEnoughGoldCountHandler onNotEnough = () => notEnough++;
-			CurrencyGold.OnPlayerGoldChanged += onChanged; CurrencyGold.OnPlayerNotEnoughGold += onNotEnough;
+			CurrencyGold.OnPlayerGoldChanged += (g, up) => changes.Add((g, up));
+			CurrencyGold.OnPlayerNotEnoughGold += () => notEnough++;
 			Assert.Equal((2000, 10), ((int)CurrencyGold.Gold, (int)CurrencyGlobe.Globes));
 			CurrencyGold.AddGold(-5);
 			CurrencyGold.AddGold(500);
@@ -84,7 +81,6 @@ public class ProgressionTests : EngineTest
 			Assert.Equal(new[] { (2500, true), (0, false) }, changes);
 			Assert.Equal(1, notEnough);
 			Assert.Equal("Analytics: CurrencySink Currency=Gold Amount=2500 Sink=UpgradeSkillCard", log.Single(l => l.StartsWith("Analytics")));
-			CurrencyGold.OnPlayerGoldChanged -= onChanged; CurrencyGold.OnPlayerNotEnoughGold -= onNotEnough;
 
 			Assert.True(CurrencyGlobe.RemoveGlobes(4, SinkType.GlobesExchange));
 			CurrencyGlobe.LoadFromCloud(new JSONObject("{}"));
