@@ -27,7 +27,7 @@ public class LiveMissionTests : EngineTest
 		LiveMissionController.OnLiveMissionFinished += (name, id) => log.Add("end " + name + " " + id);
 	}
 
-	private static LiveMissionController Controller(bool enabled, LiveMissionType type = LiveMissionType.None, int duration = 0, int target = 0)
+	internal static LiveMissionController Controller(bool enabled, LiveMissionType type = LiveMissionType.None, int duration = 0, int target = 0)
 	{
 		var go = new GameObject("LiveMissions");
 		go.SetActive(false);

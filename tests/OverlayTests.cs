@@ -151,10 +151,10 @@ public class OverlayTests : EngineTest
 		EngineHost.RunSeconds(3f); // the skipped screen's timed respawn is off: no second countdown
 		Assert.Equal("-", Countdown);
 
-		Raise(typeof(LiveMissionController), "OnLiveMissionStarted", new LiveMissionData { LiveMissionType = LiveMissionType.MineMarathon });
+		LiveMissionTests.Controller(true, LiveMissionType.MineMarathon, 2); // the master's live missions: a mine marathon of 2 s
+		EngineHost.RunSeconds(41f); // after the delay between missions
 		Assert.Equal("MineMarathon", Buttons);
-		Raise(typeof(LiveMissionController), "OnLiveMissionFinished", "Rex", 2);
-		EngineHost.RunSeconds(3.1f);
+		EngineHost.RunSeconds(2f + 3.1f); // it ends, then the emoji reactions show
 		Assert.Equal(("", true), (Buttons, Panel("panelEmojiReaction").activeSelf));
 		EngineHost.RunSeconds(5f);
 		Assert.False(Panel("panelEmojiReaction").activeSelf);
