@@ -76,7 +76,7 @@ namespace TinyArmies
         public void SendOnSwarmMove(Vector3 tapPosition)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendOnSwarmMove: " + tapPosition + " " + name);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendOnSwarmMove: " + tapPosition + " " + name);
 
             // Sent to All, so the sender runs the move through the same RPC as everyone else
             // instead of applying it directly.
@@ -93,7 +93,7 @@ namespace TinyArmies
             }
 
             if (LoggingEnabled)
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendOnSwarmStop: " + name);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendOnSwarmStop: " + name);
 
             PhotonNetwork.RPC(photonView, "RequestOnStoppGroupMovement", PhotonTargets.All, false, Helpers.Vector3ToVector2(tapPosition));
         }
@@ -102,13 +102,13 @@ namespace TinyArmies
         {
             // Only logs. No RPC is sent for the prepare step.
             if (LoggingEnabled)
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendPrepareHeroRangeAttack: " + name + ", " + skillID);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendPrepareHeroRangeAttack: " + name + ", " + skillID);
         }
 
         public void SendFireHeroRangeAttack(byte skillEffectType, bool isFullUpgrade)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendFireRangeAttack: " + name + ", " + skillEffectType);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendFireRangeAttack: " + name + ", " + skillEffectType);
 
             PhotonNetwork.RPC(photonView, "RequestOnFiredHeroRangeAttack", PhotonTargets.All, false, skillEffectType, isFullUpgrade);
         }
@@ -117,7 +117,7 @@ namespace TinyArmies
         public void SendDestroyOnMerge(int winnerID, Vector3 lastSwarmPosition, SwarmController.HitByType hitByType, bool isLastManStandingRespawnKill)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendDestroyOnMerge: " + name);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendDestroyOnMerge: " + name);
 
             // Bools travel as a single byte, 1 for true and 0 for false. The receiver compares
             // with 1.
@@ -131,7 +131,7 @@ namespace TinyArmies
                 return;
 
             if (LoggingEnabled)
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendDestroySwarm: " + name + " " + swarmID);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendDestroySwarm: " + name + " " + swarmID);
 
             PhotonNetwork.RPC(photonView, "RequestDeactivateSwarm", PhotonTargets.All, false, swarmID, (isSwarmMerge ? (byte)0x1 : (byte)0x0), (byte)hitByType, (isLastManStandingRespawnKill ? (byte)0x1 : (byte)0x0));
         }
@@ -146,7 +146,7 @@ namespace TinyArmies
                     s += bytes[i];
                 }
 
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendInitGroupUpdate: " + s);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendInitGroupUpdate: " + s);
             }
 
             // Goes to Others with targetId in the payload, so each receiver gets the package along
@@ -157,7 +157,7 @@ namespace TinyArmies
         public void SendRequestOnGroupInit(int targetId)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendRequestOnGroupInit: " + name);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendRequestOnGroupInit: " + name);
 
             // Only the master client answers a join sync request.
             PhotonNetwork.RPC(photonView, "OnRequestInitGroupUpdate", PhotonTargets.MasterClient, false, targetId);
@@ -183,7 +183,7 @@ namespace TinyArmies
                     s += bytes[i];
                 }
 
-                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("hh:mm:ss:ms") + " SendGroupUpdate: " + requestType + " " + s);
+                trafficWriter.WriteLine(">>> " + DateTime.Now.ToString("HH:mm:ss:fff") + " SendGroupUpdate: " + requestType + " " + s);
             }
 
             PhotonNetwork.RPC(photonView, "OnGroupUpdate", PhotonTargets.Others, false, bytes);
@@ -225,7 +225,7 @@ namespace TinyArmies
         private void OnRequestInitGroupUpdate(int targetId)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " OnInitGroupUpdate: " + name);
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " OnInitGroupUpdate: " + name);
 
             swarmGroupController.RequestOnGroupUpdateForNewPlayer(targetId);
         }
@@ -238,7 +238,7 @@ namespace TinyArmies
             GroupPackage groupPackage = GroupPackage.ReadBytes(groupPackageBytes);
 
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " OnInitGroupUpdate: " + groupPackage.ToString());
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " OnInitGroupUpdate: " + groupPackage.ToString());
 
             swarmGroupController.OnInitGroupUpdate(groupPackage, targetId);
         }
@@ -249,7 +249,7 @@ namespace TinyArmies
             GroupPackage groupPackage = GroupPackage.ReadBytes(groupPackageBytes);
 
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " OnGroupUpdate: " + groupPackage.RequestType);
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " OnGroupUpdate: " + groupPackage.RequestType);
 
             // Only strictly newer packages are applied. Late, reordered or equal-timestamp
             // packages are thrown away.
@@ -261,7 +261,7 @@ namespace TinyArmies
             else
             {
                 if (LoggingEnabled)
-                    trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " OnGroupUpdate: throw away!");
+                    trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " OnGroupUpdate: throw away!");
             }
         }
 
@@ -269,7 +269,7 @@ namespace TinyArmies
         private void RequestOnMoveToPoint(Vector2 targetPosition)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " RequestOnMoveToPoint: " + name + " " + targetPosition);
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " RequestOnMoveToPoint: " + name + " " + targetPosition);
 
             swarmGroupController.RequestOnMoveToPoint(Helpers.Vector2ToVector3(targetPosition));
         }
@@ -278,7 +278,7 @@ namespace TinyArmies
         private void RequestOnStoppGroupMovement(Vector2 targetPosition)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " RequestOnStoppGroupMovement: " + name);
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " RequestOnStoppGroupMovement: " + name);
 
             swarmGroupController.RequestOnStoppGroupMovement(Helpers.Vector2ToVector3(targetPosition));
         }
@@ -287,7 +287,7 @@ namespace TinyArmies
         private void RequestDestroyOnMerge(int winnerID, Vector2 lastSwarmPositon, byte hitByType, byte isLastManStandingRespawnKill)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " RequestDestroyOnMerge: " + name);
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " RequestDestroyOnMerge: " + name);
 
             // Byte fields are converted back to the enum and bool forms used by the sender.
             swarmGroupController.RequestDestroyOnMerge(winnerID, Helpers.Vector2ToVector3(lastSwarmPositon), (SwarmController.HitByType)hitByType, isLastManStandingRespawnKill == 1);
@@ -297,7 +297,7 @@ namespace TinyArmies
         private void RequestDeactivateSwarm(int swarmID, byte isSwarmMerge, byte hitByType, byte isLastManStandingRespawnKill)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " RequestDeactivateSwarm: " + name + " " + swarmID);
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " RequestDeactivateSwarm: " + name + " " + swarmID);
 
             swarmGroupController.RequestDeactivateSwarm(swarmID, isSwarmMerge == 1, (SwarmController.HitByType)hitByType, isLastManStandingRespawnKill == 1);
         }
@@ -312,7 +312,7 @@ namespace TinyArmies
         private void RequestOnFiredHeroRangeAttack(byte skillEffectType, bool isFullUpgrade)
         {
             if (LoggingEnabled)
-                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("hh:mm:ss:ms") + " RequestOnFiredHeroRangeAttack: " + name + ", " + skillEffectType + ", " + isFullUpgrade);
+                trafficWriter.WriteLine("<<< " + DateTime.Now.ToString("HH:mm:ss:fff") + " RequestOnFiredHeroRangeAttack: " + name + ", " + skillEffectType + ", " + isFullUpgrade);
 
             swarmGroupController.RequestOnFiredHeroRangeAttack();
         }

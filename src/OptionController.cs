@@ -44,7 +44,7 @@ namespace TinyArmies
             {
                 isSaveEnergyMode = value;
                 // to change FPS again:
-                Application.targetFrameRate = 30;
+                Application.targetFrameRate = isSaveEnergyMode ? 30 : 60;
             }
         }
 

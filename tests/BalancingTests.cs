@@ -12,7 +12,7 @@ public class BalancingTests : EngineTest
 	private int updates;
 
 	/// <summary>A Balancing as the host builds it, run for a few frames against the storage stand-in serving folder.</summary>
-	private Balancing Load(string folder, NetworkReachability reachability, string file = "balancing")
+	private Balancing Load(string folder, NetworkReachability reachability, string file = "balancing", params (string, object)[] fields)
 	{
 		var port = FreePort();
 		using (StorageServer.Start(port, folder))
@@ -20,7 +20,7 @@ public class BalancingTests : EngineTest
 			EngineHost.MapUrl("https://storage.example/", "http://127.0.0.1:" + port + "/");
 			Application.internetReachability = reachability;
 			Balancing.OnBalancingUpdated += () => updates++;
-			var balancing = Make<Balancing>(null, true, ("BalancingFileName", file));
+			var balancing = Make<Balancing>(null, true, fields.Append(("BalancingFileName", file)).ToArray());
 			EngineHost.RunFrames(3);
 			return balancing;
 		}
@@ -31,8 +31,9 @@ public class BalancingTests : EngineTest
 	{
 		var dir = new DirectoryInfo(AppContext.BaseDirectory);
 		while (!Directory.Exists(Path.Combine(dir.FullName, "stubs/Servers/storage"))) dir = dir.Parent;
-		var b = Load(Path.Combine(dir.FullName, "stubs/Servers/storage"), NetworkReachability.ReachableViaLocalAreaNetwork);
+		var b = Load(Path.Combine(dir.FullName, "stubs/Servers/storage"), NetworkReachability.ReachableViaLocalAreaNetwork, "balancing", ("SwarmDamage0", new[] { 1f, 2.5f }));
 		Assert.Equal(1, updates);
+		Assert.Equal(2.5f, b.GetSwarmDamage(1)); // an inspector value the file leaves out stays
 		Assert.Equal(60, b.MaxPlayerLevel);
 		Assert.Equal(new[] { "Wolves", "Bears" }, b.LeagueTeams.Select(t => t.TeamName));
 		Assert.Equal(3400, b.GetLeagueTeamById(7).TeamScore);

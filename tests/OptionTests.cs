@@ -57,6 +57,7 @@ public class OptionTests : EngineTest
 			option.IsSaveEnergyMode = true;
 			JSONObject json = option.SaveValues();
 			option.IsSaveEnergyMode = option.IsNotificationActivate = false;
+			Assert.Equal(60, Application.targetFrameRate); // no longer held at the saving mode's 30
 			option.ChangeLanguage(0);
 			option.LoadValues(json);
 			Assert.Equal((1, true, true), (option.LanguageId, option.IsSaveEnergyMode, option.IsNotificationActivate));

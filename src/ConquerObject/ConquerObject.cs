@@ -268,8 +268,11 @@ namespace TinyArmies.ConquerObject
                 return;
             }
 
-            ActivateFxAndSetAnimatorTrigger(null, "StartActive");
-            DisableFx(conqueringFx);
+            if (this.ConquerState != ConquerState.Conquering)
+            {
+                ActivateFxAndSetAnimatorTrigger(null, "StartActive");
+                DisableFx(conqueringFx);
+            }
 
             if (CurrentSwarms.Count > 0)
             {
@@ -397,7 +400,7 @@ namespace TinyArmies.ConquerObject
 
         public float GetTimeLeftInCooldown()
         {
-            if (ConquerState == ConquerState.Open)
+            if (ConquerState != ConquerState.CoolDown)
             {
                 return 0.0f;
             }

@@ -31,8 +31,9 @@ namespace TinyArmies.LiveMission
                 mercenaryCampIDs.Add(playerID, BattlefieldInfo.Instance.GetMercenaryCampPhotonViewIDs());
             }
 
-            // Removing an ID that is already gone does nothing, yet the score below still rises.
-            mercenaryCampIDs[playerID].Remove(conqueredPhotonID);
+            // A camp already gone from the list was counted before, so it scores no more.
+            if (!mercenaryCampIDs[playerID].Remove(conqueredPhotonID))
+                return;
 
             // Hide camp indicator card for local user
             if (PhotonNetwork.player.ID == playerID)

@@ -1421,13 +1421,14 @@ namespace TinyArmies.SwarmLogic
             // Deserializing produces a separate Balancing object, and only its public instance
             // fields are copied onto this instance. Private serialized fields such as
             // dontUpdateBalancing and BalancingFileName, and the static Instance, are never
-            // overwritten by server data. Any public field the JSON leaves out takes whatever
-            // value that separate object holds, which can replace a value set in the inspector.
+            // overwritten by server data. Any public field the JSON leaves out keeps its current
+            // value, such as one set in the inspector.
             var fieldInfos = deserialized.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
 
             foreach (var fieldInfo in fieldInfos)
             {
-                fieldInfo.SetValue(this, fieldInfo.GetValue(deserialized));
+                if (data.AsDictionary.ContainsKey(fieldInfo.Name))
+                    fieldInfo.SetValue(this, fieldInfo.GetValue(deserialized));
             }
 
             // Listeners are told only after every field has been copied, so a handler never sees a

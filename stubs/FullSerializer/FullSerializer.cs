@@ -17,6 +17,9 @@ namespace FullSerializer
 		internal readonly JToken Token;
 
 		internal fsData(JToken token) { Token = token; }
+
+		/// <summary>The members of a JSON object by name.</summary>
+		public Dictionary<string, fsData> AsDictionary { get { return ((JObject)Token).Properties().ToDictionary(p => p.Name, p => new fsData(p.Value)); } }
 	}
 
 	public static class fsJsonParser
