@@ -132,6 +132,16 @@ public class ControlsTests : EngineTest
 		// The sword card's health leaves the shield button's tier alone (it took the sword's before).
 		Assert.Equal((false, 1f, Tiers[0]), (F<Button>(broken, "button").enabled, I(broken, "fillImage").fillAmount, I(broken, "skillHealthBarBackgroundImage").sprite));
 		Assert.Equal(Tiers[2], I(Button<UISkillDragonButton>(), "bgImage").sprite);
+		Make<UISkillButtonController>();
+		EngineHost.PressKey((KeyCode)49);
+		EngineHost.RunSeconds(2f);
+		Object.Destroy(group.gameObject); // the next match, with a new group, resets the buttons
+		Group(1, true);
+		PhotonNetwork.LeaveRoom();
+		PhotonNetwork.JoinRandomRoom();
+		EngineHost.PressKey((KeyCode)49);
+		EngineHost.RunSeconds(3.1f); // the first countdown's time is over; the new one has 10 s (no upgrade)
+		Assert.Equal((true, "7"), (F<TextMeshProUGUI>(button, "coolDownTimerText").enabled, Timer(button)));
 	}
 
 	[Fact]

@@ -253,6 +253,11 @@ public class LeagueTests : EngineTest, IDisposable
 		ui.OpenLeague();
 		EngineHost.RunSeconds(3.1f);
 		Assert.Equal(2, Rows<UILeagueTeamScoreEntry>(progression, "Content").Length);
+		JoinedTeam(7);
+		ui.OpenLeague();
+		Assert.True(spinner.activeSelf); // in a team it waits for the team's top players
+		EngineHost.RunFrames(2);
+		Assert.Equal((false, 5), (spinner.activeSelf, G<Transform>(progression, "Content").childCount));
 	}
 
 	[Fact]

@@ -241,6 +241,7 @@ public class MainMenuTests : EngineTest
 		Assert.Equal(("My battle stats", Screen.width), (AndroidSocialGate.Shared.Single().caption, IOSSocialManager.Instance.Shared.Single().image.width));
 		ObscuredPrefs.SetInt("PlayedTime", 60);
 		mui.OpenScreen(GameScreen.MainScreen);
+		Assert.Equal(4, table.transform.childCount); // filled once: two rows, and the two cleared ones go at the frame's end
 		EngineHost.Frame();
 		Assert.Equal("PlayedMinutes 1 KcalBurned 2", Texts(table));
 	}

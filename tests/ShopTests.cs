@@ -83,6 +83,10 @@ public class ShopTests : EngineTest
 		Assert.Equal("off | hero 06:00:00 Hero pack, 50 Rubies", Shown(shop));
 		EngineHost.RunSeconds(2.01f);
 		Assert.Equal("off | hero 05:59:58 Hero pack, 50 Rubies", Shown(shop));
+		shop.gameObject.SetActive(false);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal("05:59:58", ((Text)Get(shop, "specialOfferTimerText")).text); // a hidden teaser is left alone
+		shop.gameObject.SetActive(true);
 		Buy((UIStoreEntry)Get(shop, "storeEntryHeroSale"));
 		Buy((UIStoreEntry)Get(shop, "goldOfferStoreEntry"));
 		Assert.Equal(new[] { "Shop Currency", "Shop Currency" }, log);

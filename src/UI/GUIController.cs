@@ -415,7 +415,7 @@ namespace TinyArmies.UI
 		public void ActionForwardToMapResult()
 		{
 			DisablePanels(true);
-			MainUIController.Instance.OpenScreen(GameScreen.MainScreen);
+			MainUIController.Instance.OpenScreen(GameScreen.MapResult);
 		}
 
 		public void ActionForwardToMainScreen()
@@ -478,6 +478,7 @@ namespace TinyArmies.UI
 
 		private void OnEnable()
 		{
+			Instance = this;
 			SwarmGroupController.OnFocusOnDeathPosition += HandleOnFocusOnDeathPosition;
 			SwarmGroupController.OnPlayerKilled += HandleOnPlayerKilled;
 			SwarmsController.OnPlayerSwarmHitCritical += HandleOnPlayerSwarmHitCritical;
@@ -507,8 +508,9 @@ namespace TinyArmies.UI
 			LiveMissionController.OnLiveMissionStarted -= HandleOnLiveMissionStarted;
 			LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
 			// Instance is cleared whenever this component is disabled, not only when it is
-			// destroyed.
-			Instance = null;
+			// destroyed, unless a newer instance holds it; enabling it again publishes it again.
+			if (Instance == this)
+				Instance = null;
 		}
 
 		private void HandleOnPrepareToConnectToRoom()

@@ -27,7 +27,7 @@ namespace TinyArmies.UI
 			// With an empty localized text the raw team name is used instead.
 			if (string.IsNullOrEmpty(text))
 			{
-				text = leagueTeamById.TeamName;
+				text = text2;
 			}
 			else
 			{

@@ -63,7 +63,8 @@ namespace TinyArmies.UI
 			LeagueController.OnLeagueTopPlayersUpdated += InitLeaguePlayerScore;
 			MainUIController.Instance.SetWaitingSpinner(true);
 			// -1 means no team joined; then no player request is sent and the player flag is set
-			// at once.
+			// at once. Else the list waits for the top players of this request.
+			isSetPlayerScore = false;
 			if (LeagueController.LeagueJoinedTeamId != -1)
 			{
 				ServerCommunicationController.Instance.GetLeagueTeamTopPlayer();

@@ -122,6 +122,7 @@ namespace TinyArmies.UI
                     else
                     {
                         this.applyForTeamButton.gameObject.SetActive(true);
+                        this.applyForTeamButton.interactable = true;
                     }
                 }
                 else if (LeagueController.LeagueJoinProcessStarted)

@@ -61,9 +61,8 @@ namespace TinyArmies.UI
             // The count-up and the fill run over the same 1 s delay and 2 s duration so text and
             // bar finish together.
             DOTween.To(DoScoreTween, 0, this.leagueTeam.TeamScore, 2f).SetDelay(1f);
-            // Fill is score over the highest score, e.g. 750 of 1000 gives 0.75; a maxScore of 0
-            // gives a non-finite value.
-            this.teamProgressImage.DOFillAmount((float)((float)team.TeamScore / (float)maxScore), 2f).SetDelay(1f);
+            // Fill is score over the highest score, e.g. 750 of 1000 gives 0.75; none while all are 0.
+            this.teamProgressImage.DOFillAmount(maxScore > 0 ? (float)((float)team.TeamScore / (float)maxScore) : 0f, 2f).SetDelay(1f);
             if (rank == 1)
             {
                 this.teamProgressImage.sprite = this.teamProgressLeaderSprite;

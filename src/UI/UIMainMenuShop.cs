@@ -55,8 +55,8 @@ namespace TinyArmies.UI
 
             if (storeEntryBuyButton != null)
             {
-                // Listeners are added on enable and removed on disable, so no duplicate clicks;
-                // the events are only dropped in OnDestroy.
+                // Listeners, like the events above, are added on enable and removed on disable, so
+                // no duplicate clicks.
                 storeEntryBuyButton.onClick.AddListener(GoToShop);
             }
             if (heroStoreEntryBuyButton != null)
@@ -67,6 +67,10 @@ namespace TinyArmies.UI
 
         private void OnDisable()
         {
+            TimeController.OnTickAction -= HandleOnTickAction;
+            MainUIController.OnGameScreenChanged -= HandleOnGameScreenChanged;
+            SpecialOfferController.OnSpecialOfferUpdated -= HandleOnSpecialOfferUpdated;
+
             if (storeEntryBuyButton != null)
             {
                 storeEntryBuyButton.onClick.RemoveListener(GoToShop);

@@ -76,6 +76,7 @@ namespace TinyArmies.UI
             darkBackground.SetActive(true);
             // The alpha is reset to 0 before fading to 0.65 over 0.25 s, so every open starts from
             // clear.
+            darkBackground.GetComponent<Image>().DOKill(); // a fade-out still running would hide the wheel
             darkBackground.GetComponent<Image>().color = new Color(0.0f, 0.0f, 0.0f, 0.0f);
             darkBackground.GetComponent<Image>().DOFade(0.65f, 0.25f);
 

@@ -57,7 +57,9 @@ namespace TinyArmies.UI
 
         private float skillHealth = 1;
         private Tweener fillImageTweener;
+        private Tweener coolDownTimerTweener;
         private Tweener buttonTransformTweener;
+        private IEnumerator animateInTask;
 
         private bool animateColorToActive;
 
@@ -75,8 +77,10 @@ namespace TinyArmies.UI
                 EnableButton();
             }
 
-            StopCoroutine(AnimateIn());
-            StartCoroutine(AnimateIn());
+            if (animateInTask != null)
+                StopCoroutine(animateInTask);
+            animateInTask = AnimateIn();
+            StartCoroutine(animateInTask);
         }
 
         public void Hide()
@@ -279,7 +283,10 @@ namespace TinyArmies.UI
             {
                 coolDownTimerText.enabled = true;
 
-                DOTween.To(AnimateCoolDownTimer, coolDown, 0f, coolDown).SetEase(Ease.Linear)
+                // A timer of an earlier cooldown that was cut short stops here.
+                if (coolDownTimerTweener != null)
+                    coolDownTimerTweener.Kill();
+                coolDownTimerTweener = DOTween.To(AnimateCoolDownTimer, coolDown, 0f, coolDown).SetEase(Ease.Linear)
                     .OnComplete(HideCoolDownTimer);
             }
 

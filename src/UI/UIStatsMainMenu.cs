@@ -17,10 +17,9 @@ namespace TinyArmies.UI
 		}
 
 		/// <summary>
-		/// The subscription is made in OnEnable but removed only in OnDestroy, so every re-enable
-		/// adds another handler.
+		/// The subscription is made in OnEnable and removed here, so a hidden menu is not refilled.
 		/// </summary>
-		void OnDestroy()
+		void OnDisable()
 		{
 			MainUIController.OnGameScreenChanged -= HandleOnGameScreenChanged;
 		}

@@ -7,12 +7,17 @@ namespace TinyArmies.UI
         #region HandleEvents
 
         /// <summary>
-        /// Subscribed in Awake with no unsubscribe, so the bar keeps getting events while inactive
-        /// and can turn itself back on.
+        /// Subscribed in Awake and dropped only in OnDestroy, so the bar keeps getting events while
+        /// inactive and can turn itself back on.
         /// </summary>
         private void Awake()
         {
             MainUIController.OnGameScreenChanged += HandleOnGameScreenChanged;
+        }
+
+        private void OnDestroy()
+        {
+            MainUIController.OnGameScreenChanged -= HandleOnGameScreenChanged;
         }
         #endregion
 

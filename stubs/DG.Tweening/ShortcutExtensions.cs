@@ -85,8 +85,8 @@ namespace DG.Tweening
 			return target.DOShakeRotation(duration, new Vector3(strength, strength, strength), vibrato, randomness);
 		}
 
-		/// <summary>Kills the tweens of this transform where they are; gives how many.</summary>
-		public static int DOKill(this Transform target)
+		/// <summary>Kills the tweens of this component where they are; gives how many.</summary>
+		public static int DOKill(this Component target)
 		{
 			return Tweener.KillTarget(target);
 		}
