@@ -1424,10 +1424,11 @@ namespace TinyArmies.SwarmLogic
             // overwritten by server data. Any public field the JSON leaves out keeps its current
             // value, such as one set in the inspector.
             var fieldInfos = deserialized.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
+            var fieldsInData = data.AsDictionary;
 
             foreach (var fieldInfo in fieldInfos)
             {
-                if (data.AsDictionary.ContainsKey(fieldInfo.Name))
+                if (fieldsInData.ContainsKey(fieldInfo.Name))
                     fieldInfo.SetValue(this, fieldInfo.GetValue(deserialized));
             }
 
