@@ -36,36 +36,36 @@ namespace TinyArmies.SwarmLogic
         public delegate void OnBalancingUpdatedHandler();
 
         /// <summary>
-        /// Blf is static. Handlers stay subscribed across scene loads and are shared by every
+        /// onBalancingUpdated is static. Handlers stay subscribed across scene loads and are shared by every
         /// Balancing instance, so subscribers have to remove themselves.
         /// </summary>
-        private static OnBalancingUpdatedHandler Blf;
+        private static OnBalancingUpdatedHandler onBalancingUpdated;
 
         public static event OnBalancingUpdatedHandler OnBalancingUpdated
         {
             // The handler is swapped in through a compare-and-exchange loop. If another thread
-            // changed Blf between the read and the exchange, the loop retries with the newer
+            // changed onBalancingUpdated between the read and the exchange, the loop retries with the newer
             // chain, so a concurrent add or remove is not lost.
             add
             {
-                var handler = Blf;
+                var handler = onBalancingUpdated;
                 OnBalancingUpdatedHandler compareHandler;
                 do
                 {
                     compareHandler = handler;
                     // CompareExchange returns the value that was actually stored. The loop ends
                     // only when that value matches the snapshot the new chain was built from.
-                    handler = System.Threading.Interlocked.CompareExchange(ref Blf, compareHandler + value, compareHandler);
+                    handler = System.Threading.Interlocked.CompareExchange(ref onBalancingUpdated, compareHandler + value, compareHandler);
                 } while (handler != compareHandler);
             }
             remove
             {
-                var handler = Blf;
+                var handler = onBalancingUpdated;
                 OnBalancingUpdatedHandler compareHandler;
                 do
                 {
                     compareHandler = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref Blf, compareHandler - value, compareHandler);
+                    handler = System.Threading.Interlocked.CompareExchange(ref onBalancingUpdated, compareHandler - value, compareHandler);
                 } while (handler != compareHandler);
             }
         }
@@ -1392,9 +1392,9 @@ namespace TinyArmies.SwarmLogic
             // A copy is not taken before the null check and the call, unlike the lock-free add and
             // remove above. The event is only raised from Unity callbacks and coroutines on the
             // main thread.
-            if (Blf != null)
+            if (onBalancingUpdated != null)
             {
-                Blf();
+                onBalancingUpdated();
             }
         }
 
@@ -1434,9 +1434,9 @@ namespace TinyArmies.SwarmLogic
 
             // Listeners are told only after every field has been copied, so a handler never sees a
             // half-updated set of values.
-            if (Blf != null)
+            if (onBalancingUpdated != null)
             {
-                Blf();
+                onBalancingUpdated();
             }
         }
 
