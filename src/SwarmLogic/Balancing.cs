@@ -1307,35 +1307,35 @@ namespace TinyArmies.SwarmLogic
                 #region league invite rewards
                 // The list is cleared only when "invite_rewards" is present and is an array. If
                 // the key is missing or malformed, the current rewards stay untouched.
-                var leages = values.GetField("invite_rewards");
-                if (leages != null && leages.IsArray) {
+                var inviteRewards = values.GetField("invite_rewards");
+                if (inviteRewards != null && inviteRewards.IsArray) {
                     LeagueInviteRewards.Clear();
 
-                    foreach (var reward in leages.list) {
-                        RewardType _type = RewardType.None; // a type string that matches no case gives None
+                    foreach (var reward in inviteRewards.list) {
+                        RewardType rewardType = RewardType.None; // a type string that matches no case gives None
                         // Each entry has to be a pair of [type string, number]. Entries that fail
                         // this check are skipped, so the list can end up shorter than the array,
                         // or empty.
-                        if (reward != null && leages.IsArray && reward[0] != null && reward[1] != null && reward[0].IsString && reward[1].IsNumber) {
+                        if (reward != null && inviteRewards.IsArray && reward[0] != null && reward[1] != null && reward[0].IsString && reward[1].IsNumber) {
                             switch (reward[0].str) {
                                 case "gold": { 
-                                    _type = RewardType.Gold;
+                                    rewardType = RewardType.Gold;
                                 } 
                                 break;
                             case "globes":
                              {
-                                    _type = RewardType.Globes;
+                                    rewardType = RewardType.Globes;
                                 }
                                 break;
                             case "gems":
                             {
-                                    _type = RewardType.Rubies;
+                                    rewardType = RewardType.Rubies;
                                 }
                                 break;
                         }
                             // The number is cast straight to int, so any fraction is cut off. For
                             // example, 7.9 becomes 7.
-                            LeagueInviteRewards.Add(new Reward(_type, (int)reward[1].n, string.Empty));
+                            LeagueInviteRewards.Add(new Reward(rewardType, (int)reward[1].n, string.Empty));
                         }
                     }
                 }
@@ -1400,7 +1400,7 @@ namespace TinyArmies.SwarmLogic
 
         private void ParseJSON(JSONObject json)
         {
-            fsSerializer _serializer = new fsSerializer();
+            fsSerializer serializer = new fsSerializer();
 
             // The payload arrives with its keys and strings wrapped in single quotes, so every
             // double quote that Print adds is stripped first and each single quote is then turned
@@ -1416,7 +1416,7 @@ namespace TinyArmies.SwarmLogic
             // AssertSuccess throws when FullSerializer cannot map the data onto Balancing. The
             // exception leaves the coroutine before the copy and before listeners are told, so the
             // current values stay in place and no update event is raised.
-            _serializer.TryDeserialize(data, typeof(Balancing), ref deserialized).AssertSuccess();
+            serializer.TryDeserialize(data, typeof(Balancing), ref deserialized).AssertSuccess();
 
             // Deserializing produces a separate Balancing object, and only its public instance
             // fields are copied onto this instance. Private serialized fields such as
