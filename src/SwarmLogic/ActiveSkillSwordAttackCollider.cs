@@ -244,11 +244,11 @@ namespace TinyArmies.SwarmLogic
 		private Vector3 GetNewLocalScale(Vector3 parentScale)
 		{
 			// In order to keep the impression of a perfect sphere before, we have to account for the x-component of the swarm and calculate appropriate spherical scaling
-			Vector3 temp = (parentScale + normalScale) / parentScale.x;
+			Vector3 scale = (parentScale + normalScale) / parentScale.x;
 			// Y is fixed at 1, so the hit zone only ever grows in the horizontal plane.
-			temp.y = 1;
+			scale.y = 1;
 
-			return temp;
+			return scale;
 		}
 	}
 }
