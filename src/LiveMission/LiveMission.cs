@@ -72,12 +72,12 @@ namespace TinyArmies.LiveMission
         public virtual byte[] SerializeLiveMission()
         {
             MemoryStream ms = new MemoryStream();
-            BinaryWriter br = new BinaryWriter(ms);
-            br.Write(EndTimeStamp);
+            BinaryWriter writer = new BinaryWriter(ms);
+            writer.Write(EndTimeStamp);
 
             byte[] scoreData = LiveMissionScore.Serialize();
-            br.Write((int)scoreData.Length); // bytes.Length as 4 byte int
-            br.Write(scoreData);
+            writer.Write(scoreData.Length); // bytes.Length as 4 byte int
+            writer.Write(scoreData);
             // GetBuffer returns the whole internal buffer, which may be longer than the written
             // bytes; the length prefix lets the reader stop at the score data.
             return ms.GetBuffer();
