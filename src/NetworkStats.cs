@@ -100,9 +100,9 @@ namespace TinyArmies
                 MasterClientText.text = PhotonNetwork.isMasterClient? "Status: Host" : "Status: Client";
                 ClientAmountText.text = "Clients: " + PhotonNetwork.playerList.Length;
 
-                TimeSpan cT = DateTime.Now.Subtract(startTime);
+                TimeSpan sessionTime = DateTime.Now.Subtract(startTime);
 
-                TimeText.text = "Time: " + cT.Hours + "h : " + cT.Minutes + "m : " +cT.Seconds + "s";
+                TimeText.text = "Time: " + sessionTime.Hours + "h : " + sessionTime.Minutes + "m : " +sessionTime.Seconds + "s";
 
                 // Only set after a refresh that had game-level stats, so a null gls means a retry
                 // on the next frame.
