@@ -20,12 +20,12 @@ public class UILeagueMainMenuRewardOverview : MonoBehaviour
 		// A fixed count of 8; LeagueInviteRewards needs at least 8 entries.
 		for (int i = 0; i < 8; i++)
 		{
-			GameObject gameObject = (GameObject)Instantiate(rewardEntryPrefab);
-			gameObject.transform.SetParent(rewardEntryOverview);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			UILeagueRewardEntry component = gameObject.GetComponent<UILeagueRewardEntry>();
-			component.Init(i + 1, Balancing.Instance.LeagueInviteRewards[i], LeagueController.GetInviteSlotState(i) == LeagueController.InviteState.Rewarded);
+			GameObject entryObject = Instantiate(rewardEntryPrefab);
+			entryObject.transform.SetParent(rewardEntryOverview);
+			entryObject.transform.localScale = Vector3.one;
+			entryObject.transform.localPosition = Vector3.zero;
+			UILeagueRewardEntry rewardEntry = entryObject.GetComponent<UILeagueRewardEntry>();
+			rewardEntry.Init(i + 1, Balancing.Instance.LeagueInviteRewards[i], LeagueController.GetInviteSlotState(i) == LeagueController.InviteState.Rewarded);
 		}
 	}
 }

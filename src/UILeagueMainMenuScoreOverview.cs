@@ -36,24 +36,24 @@ public class UILeagueMainMenuScoreOverview : MonoBehaviour
 		List<LeagueTeam> leagueTeams = Balancing.Instance.LeagueTeams;
 		// Rank follows descending score; teams with equal scores get different, consecutive ranks
 		// in list order.
-		List<LeagueTeam> list = leagueTeams.OrderByDescending((LeagueTeam o) => o.TeamScore).ToList();
+		List<LeagueTeam> rankedTeams = leagueTeams.OrderByDescending((LeagueTeam o) => o.TeamScore).ToList();
 		// Max throws on an empty team list.
-		int num = leagueTeams.Max((LeagueTeam o) => o.TeamScore);
-		int num2 = 1;
-		foreach (LeagueTeam item in list)
+		int maxScore = leagueTeams.Max((LeagueTeam o) => o.TeamScore);
+		int rank = 1;
+		foreach (LeagueTeam team in rankedTeams)
 		{
-			CreateLeagueTeamScoreEntry(item, num2, num);
-			num2++;
+			CreateLeagueTeamScoreEntry(team, rank, maxScore);
+			rank++;
 		}
 	}
 
 	private void CreateLeagueTeamScoreEntry(LeagueTeam team, int rank, int maxScore)
 	{
-		GameObject gameObject = (GameObject)Instantiate(scoreEntryPrefab);
-		gameObject.transform.SetParent(scoreEntryOverview);
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		UILeagueTeamScoreEntry component = gameObject.GetComponent<UILeagueTeamScoreEntry>();
-		component.InitTeamScoreEntry(team, rank, maxScore, true);
+		GameObject entryObject = Instantiate(scoreEntryPrefab);
+		entryObject.transform.SetParent(scoreEntryOverview);
+		entryObject.transform.localScale = Vector3.one;
+		entryObject.transform.localPosition = Vector3.zero;
+		UILeagueTeamScoreEntry scoreEntry = entryObject.GetComponent<UILeagueTeamScoreEntry>();
+		scoreEntry.InitTeamScoreEntry(team, rank, maxScore, true);
 	}
 }
