@@ -496,7 +496,7 @@ namespace TinyArmies
 			}
 
 			NotEnoughCurrency.SetActive(true);
-			var notEnoughCurrency = NotEnoughCurrency.GetComponent<UINotEnoughCurrency>() as UINotEnoughCurrency;
+			var notEnoughCurrency = NotEnoughCurrency.GetComponent<UINotEnoughCurrency>();
 			notEnoughCurrency.InitScreen((Reward)param);
 		}
 
@@ -577,7 +577,7 @@ namespace TinyArmies
 			}
 
 			NotFullyEquiped.SetActive(true);
-			var notFullyEquiped = NotFullyEquiped.GetComponent<UINotFullyEquiped>() as UINotFullyEquiped;
+			var notFullyEquiped = NotFullyEquiped.GetComponent<UINotFullyEquiped>();
 			notFullyEquiped.InitFeedbackPanel((GameScreen)param);
 		}
 
