@@ -153,18 +153,18 @@ namespace TinyArmies
 		{
 			DebugController.Log("Conflict Detected: ");
 
-			GP_Snapshot snpashot1 = result.Snapshot;
-			GP_Snapshot snpashot2 = result.ConflictingSnapshot;
+			GP_Snapshot snapshot = result.Snapshot;
+			GP_Snapshot conflictingSnapshot = result.ConflictingSnapshot;
 
-			GP_Snapshot winSnpashot = snpashot1;
+			GP_Snapshot winningSnapshot = snapshot;
 
 			//Choose the bigger playtime
-			if (snpashot1.meta.TotalPlayedTime < snpashot2.meta.TotalPlayedTime)
+			if (snapshot.meta.TotalPlayedTime < conflictingSnapshot.meta.TotalPlayedTime)
 			{
-				winSnpashot = snpashot2;
+				winningSnapshot = conflictingSnapshot;
 			}
 
-			result.Resolve(winSnpashot);
+			result.Resolve(winningSnapshot);
 		}
 	}
 }
