@@ -24,8 +24,6 @@ namespace TinyArmies
         {
             JSONObject jsonTransactions = jsonFinishedOffers.GetField("transactions");
 
-            bool inInviteEvent = false;
-
             if (jsonTransactions != null && jsonTransactions.IsArray)
             {
                 DebugController.Log("ReceivedFinishedOffers_Count: " + jsonTransactions.list.Count);
