@@ -72,8 +72,8 @@ public class UILeagueMainMenuButton : MonoBehaviour
 		}
 		if (LeagueController.GetCurrentLeagueState() == Phase.Prewarm)
 		{
-			TimeSpan timeLeftInLeaguePhase2 = LeagueController.GetTimeLeftInLeaguePhase(Phase.Prewarm);
-			leaguePrewarmTimerText.text = Helpers.GetTimeStringFromTimeSpan(timeLeftInLeaguePhase2);
+			TimeSpan timeLeftInLeaguePhase = LeagueController.GetTimeLeftInLeaguePhase(Phase.Prewarm);
+			leaguePrewarmTimerText.text = Helpers.GetTimeStringFromTimeSpan(timeLeftInLeaguePhase);
 		}
 	}
 }
