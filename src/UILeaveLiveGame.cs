@@ -36,7 +36,7 @@ public class UILeaveLiveGame : UIFeedbackPanelBase
 
     private void SetConqueredChests()
     {
-        int maxChests = TreasureChestController.Instance.GetNumberOfChests();
+        int chestsCollected = TreasureChestController.Instance.GetNumberOfChests();
 
         for (int i = 0; i < this.chestsConqueredCheckboxes.Length; i++)
         {
@@ -47,7 +47,7 @@ public class UILeaveLiveGame : UIFeedbackPanelBase
 
             // Slots below the chest count show as collected, the rest as empty; e.g. 2 chests with
             // 4 slots gives two collected, two empty.
-            Sprite sprite = this.GetChestStateImage(i < maxChests);
+            Sprite sprite = this.GetChestStateImage(i < chestsCollected);
             if (sprite != null)
             {
                 this.chestsConqueredCheckboxes[i].sprite = sprite;
