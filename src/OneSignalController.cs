@@ -14,7 +14,7 @@ namespace TinyArmies
         public static OneSignalController Instance;
 
         private bool isAppStartFinished;
-        private string doOpen;
+        private string screenToOpen;
 
         private string openedRewardedPushId;
         private bool isRewardedPushOpenedSendingToServer;
@@ -104,10 +104,10 @@ namespace TinyArmies
 	        }
 	        if (result.notification.payload.additionalData.ContainsKey("OpenGameScreen"))
 	        {
-		        doOpen = (string) result.notification.payload.additionalData["OpenGameScreen"];
+		        screenToOpen = (string) result.notification.payload.additionalData["OpenGameScreen"];
 
 		        if (isAppStartFinished)
-			        OpenScreen(doOpen);
+			        OpenScreen(screenToOpen);
 	        }
 
         }
@@ -121,8 +121,8 @@ namespace TinyArmies
             }
 
             isAppStartFinished = true;
-            if (!string.IsNullOrEmpty(doOpen))
-                OpenScreen(doOpen);
+            if (!string.IsNullOrEmpty(screenToOpen))
+                OpenScreen(screenToOpen);
         }
 
         IEnumerator RewardedPushOpenedServerCallback(string pushId)
@@ -136,12 +136,12 @@ namespace TinyArmies
             }
         }
 
-        void OpenScreen(string doOpenScreen)
+        void OpenScreen(string screenName)
         {
-            doOpen = null; // opened once; a later save game load does not reopen it
+            screenToOpen = null; // opened once; a later save game load does not reopen it
             foreach (GameScreen gs in System.Enum.GetValues(typeof(GameScreen)))
             {
-                if (gs.ToString() == doOpenScreen)
+                if (gs.ToString() == screenName)
                 {
 
                     switch (gs)
