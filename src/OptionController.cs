@@ -143,7 +143,7 @@ namespace TinyArmies
         {
             if (jsonOptions == null)
             {
-                CurrentQuality = (Quality) ObscuredPrefs.GetInt("QualitySettings", 1);
+                CurrentQuality = (Quality) ObscuredPrefs.GetInt("QualitySettings", (int)Quality.Medium);
 
                 // Since user can decide on languages instead of system default set it in save game, else use default
                 LanguageId = ObscuredPrefs.GetInt("LanguageId", 0);
