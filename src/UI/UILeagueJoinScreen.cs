@@ -93,11 +93,11 @@ namespace TinyArmies.UI
 			// added or removed here.
 			foreach (LeagueTeam leagueTeam in Balancing.Instance.LeagueTeams)
 			{
-				foreach (UILeagueTeamEntry uILeagueTeamEntry in teamEntries)
+				foreach (UILeagueTeamEntry teamEntry in teamEntries)
 				{
-					if (uILeagueTeamEntry.GetTeamEntryId() == leagueTeam.TeamId)
+					if (teamEntry.GetTeamEntryId() == leagueTeam.TeamId)
 					{
-						uILeagueTeamEntry.InitTeamEntry(leagueTeam);
+						teamEntry.InitTeamEntry(leagueTeam);
 						break;
 					}
 				}
@@ -119,12 +119,12 @@ namespace TinyArmies.UI
 
 		private void CreateTeam(LeagueTeam team)
 		{
-			GameObject gameObject = (GameObject)Instantiate(TeamEntryPrefab);
-			gameObject.transform.SetParent(TeamContent);
-			gameObject.transform.localScale = Vector3.one;
-			UILeagueTeamEntry component = gameObject.GetComponent<UILeagueTeamEntry>();
-			component.InitTeamEntry(team);
-			teamEntries.Add(component);
+			GameObject entryObject = Instantiate(TeamEntryPrefab);
+			entryObject.transform.SetParent(TeamContent);
+			entryObject.transform.localScale = Vector3.one;
+			UILeagueTeamEntry teamEntry = entryObject.GetComponent<UILeagueTeamEntry>();
+			teamEntry.InitTeamEntry(team);
+			teamEntries.Add(teamEntry);
 		}
 	}
 }
