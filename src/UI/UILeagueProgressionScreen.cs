@@ -153,14 +153,14 @@ namespace TinyArmies.UI
 		private void InitTeamScores()
 		{
 			List<LeagueTeam> leagueTeams = Balancing.Instance.LeagueTeams;
-			List<LeagueTeam> list = leagueTeams.OrderByDescending((LeagueTeam o) => o.TeamScore).ToList();
+			List<LeagueTeam> sortedTeams = leagueTeams.OrderByDescending((LeagueTeam o) => o.TeamScore).ToList();
 			// Max throws on an empty team list.
-			int num = leagueTeams.Max((LeagueTeam o) => o.TeamScore);
-			int num2 = 1;
-			foreach (LeagueTeam item in list)
+			int maxScore = leagueTeams.Max((LeagueTeam o) => o.TeamScore);
+			int rank = 1;
+			foreach (LeagueTeam team in sortedTeams)
 			{
-				CreateLeagueTeamScoreEntry(item, num2, num);
-				num2++;
+				CreateLeagueTeamScoreEntry(team, rank, maxScore);
+				rank++;
 			}
 		}
 
@@ -176,34 +176,34 @@ namespace TinyArmies.UI
 
 		private void CreateLeagueTeamScoreEntry(LeagueTeam team, int rank, int maxScore)
 		{
-			GameObject gameObject = (GameObject)Instantiate(TeamEntryPrefab);
-			gameObject.transform.SetParent(Content);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			UILeagueTeamScoreEntry component = gameObject.GetComponent<UILeagueTeamScoreEntry>();
-			component.InitTeamScoreEntry(team, rank, maxScore, false);
+			GameObject entryObject = Instantiate(TeamEntryPrefab);
+			entryObject.transform.SetParent(Content);
+			entryObject.transform.localScale = Vector3.one;
+			entryObject.transform.localPosition = Vector3.zero;
+			UILeagueTeamScoreEntry teamScoreEntry = entryObject.GetComponent<UILeagueTeamScoreEntry>();
+			teamScoreEntry.InitTeamScoreEntry(team, rank, maxScore, false);
 		}
 
 		private void CreateLeaguePlayerEntry(LeaguePlayer player)
 		{
-			GameObject gameObject = (GameObject)Instantiate(LeaguePlayerEntryPrefab);
-			gameObject.transform.SetParent(Content);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			UILeaguePlayerEntry component = gameObject.GetComponent<UILeaguePlayerEntry>();
-			component.InitPlayerScore(player);
-			gameObject.SetActive(true);
+			GameObject entryObject = Instantiate(LeaguePlayerEntryPrefab);
+			entryObject.transform.SetParent(Content);
+			entryObject.transform.localScale = Vector3.one;
+			entryObject.transform.localPosition = Vector3.zero;
+			UILeaguePlayerEntry playerEntry = entryObject.GetComponent<UILeaguePlayerEntry>();
+			playerEntry.InitPlayerScore(player);
+			entryObject.SetActive(true);
 		}
 
 		private void CreateOwnLeaguePlayerEntry(LeaguePlayer player)
 		{
-			GameObject gameObject = (GameObject)Instantiate(OwnPlayerEntryPrefab);
-			gameObject.transform.SetParent(Content);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			UILeaguePlayerEntry component = gameObject.GetComponent<UILeaguePlayerEntry>();
-			component.InitPlayerScore(player);
-			gameObject.SetActive(true);
+			GameObject entryObject = Instantiate(OwnPlayerEntryPrefab);
+			entryObject.transform.SetParent(Content);
+			entryObject.transform.localScale = Vector3.one;
+			entryObject.transform.localPosition = Vector3.zero;
+			UILeaguePlayerEntry playerEntry = entryObject.GetComponent<UILeaguePlayerEntry>();
+			playerEntry.InitPlayerScore(player);
+			entryObject.SetActive(true);
 		}
 	}
 }
