@@ -62,7 +62,7 @@ namespace TinyArmies.UI
             // bar finish together.
             DOTween.To(DoScoreTween, 0, this.leagueTeam.TeamScore, 2f).SetDelay(1f);
             // Fill is score over the highest score, e.g. 750 of 1000 gives 0.75; none while all are 0.
-            this.teamProgressImage.DOFillAmount(maxScore > 0 ? (float)((float)team.TeamScore / (float)maxScore) : 0f, 2f).SetDelay(1f);
+            this.teamProgressImage.DOFillAmount(maxScore > 0 ? (float)team.TeamScore / maxScore : 0f, 2f).SetDelay(1f);
             if (rank == 1)
             {
                 this.teamProgressImage.sprite = this.teamProgressLeaderSprite;
