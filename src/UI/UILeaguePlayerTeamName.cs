@@ -19,19 +19,19 @@ namespace TinyArmies.UI
 			string text = ScriptLocalization.Get("League.Progression.TopPlayers");
 			int leagueTeamId = LeagueController.GetLeagueTeamId();
 			LeagueTeam leagueTeamById = Balancing.Instance.GetLeagueTeamById(leagueTeamId);
-			string text2 = string.Empty;
+			string teamName = string.Empty;
 			if (leagueTeamById != null)
 			{
-				text2 = leagueTeamById.TeamName;
+				teamName = leagueTeamById.TeamName;
 			}
 			// With an empty localized text the raw team name is used instead.
 			if (string.IsNullOrEmpty(text))
 			{
-				text = text2;
+				text = teamName;
 			}
 			else
 			{
-				text = text.Replace("[Team]", text2);
+				text = text.Replace("[Team]", teamName);
 			}
 			playerTeamNameText.text = text;
 		}
