@@ -64,21 +64,21 @@ namespace TinyArmies.UI
 			{
 			    return;
 			}
-			string @string = ScriptLocalization.Get("InfluencerVideo.Share.Caption");
+			string caption = ScriptLocalization.Get("InfluencerVideo.Share.Caption");
 			string message = ScriptLocalization.Get("InfluencerVideo.Share.Message").Replace("[Name]", leagueTeamById.TeamName);
 			// The same WhatsApp, then Messenger, then native share order as SetMessengerImage, so
 			// the card icon matches the channel actually used.
 			if (AppPackageController.Instance.IsWhatsAppInstalled)
 			{
-				ShareController.Instance.WhatsAppShare(@string, message, baseURL);
+				ShareController.Instance.WhatsAppShare(caption, message, baseURL);
 			}
 			else if (AppPackageController.Instance.IsFacebookMessengerInstalled)
 			{
-				ShareController.Instance.FacebookShare(@string, message, baseURL);
+				ShareController.Instance.FacebookShare(caption, message, baseURL);
 			}
 			else
 			{
-				ShareController.Instance.NativeShare(@string, message, baseURL);
+				ShareController.Instance.NativeShare(caption, message, baseURL);
 			}
 			// The slot is marked Checking right after the share call, whether or not the user
 			// completes the share; Init restores the overlay from this state.
