@@ -24,8 +24,7 @@ namespace TinyArmies.UI
 			// throws.
 			for (int i = 0; i < inviteEntries.Count; i++)
 			{
-				UILeagueInviteEntry uILeagueInviteEntry = inviteEntries[i];
-				uILeagueInviteEntry.Init(LeagueController.GetInviteSlotState(i), i, Balancing.Instance.LeagueInviteRewards[i]);
+				inviteEntries[i].Init(LeagueController.GetInviteSlotState(i), i, Balancing.Instance.LeagueInviteRewards[i]);
 			}
 		}
 	}
