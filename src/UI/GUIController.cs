@@ -427,7 +427,7 @@ namespace TinyArmies.UI
 		{
 			CutsceneController.Instance.ShowCutscene(GameScreen.Hero);
 			// The hero screen opens after 2 seconds unless the cutscene is aborted first, in which
-			// case HandleOnCutceneAborted opens it at once.
+			// case HandleOnCutsceneAborted opens it at once.
 			Invoke("OpenHeroScreenDelayed", 2f);
 		}
 
@@ -460,7 +460,7 @@ namespace TinyArmies.UI
 			MainUIController.Instance.OpenScreen(GameScreen.Hero, true);
 		}
 
-		private void HandleOnCutceneAborted(GameScreen screen)
+		private void HandleOnCutsceneAborted(GameScreen screen)
 		{
 			switch (screen)
 			{
@@ -488,7 +488,7 @@ namespace TinyArmies.UI
 			NetworkController.OnPrepareToConnectToRoom += HandleOnPrepareToConnectToRoom;
 			GameController.OnCancelGame += HandleOnCancelGame;
 			SetKilledByName.OnSkippedKillScreen += HandleOnSkippedKillScreen;
-			CutsceneController.OnCutsceneAborted += HandleOnCutceneAborted;
+			CutsceneController.OnCutsceneAborted += HandleOnCutsceneAborted;
 			LiveMissionController.OnLiveMissionStarted += HandleOnLiveMissionStarted;
 			LiveMissionController.OnLiveMissionFinished += HandleOnLiveMissionFinished;
 		}
@@ -504,7 +504,7 @@ namespace TinyArmies.UI
 			NetworkController.OnPrepareToConnectToRoom -= HandleOnPrepareToConnectToRoom;
 			GameController.OnCancelGame -= HandleOnCancelGame;
 			SetKilledByName.OnSkippedKillScreen -= HandleOnSkippedKillScreen;
-			CutsceneController.OnCutsceneAborted -= HandleOnCutceneAborted;
+			CutsceneController.OnCutsceneAborted -= HandleOnCutsceneAborted;
 			LiveMissionController.OnLiveMissionStarted -= HandleOnLiveMissionStarted;
 			LiveMissionController.OnLiveMissionFinished -= HandleOnLiveMissionFinished;
 			// Instance is cleared whenever this component is disabled, not only when it is
@@ -565,21 +565,21 @@ namespace TinyArmies.UI
 			}
 		}
 
-		private void HandleOnPlayerKilled(int id, int winnerId, bool isPlayerGroup, SwarmController.HitByType hitByType)
+		private void HandleOnPlayerKilled(int victimId, int winnerId, bool isPlayerGroup, SwarmController.HitByType hitByType)
 		{
-			if (id == PhotonNetwork.player.ID && panelGameUI != null)
+			if (victimId == PhotonNetwork.player.ID && panelGameUI != null)
 			{
 				panelGameUI.SetActive(false);
 			}
 			// The killer's player is null for a bot; the killed one's name is its group's for a bot.
-			if (id == PhotonNetwork.player.ID)
+			if (victimId == PhotonNetwork.player.ID)
 			{
 				ShowKilledByAndRespawnDelayed(PhotonPlayer.Find(winnerId), SwarmsController.Instance.GetSwarmGroupByID(winnerId));
 			}
 			else if (winnerId == PhotonNetwork.player.ID)
 			{
-				PhotonPlayer killed = PhotonPlayer.Find(id);
-				ShowKilledPlayer(killed != null ? killed.NickName : SwarmsController.Instance.GetSwarmGroupByID(id).name);
+				PhotonPlayer killed = PhotonPlayer.Find(victimId);
+				ShowKilledPlayer(killed != null ? killed.NickName : SwarmsController.Instance.GetSwarmGroupByID(victimId).name);
 			}
 		}
 
@@ -707,9 +707,9 @@ namespace TinyArmies.UI
 
 		private void AddCurrentScreenToGameUI(ref GameObject currentScreen, string screenTag)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag(screenTag);
+			GameObject sceneRoot = GameObject.FindGameObjectWithTag(screenTag);
 			// The GameScreen tag must be on an object with SceneChildActivator, or this throws.
-			currentScreen = gameObject.GetComponent<SceneChildActivator>().GetChildObject();
+			currentScreen = sceneRoot.GetComponent<SceneChildActivator>().GetChildObject();
 			currentScreen.SetActive(true);
 			// Reparented next to this controller as the first sibling, so it draws beneath the
 			// other panels, and it is stretched to fill the parent.
