@@ -141,7 +141,7 @@ namespace TinyArmies.UI
 
         private void CreateMissionListItem(Mission.Mission mission)
         {
-            var missionListItem = Instantiate(MissionListItemPref) as GameObject;
+            var missionListItem = Instantiate(MissionListItemPref);
             // After reparenting, the scale is reset to 1 and z to 0 so the row sits flat at its
             // authored size whatever the parent's transform.
             missionListItem.transform.SetParent(MissionList.transform);

@@ -26,7 +26,7 @@ namespace TinyArmies.UI
 			Transform[] icons = new Transform[count];
 			for (int i = 0; i < count; i++)
 			{
-				icons[i] = i == 0 ? icon.transform : ((GameObject)Instantiate(icon.gameObject, icon.transform.parent)).transform;
+				icons[i] = i == 0 ? icon.transform : Instantiate(icon.gameObject, icon.transform.parent).transform;
 			}
 			for (int i = 0; i < count; i++)
 			{

@@ -22,7 +22,7 @@ namespace TinyArmies.UI
 			List<HeroUsage> HeroUsageList = PlayerStats.Instance.GetHeroTimeUsageList();
 			foreach(HeroUsage usage in HeroUsageList)
 			{	
-				GameObject goHeroUsage = (GameObject)GameObject.Instantiate(heroUsageEntryGo, Content.transform.position, gameObject.transform.rotation);
+				GameObject goHeroUsage = GameObject.Instantiate(heroUsageEntryGo, Content.transform.position, gameObject.transform.rotation);
 				// Without a worldPositionStays argument, SetParent keeps the world transform, so
 				// scale is reset to one afterwards.
 				goHeroUsage.transform.SetParent(Content.transform);

@@ -271,7 +271,7 @@ namespace TinyArmies.UI
         /// </summary>
         private IEnumerator PlayGoldRewardAnimation(Vector3 startPosition)
         {
-            GameObject battleRewardAnimationObject = (GameObject)Instantiate(battleRewardAnimationPrefab, startPosition, Quaternion.identity);
+            GameObject battleRewardAnimationObject = Instantiate(battleRewardAnimationPrefab, startPosition, Quaternion.identity);
             battleRewardAnimationObject.transform.SetParent(transform);
 
             {
