@@ -33,7 +33,7 @@ namespace TinyArmies.UI
 			// firing on a disabled or destroyed button.
 			ActiveSkillRangeAttack.OnZoomOutCameraForRangeAttack	+= HandleOnZoomOutCameraForRangeAttack;
 			ActiveSkillRangeAttack.OnRangeAttackFired				+= HandleOnRangeAttackFired;
-			ActiveSkillRangeAttack.OnRangeAttackAborted				+= HandleOnOnRangeAttackAborted;
+			ActiveSkillRangeAttack.OnRangeAttackAborted				+= HandleOnRangeAttackAborted;
 		}
 
 		protected override void OnDisable()
@@ -42,7 +42,7 @@ namespace TinyArmies.UI
 
 			ActiveSkillRangeAttack.OnZoomOutCameraForRangeAttack	-= HandleOnZoomOutCameraForRangeAttack;
 			ActiveSkillRangeAttack.OnRangeAttackFired				-= HandleOnRangeAttackFired;
-			ActiveSkillRangeAttack.OnRangeAttackAborted				-= HandleOnOnRangeAttackAborted;
+			ActiveSkillRangeAttack.OnRangeAttackAborted				-= HandleOnRangeAttackAborted;
 		}
 
 		protected override void EnableButton()
@@ -92,7 +92,7 @@ namespace TinyArmies.UI
 			SetZoomState(false);
 		}
 
-		private void HandleOnOnRangeAttackAborted(int groupID, bool isMine, bool isPlayerGroup)
+		private void HandleOnRangeAttackAborted(int groupID, bool isMine, bool isPlayerGroup)
 		{
 			// Here the group is matched against the local Photon player ID rather than the isMine
 			// flag.
