@@ -22,15 +22,15 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
-		private Keyframe[] k = new Keyframe[0];
+		private Keyframe[] sortedKeys = new Keyframe[0];
 
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		/// <summary>A copy of the keys, sorted by time.</summary>
 		public Keyframe[] keys
 		{
-			get { return (Keyframe[])k.Clone(); }
-			set { k = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); }
+			get { return (Keyframe[])sortedKeys.Clone(); }
+			set { sortedKeys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(sortedKeys, (a, b) => a.time.CompareTo(b.time)); }
 		}
 
 		/// <summary>Between two keys: Hermite with the left key's out-tangent and the right key's in-tangent,
@@ -38,12 +38,12 @@ namespace UnityEngine
 		/// or last value.</summary>
 		public float Evaluate(float time)
 		{
-			if (k.Length == 0) return 0;
-			if (time <= k[0].time) return k[0].value;
-			if (time >= k[k.Length - 1].time) return k[k.Length - 1].value;
+			if (sortedKeys.Length == 0) return 0;
+			if (time <= sortedKeys[0].time) return sortedKeys[0].value;
+			if (time >= sortedKeys[sortedKeys.Length - 1].time) return sortedKeys[sortedKeys.Length - 1].value;
 			int i = 1;
-			while (k[i].time < time) i++;
-			Keyframe a = k[i - 1], b = k[i];
+			while (sortedKeys[i].time < time) i++;
+			Keyframe a = sortedKeys[i - 1], b = sortedKeys[i];
 			if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
 			float dt = b.time - a.time, s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
 			return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent
