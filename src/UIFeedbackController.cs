@@ -529,13 +529,13 @@ namespace TinyArmies
 			if (dailyOffer != null)
 			{
 				IABPackageInfo.SetActive(true);
-				var iabItemInfos = IABPackageInfo.GetComponent<UIInappPackageInfo>() as UIInappPackageInfo;
+				var iabItemInfos = IABPackageInfo.GetComponent<UIInappPackageInfo>();
 				iabItemInfos.InitPromoPackageInfo(dailyOffer);
 			}
 			else if (param is IABItem)
 			{
 				IABPackageInfo.SetActive(true);
-				var iabItemInfos = IABPackageInfo.GetComponent<UIInappPackageInfo>() as UIInappPackageInfo;
+				var iabItemInfos = IABPackageInfo.GetComponent<UIInappPackageInfo>();
 				iabItemInfos.InitPackageInfo(param as IABItem);
 			}
 			else
@@ -554,7 +554,7 @@ namespace TinyArmies
 			}
 
 			ShopBought.SetActive(true);
-			var shopBought = ShopBought.GetComponent<UIShopBoughtFeedback>() as UIShopBoughtFeedback;
+			var shopBought = ShopBought.GetComponent<UIShopBoughtFeedback>();
 			shopBought.InitBoughtFeedback(param as IABItem);
 		}
 
