@@ -108,13 +108,10 @@ namespace TinyArmies.LiveMission
             if (objectType != ConquerObject.ConquerObject.Type.MercenaryCamp)
                 return;
 
-            bool conquererIsHumanPlayer = false;
             foreach(SwarmGroupController swarmGroupControl in SwarmsController.Instance.GetAllSwarmGroups())
             {
                 if(swarmGroupControl.GetGroupID() == conquererId)
                 {
-                    conquererIsHumanPlayer = !swarmGroupControl.IsPlayerGroup();
-
                     if(!swarmGroupControl.photonView.isMine)
                     {
                         // Captures by groups owned on another client are left to that client, so
