@@ -24,7 +24,7 @@ namespace TinyArmies
         private StreamWriter trafficWriter;
 
         /// <summary>
-        /// Labels for logging. Only the value passed to SendGroupUpdate appears in the shown code.
+        /// Labels for logging, carried in each group update's package.
         /// </summary>
         public enum RequestType
         {

@@ -76,7 +76,7 @@ namespace TinyArmies.LiveMission
             writer.Write(EndTimeStamp);
 
             byte[] scoreData = LiveMissionScore.Serialize();
-            writer.Write(scoreData.Length); // bytes.Length as 4 byte int
+            writer.Write(scoreData.Length); // scoreData.Length as 4 byte int
             writer.Write(scoreData);
             // GetBuffer returns the whole internal buffer, which may be longer than the written
             // bytes; the length prefix lets the reader stop at the score data.
