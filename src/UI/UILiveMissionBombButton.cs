@@ -71,9 +71,9 @@ namespace TinyArmies.UI
             coolDownTimerText.enabled = false;
 
             button.enabled = true;
-            normalImage.DOColor(new Color(1f, 1f, 1f, 1f), 0.25f);
-            bgImage.DOColor(new Color(1f, 1f, 1f, 1f), 0.25f);
-            frameImage.DOColor(new Color(1f, 1f, 1f, 1f), 0.25f);
+            normalImage.DOColor(Color.white, 0.25f);
+            bgImage.DOColor(Color.white, 0.25f);
+            frameImage.DOColor(Color.white, 0.25f);
             fillImage.gameObject.SetActive(false);
         }
 
@@ -100,9 +100,9 @@ namespace TinyArmies.UI
         private void StartCoolDown()
         {
             button.enabled = false;
-            normalImage.DOColor(new Color(0f, 1f, 1f, 1f), 0.25f);
-            bgImage.DOColor(new Color(0f, 1f, 1f, 1f), 0.25f);
-            frameImage.DOColor(new Color(0f, 1f, 1f, 1f), 0.25f);
+            normalImage.DOColor(Color.cyan, 0.25f);
+            bgImage.DOColor(Color.cyan, 0.25f);
+            frameImage.DOColor(Color.cyan, 0.25f);
             fillImage.gameObject.SetActive(true);
             fillImage.fillAmount = 0;
 
