@@ -153,11 +153,11 @@ namespace TinyArmies.UI
 		private void InitTeamScores()
 		{
 			List<LeagueTeam> leagueTeams = Balancing.Instance.LeagueTeams;
-			List<LeagueTeam> sortedTeams = leagueTeams.OrderByDescending((LeagueTeam o) => o.TeamScore).ToList();
+			List<LeagueTeam> rankedTeams = leagueTeams.OrderByDescending((LeagueTeam o) => o.TeamScore).ToList();
 			// Max throws on an empty team list.
 			int maxScore = leagueTeams.Max((LeagueTeam o) => o.TeamScore);
 			int rank = 1;
-			foreach (LeagueTeam team in sortedTeams)
+			foreach (LeagueTeam team in rankedTeams)
 			{
 				CreateLeagueTeamScoreEntry(team, rank, maxScore);
 				rank++;
@@ -180,8 +180,8 @@ namespace TinyArmies.UI
 			entryObject.transform.SetParent(Content);
 			entryObject.transform.localScale = Vector3.one;
 			entryObject.transform.localPosition = Vector3.zero;
-			UILeagueTeamScoreEntry teamScoreEntry = entryObject.GetComponent<UILeagueTeamScoreEntry>();
-			teamScoreEntry.InitTeamScoreEntry(team, rank, maxScore, false);
+			UILeagueTeamScoreEntry scoreEntry = entryObject.GetComponent<UILeagueTeamScoreEntry>();
+			scoreEntry.InitTeamScoreEntry(team, rank, maxScore, false);
 		}
 
 		private void CreateLeaguePlayerEntry(LeaguePlayer player)
