@@ -713,7 +713,7 @@ namespace TinyArmies.UI
 			currentScreen.SetActive(true);
 			// Reparented next to this controller as the first sibling, so it draws beneath the
 			// other panels, and it is stretched to fill the parent.
-			currentScreen.transform.SetParent(base.transform.parent.transform);
+			currentScreen.transform.SetParent(base.transform.parent);
 			currentScreen.transform.SetAsFirstSibling();
 			currentScreen.transform.localScale = Vector3.one;
 			currentScreen.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
@@ -722,7 +722,7 @@ namespace TinyArmies.UI
 
 		private void RemoveScreenAndDestroyScene(ref GameObject screenToRemove, string sceneName)
 		{
-			if (!(screenToRemove == null))
+			if (screenToRemove != null)
 			{
 				// If the scene is already gone, only the object is destroyed. Otherwise it is
 				// moved back into its scene so that unloading the scene removes it.
