@@ -125,7 +125,7 @@ namespace TinyArmies.UI
 		public delegate void OnPotionWheelVisibilityChangedHandler(bool visible);
 		public static event OnPotionWheelVisibilityChangedHandler OnPotionWheelVisibilityChanged;
 
-		/// <summary>Set as the player leaves a match with the button (for the skill card menu's repair check, which is not in this code).</summary>
+		/// <summary>Set as the player leaves a match with the button (for the skill card menu's repair check).</summary>
 		public bool CheckRepairAtSkillCardMenu { get; set; }
 
 		public bool IsPotionWheelOpen { get; private set; }
