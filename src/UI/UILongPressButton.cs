@@ -62,7 +62,7 @@ namespace TinyArmies.UI
                 Vector3 imagePosition = this.imageLongPressIndicator.transform.localPosition;
                 imagePosition.x = -40;
                 this.imageLongPressIndicator.transform.localPosition = imagePosition;
-                this.imageLongPressIndicator.transform.localScale = new Vector3(1f, 1f, 1f);
+                this.imageLongPressIndicator.transform.localScale = Vector3.one;
 
                 // Fill clockwise
                 this.imageLongPressIndicator.fillClockwise = true;
